@@ -75,7 +75,6 @@ namespace Comparers
         internal StreamComparer()
         {
             LogTrace();
-            InitializeComparer(this);
             sortOrder = System.Windows.Forms.SortOrder.Descending;
             PreferAudio = true;
         }
@@ -200,7 +199,6 @@ namespace Comparers
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void LogTrace()
         {
-            AppBootstrapper.Bootstrap.SFYyJAczU0Y9A();
         }
     }
 }

@@ -5,7 +5,7 @@ using System.IO;
 using System.Xml;
 using AlnoZa.AppFx;
 using AlnoZa.Utils;
-using AlnoZa.Utils.MediaFormatHelper;
+using static AlnoZa.Utils.MediaFormatHelper;
 using DownloadHelpers;
 
 namespace DownloadCore

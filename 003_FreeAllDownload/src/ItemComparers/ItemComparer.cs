@@ -19,7 +19,6 @@ namespace ItemComparers
         {
             // The sort starts ascending by id, which is the order of VideoIndex.
             LogTrace();
-            InitializeComparer(this);
             SortOrder = SortOrder.Ascending;
             SortType = AlnoZa.Utils.MediaFormatHelper.SortType.ById;
         }
@@ -179,7 +178,6 @@ namespace ItemComparers
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void LogTrace()
         {
-            AppBootstrapper.Bootstrap.SFYyJAczU0Y9A();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
