@@ -80,6 +80,16 @@ namespace FreeAllDownload
             }
         }
 
+        public HistoryForm(Form owner)
+        {
+            this.ownerForm = owner;
+            this.itemsToRemove = new List<DliItem>();
+            this.InitializeComponent();
+            // The smallest size is the one OnGetMinMaxInfo gives the window system; the form's
+            // resources do not set it here.
+            this.MinimumSize = new Size(Main.MaximizedModeMaxWidth, 385);
+        }
+
         protected override void WndProc(ref Message m)
         {
             int msg = m.Msg;
@@ -141,6 +151,7 @@ namespace FreeAllDownload
             base.Location = new Point(this.ownerForm.Left + 50, this.ownerForm.Top + 120);
             base.Height = base.MinimumSize.Height;
             this.PositionClearLink();
+            FormClosing += new FormClosingEventHandler(this.HistoryForm_FormClosing);
             base.Show(this.ownerForm);
         }
 
@@ -386,7 +397,6 @@ namespace FreeAllDownload
                 this.dl2View.SelectItem(this.dl2View.Items[0]);
             }
             this.dl2View.Refresh();
-            FormClosing += new FormClosingEventHandler(this.HistoryForm_FormClosing);
         }
 
         private void ClearHistoryLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -425,7 +435,7 @@ namespace FreeAllDownload
 
         private void HistoryForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // The handler removes itself, and HistoryForm_Shown adds it again. This keeps it to
+            // The handler removes itself, and ShowHistory adds it again. This keeps it to
             // one subscription per showing, since InitializeComponent also subscribes it.
             base.FormClosing -= new FormClosingEventHandler(this.HistoryForm_FormClosing);
             this.propsProvider.@set(Main.PropertyNames.HistoryFormHeight.ToString(), base.Height);

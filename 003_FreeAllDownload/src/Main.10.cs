@@ -13,6 +13,7 @@ using AlnoZa.DialogForms;
 using AlnoZa.Controls;
 using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
+using AlnoZa.SlibPinv;
 using MsgForm = AlnoZa.DialogForms.DvsMsgForm;
 using FileHelper = TagAdapter.FileHelper;
 
@@ -58,11 +59,14 @@ namespace FreeAllDownload
 
             // The playlist and finished-items steps run only once every item has finished; while
             // any item is still active the method returns early so a partial batch never triggers
-            // them.
+            // them. The M3U export runs before the iTunes step, which records every finished item
+            // in finishedItems, and ExportPlaylist skips those (the M3U would come out empty).
+            if (actionsPending && GetProvider().getBool(Defs.PN.CreateM3UPlaylist.ToString()))
+                ExportPlaylist();
             if (iTunesHelper.IsITtunesInstalled && GetProvider().getBool(Defs.PN.CreateITunesPlaylist.ToString()))
             {
-                PrepareITunesPlaylist();
-                PrepareItemList(finishedItems);
+                AddItemToItunesPlaylist();
+                ClearDliList(finishedItems);
                 foreach (DliItem item in downloadList.Items)
                 {
                     if (item.State == DliItem.ItemState.Completed
@@ -81,8 +85,6 @@ namespace FreeAllDownload
                 PlayFinishSound(Functions.FinishSound.Success);
                 if (GetProvider().getBool(PropertyNames.NonVisualAccessSupport.ToString()))
                     ShowDownloadCompleteForm();
-                if (GetProvider().getBool(Defs.PN.CreateM3UPlaylist.ToString()))
-                    ExportPlaylist();
                 appExtender.DoAction(Defs.ACT.OnAllItemsComplete, this, GetCompletedFilePaths(), GetSelectedPreset(), null);
 
                 string outputFolder = appExtender.Get(Defs.PN.OutputFolder) as string;
@@ -157,7 +159,7 @@ namespace FreeAllDownload
                     if (!useCookies)
                     {
                         DialogResult result = MessageBox.Show(this,
-                            GetCookiesPromptText().Replace(StringTable.Get(6686), StringTable.Get(6694)),
+                            ((string)GetUseCookiesText()).Replace(StringTable.Get(6686), StringTable.Get(6694)),
                             GetMessageCaption(), MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
                         if (result == DialogResult.Yes)
                         {
@@ -201,16 +203,16 @@ namespace FreeAllDownload
                 }
                 else if (info.LastError == 103007u)
                 {
-                    ShowUrlError(103007u, item.Url);
+                    ShowConnectionError(103007u, item.Url);
                 }
 
-                string message = GetErrorMessage(info.LastError);
+                string message = GetErrorDescription(info.LastError);
                 if (string.IsNullOrEmpty(message))
-                    message = GetDefaultErrorText();
+                    message = (string)GetDownloadingErrorText();
 
                 // A multi-item URL of this kind is reloaded as a fresh list unless its UrlType is
                 // -5; cookies are switched on first if they were off.
-                if (item.IsMultiItem && TextContains(item.Url, StringTable.Get(6700)) && (int)info.UrlType != -5)
+                if (item.IsMultiItem && StringContains(item.Url, StringTable.Get(6700)) && (int)info.UrlType != -5)
                 {
                     if (!useCookies)
                     {
@@ -228,7 +230,7 @@ namespace FreeAllDownload
             // item; the error is reported only if info was obtained.
             MarkDownloaded(item);
             if (info != null)
-                ReportItemError(item, info.LastError, GetDefaultErrorText());
+                ForwardNativeCall(item, info.LastError, GetDownloadingErrorText());
             item.State = DliItem.ItemState.Failed;
         }
 

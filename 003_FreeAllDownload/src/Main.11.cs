@@ -22,7 +22,7 @@ using TagAdapter;
 
 namespace FreeAllDownload
 {
-	public partial class Main : AlnoZa.AppFx.BrareniaMain
+	public partial class Main : AlnoZa.AppFx.DvsMain
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		string GetLocaleSuffix()
@@ -80,7 +80,7 @@ namespace FreeAllDownload
 			// return false before any page is opened.
 			if (AlnoZa.Utils.NetUtils.OpenUrlInBrowser(StringTable.Get(8214)) != 0)
 			{
-				AlnoZa.AppFx.BrareniaMain.Log.Error(StringTable.Get(8300));
+				AlnoZa.AppFx.DvsMain.Log.Error(StringTable.Get(8300));
 			}
 
 			// A page that fails to open is only logged, so the second prompt still shows and its
@@ -126,7 +126,7 @@ namespace FreeAllDownload
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		string DownloadThumbnailToTemp(AlnoZa.Utils.DliItem item)
 		{
-			AlnoZa.AppFx.BrareniaMain.Log.Debug(StringTable.Get(8486));
+			AlnoZa.AppFx.DvsMain.Log.Debug(StringTable.Get(8486));
 
 			string folder = (item.UserData as AlnoZa.Utils.DliItemInfo).OutputFolder;
 			if (String.IsNullOrEmpty(folder))
@@ -144,7 +144,7 @@ namespace FreeAllDownload
 			}
 			catch
 			{
-				AlnoZa.AppFx.BrareniaMain.Log.Debug(StringTable.Get(8556));
+				AlnoZa.AppFx.DvsMain.Log.Debug(StringTable.Get(8556));
 				return null;
 			}
 			return filePath;
@@ -158,7 +158,7 @@ namespace FreeAllDownload
 
 			// The message is only built when debug logging is on, so callers pay no formatting
 			// cost otherwise.
-			if (AlnoZa.AppFx.BrareniaMain.Log.IsDebugEnabled)
+			if (AlnoZa.AppFx.DvsMain.Log.IsDebugEnabled)
 			{
 				sbLogText = new System.Text.StringBuilder(strLogText);
 				sbLogText.AppendFormat(StringTable.Get(8694), status);
@@ -173,7 +173,7 @@ namespace FreeAllDownload
 				{
 					sbLogText.AppendFormat(StringTable.Get(8728), (object)fProgressPercents);
 				}
-				AlnoZa.AppFx.BrareniaMain.Log.Debug(sbLogText.ToString());
+				AlnoZa.AppFx.DvsMain.Log.Debug(sbLogText.ToString());
 
 				sbLogText.Length = 0;
 				sbLogText.Capacity = 0;
@@ -244,7 +244,7 @@ namespace FreeAllDownload
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		void WriteConversionInfoFile(AlnoZa.Utils.ConversionItem item)
 		{
-			AlnoZa.AppFx.BrareniaMain.Log.Debug(StringTable.Get(8618));
+			AlnoZa.AppFx.DvsMain.Log.Debug(StringTable.Get(8618));
 
 			AlnoZa.Utils.ConversionInfo convInfo = item.Info as AlnoZa.Utils.ConversionInfo;
 
@@ -283,7 +283,7 @@ namespace FreeAllDownload
 			}
 			catch (Exception e)
 			{
-				AlnoZa.AppFx.BrareniaMain.Log.Debug(string.Concat(StringTable.Get(8648), GetExceptionMessage(e)));
+				AlnoZa.AppFx.DvsMain.Log.Debug(string.Concat(StringTable.Get(8648), GetExceptionMessage(e)));
 			}
 		}
 
@@ -306,7 +306,7 @@ namespace FreeAllDownload
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		void ApplyNicoVideoCredentials()
 		{
-			AlnoZa.AppFx.BrareniaMain.Log.Debug(StringTable.Get(8742));
+			AlnoZa.AppFx.DvsMain.Log.Debug(StringTable.Get(8742));
 			dlhpr.setProperty( StringTable.Get(8796) ,
 						GetProvider().getString(((object)Main.PropertyNames.NicoVideoLogin).ToString()) ?? "") ;
 
@@ -320,7 +320,7 @@ namespace FreeAllDownload
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void UpdateProxySettings()
 		{
-			AlnoZa.AppFx.BrareniaMain.Log.Debug(StringTable.Get(8828));
+			AlnoZa.AppFx.DvsMain.Log.Debug(StringTable.Get(8828));
 			try
 			{
 				AlnoZa.Utils.NetUtils.ProxyConfiguration iProxyConfig =
@@ -365,7 +365,8 @@ namespace FreeAllDownload
 
 				if (!String.IsNullOrEmpty(proxyAddr))
 				{
-					string strProxyAddress = string.Concat(StringTable.Get(8878), AlnoZa.Utils.StrUtils.LeaveOnlyDigitsCStr(proxyAddr), StringTable.Get(8896), proxyPort.ToString());
+					// The address goes in as stored: a digits-only filter would strip host names and dots.
+					string strProxyAddress = string.Concat(StringTable.Get(8878), proxyAddr, StringTable.Get(8896), proxyPort.ToString());
 					Uri proxyUri = null;
 					try
 					{
@@ -375,7 +376,7 @@ namespace FreeAllDownload
 					{
 						// A malformed address only logs here, so the WebProxy below is built with
 						// a null Uri.
-						AlnoZa.AppFx.BrareniaMain.Log.Error(string.Concat(StringTable.Get(8902), e.ToString()));
+						AlnoZa.AppFx.DvsMain.Log.Error(string.Concat(StringTable.Get(8902), e.ToString()));
 					}
 
 					if (!String.IsNullOrEmpty(userName))
@@ -397,10 +398,10 @@ namespace FreeAllDownload
 			}
 			catch (Exception e)
 			{
-				AlnoZa.AppFx.BrareniaMain.Log.Error(string.Concat(StringTable.Get(8962), GetExceptionMessage(e)));
+				AlnoZa.AppFx.DvsMain.Log.Error(string.Concat(StringTable.Get(8962), GetExceptionMessage(e)));
 			}
 
-			AlnoZa.AppFx.BrareniaMain.Log.Debug(StringTable.Get(9030));
+			AlnoZa.AppFx.DvsMain.Log.Debug(StringTable.Get(9030));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -410,7 +411,7 @@ namespace FreeAllDownload
 													string proxyServer)
 		{
 			bool result;
-			AlnoZa.AppFx.BrareniaMain.Log.Debug(StringTable.Get(9080));
+			AlnoZa.AppFx.DvsMain.Log.Debug(StringTable.Get(9080));
 			// The authentication form must be created on the UI thread, so a call from a worker
 			// thread re-enters this method through Invoke.
 			if (InvokeRequired)
@@ -420,7 +421,7 @@ namespace FreeAllDownload
 				args[1] = userName;
 				args[2] = passwd;
 				args[3] = proxyServer;
-				result = Convert.ToBoolean(Invoke(new AlnoZa.AppFx.BrareniaMain.AskAboutProxyLoginDelegate(AskAboutProxyLogin), args));
+				result = Convert.ToBoolean(Invoke(new AlnoZa.AppFx.DvsMain.AskAboutProxyLoginDelegate(AskAboutProxyLogin), args));
 				// Invoke passes ref arguments through the args array, so the values the dialog
 				// changed on the UI thread are copied back from it into the caller's ref
 				// parameters.
@@ -438,7 +439,7 @@ namespace FreeAllDownload
 							ref passwd, proxyServer, ref bRememberPasswd)
 					!= System.Windows.Forms.DialogResult.Cancel);
 			}
-			AlnoZa.AppFx.BrareniaMain.Log.Debug(StringTable.Get(9128));
+			AlnoZa.AppFx.DvsMain.Log.Debug(StringTable.Get(9128));
 			return result;
 		}
 		#endregion

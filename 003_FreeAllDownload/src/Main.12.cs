@@ -277,7 +277,7 @@ namespace FreeAllDownload
             }
 
             // A multi-item needs at least one checked sub-item to be processed.
-            if ( info . CheckedSubItems != 0 )
+            if ( info . CheckedSubItems . Count != 0 )
             {
                 return true;
             }
@@ -286,7 +286,7 @@ namespace FreeAllDownload
             // dialog.
             if ( isLast )
             {
-                MessageBoxEx. Show( this, Res . GetString( @"YE_LIST_NO_ONE_VIDEO_SELECTED" ), Res . GetString( @"BTN_CAPTION_NEW_LIST" ), MessageBoxButtons . OK, MessageBoxIcon . Asterisk );
+                MessageBoxEx. Show( this, (string) GetNoVideoSelectedText( ), (string) GetSelectVideosText( ), MessageBoxButtons . OK, MessageBoxIcon . Asterisk );
             }
             return false;
         }
@@ -299,7 +299,7 @@ namespace FreeAllDownload
             foreach ( DliItem item in downloadList . Items )
             {
                 // Items in pendingItems count even when they are not active.
-                if ( !IsItemActive( item ) && !pendingItems . Contains( item ) )
+                if ( !IsNativeWrapper( item ) && !pendingItems . Contains( item ) )
                 {
                     continue;
                 }
@@ -329,7 +329,7 @@ namespace FreeAllDownload
                 {
                     // Uses the same filter as SumSelectedDuration; if the two differ, the weights
                     // no longer sum to one.
-                    if ( !IsItemActive( item ) && !pendingItems . Contains( item ) )
+                    if ( !IsNativeWrapper( item ) && !pendingItems . Contains( item ) )
                     {
                         continue;
                     }
@@ -352,7 +352,7 @@ namespace FreeAllDownload
 
                     // Pending items that are not active count as complete, so they contribute
                     // their full weight.
-                    if ( !IsItemActive( item ) )
+                    if ( !IsNativeWrapper( item ) )
                     {
                         itemProgress = 100;
                     }

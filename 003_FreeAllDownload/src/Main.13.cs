@@ -20,7 +20,6 @@ using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
 
 using FreeAllDownload.Properties;
-using AlnoZa.VideoUtils.Downloads.YouTube;
 using DownloadHelpers;
 
 namespace FreeAllDownload
@@ -42,10 +41,10 @@ namespace FreeAllDownload
 
             // Assumes UserData is a DliItemInfo; any other type makes the cast yield null and
             // LastError throws.
-            SetItemError(
+            ForwardNativeCall(
                 item,
                 (item.UserData as DliItemInfo).LastError,
-                string.IsNullOrEmpty(message) ? GetDefaultErrorText() : message
+                string.IsNullOrEmpty(message) ? GetDownloadingErrorText() : message
             );
 
             // The state is set after the error text, so whatever reacts to Failed already sees the
@@ -80,7 +79,7 @@ namespace FreeAllDownload
 
             int nPresetID = GetProvider().getInt(Defs.PN.DesiredVideoQuality.ToString());
 
-            DownloadUtilities.setSuitablePreset(presetCollection2.Presets, nPresetID, item, GetProvider().getBool(PropertyNames.PreferMP4.ToString()));
+            DownloadUtilities.SetItemFileToUsePresetFor(presetCollection2.Presets, nPresetID, item, GetProvider().getBool(PropertyNames.PreferMP4.ToString()));
         }
 
         private void OpenOutputFolder()

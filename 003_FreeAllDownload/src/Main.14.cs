@@ -120,7 +120,7 @@ namespace FreeAllDownload {
 							if (appendToEnd)
 								downloadList.Items.Add(itemForDisplay);
 							else
-								downloadList.Items.Insert(itemForDisplay);
+								downloadList.Items.Insert(0, itemForDisplay);
 							if (addToPending)
 								pendingItems2.Add(itemForDisplay);
 						}
@@ -243,7 +243,7 @@ namespace FreeAllDownload {
 						} else {
 							bool defaultSetting = forceVideo;
 							if (!defaultSetting) {
-								bool isPlaylist = isItemUrlCorrectPlaylist((AlnoZa.dlhpr_extern.UrlType)itemForDlipr.UrlType);
+								bool isPlaylist = IsSupportedUrlType((AlnoZa.dlhpr_extern.UrlType)itemForDlipr.UrlType);
 								// Subtype 1 marks an automatic playlist detection. The stored
 								// PasteVideoAsPlaylist choice, optionally confirmed with the user,
 								// decides between playlist and single video. Otherwise the

@@ -22,7 +22,7 @@ namespace FreeAllDownload
             // thread before any item is touched.
             if (InvokeRequired)
             {
-                onPlaylistCompleted = new VideoDownloadHelper.OnPlaylistCompletedEventHandler(HandlePlaylistCompleted);
+                onPlaylistCompleted = new VideoDownloadHelper.OnPlaylistCompletedEventHandler(ProcessPlaylistItems);
 
                 Invoke(onPlaylistCompleted, new object[] { e });
 
@@ -41,7 +41,7 @@ namespace FreeAllDownload
 
             DownloadUtilities.UpdateEstimatedSize(dliItem, true);
 
-            if (!IsStatisticsEnabled())
+            if (!IsStatManagerReady())
                 return;
 
             if (pendingItems2.Contains(dliItem) || dliItem.IsMultiItem)
@@ -49,7 +49,7 @@ namespace FreeAllDownload
 
             if (IsClosing)
             {
-                ReportMediaItemAddedWithUrl(
+                reportItemAdded(
                     (dliItem.UserData as DliItemInfo).UrlType,
                     (dliItem.UserData as DliItemInfo).OriginalUrl);
             }
@@ -91,7 +91,7 @@ namespace FreeAllDownload
 
             UpdateItemView(dliItem);
 
-            if (!IsStatisticsEnabled())
+            if (!IsStatManagerReady())
                 return;
 
             // Only the Completed and Failed states are reported; any other final state sends
@@ -182,7 +182,7 @@ namespace FreeAllDownload
 
                     // Overall playlist progress is rebuilt from all sub-items after each sub-item
                     // update, and whether conversion is needed is passed in.
-                    progress = CalculateOverallProgress(currentDliItem, GetProvider().getBool(PropertyNames.ConversionNeeded.ToString()));
+                    progress = DownloadUtilities.CalculateProgress(currentDliItem, GetProvider().getBool(PropertyNames.ConversionNeeded.ToString()));
 
                     currentDliItem.Progress = progress;
                     currentDliItem.Status = string.Format(StringTable.Get(10790), progress);
@@ -261,7 +261,7 @@ namespace FreeAllDownload
 
                 currentDliItem.State = DliItem.ItemState.Ready;
 
-                DownloadUtilities.ApplyDefaultFormat(
+                DownloadUtilities.SetItemFileToUsePresetFor(
                     presetCollection2.Presets,
                     itemInfo.DefaultFormatForPlaylist,
                     currentDliItem,
@@ -306,7 +306,7 @@ namespace FreeAllDownload
 
                 itemInfo.InfoDetectedSuccessfully = true;
 
-                DownloadUtilities.ApplyDefaultFormat(
+                DownloadUtilities.SetItemFileToUsePresetFor(
                     presetCollection2.Presets,
                     GetProvider().getInt(AlnoZa.AppFxApi.Defs.PN.DesiredVideoQuality.ToString()),
                     dliItem,
@@ -338,7 +338,7 @@ namespace FreeAllDownload
                     || bannerShown)
                 {
                     AssignFileNameIndex(dliItem);
-                    StartItemDownload(dliItem);
+                    ProcessDownloads(dliItem);
                 }
             }
 
@@ -383,14 +383,14 @@ namespace FreeAllDownload
             }
 
             // Statistics are reported only for single items that are not waiting in the pending
-            // list; the URL is sent only while the window is closing.
-            if (IsStatisticsEnabled()
+            // list; the URL is sent only with the extended statistics method (IsClosing).
+            if (IsStatManagerReady()
                 && !pendingItems2.Contains(dliItem)
                 && !dliItem.IsMultiItem)
             {
                 if (IsClosing)
                 {
-                    ReportMediaItemAddedWithUrl(itemInfo.UrlType, itemInfo.OriginalUrl);
+                    reportItemAdded(itemInfo.UrlType, itemInfo.OriginalUrl);
                 }
                 else
                 {

@@ -186,7 +186,7 @@ namespace FreeAllDownload
 				items.DownloadSpeed = 0;
 				dialogWidth++;
 
-				if (ShouldReportStatistics())
+				if (IsStatManagerReady())
 					reportItemDownloadedState(lastSubItem.Duration > DurationThreshold);
 
 				// With SkipDownloading on and the converted file already on disk, the sub item is
@@ -250,7 +250,7 @@ namespace FreeAllDownload
 				parentItems.DownloadTime = GetTimeDifference(DateTime.Now, parentItems.StartDownloadTime);
 				parentItems.DownloadSpeed = 0;
 
-				if (ShouldReportStatistics())
+				if (IsStatManagerReady())
 					reportItemDownloadedState(parentItem.Duration > DurationThreshold);
 
 				if (GetProvider().getBool(PropertyNames.SkipDownloading.ToString()) &&
@@ -333,7 +333,7 @@ namespace FreeAllDownload
 				}
 			}
 
-			if (!ShouldReportStatistics())
+			if (!IsStatManagerReady())
 				return;
 
 			if (!parentItem.IsMultiItem)

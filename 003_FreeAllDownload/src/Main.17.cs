@@ -10,11 +10,12 @@ using AlnoZa.Presets;
 using AlnoZa.Resources;
 using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
+using DownloadHelpers;
 
 namespace FreeAllDownload
 {
 
-    public partial class Main : BrareniaMain
+    public partial class Main : DvsMain
     {
         /// <summary>
         /// The converter is created once and reused. Settings are read only on first use, so later
@@ -30,7 +31,7 @@ namespace FreeAllDownload
                 converter.errorEventHandler += new MediaConverter.OnErrorEventHandler(HandleConversionError);
                 converter.completedEventHandler += new MediaConverter.OnCompletedEventHandler(OnConversionCompleted);
                 converter.outputNameChanged += new MediaConverter.OnOutputNameChangedEventHandler(SetConvertedFileName);
-                converter.conversionStartEventHandler += new MediaConverter.OnConversionStartEventHandler(OnConversionStarted);
+                converter.conversionStartEventHandler += new MediaConverter.OnConversionStartEventHandler(FlvConvert_OnStarted);
                 converter.progressEventHandler += new MediaConverter.OnProgressEventHandler(OnConversionProgress);
             }
 
@@ -204,7 +205,7 @@ namespace FreeAllDownload
             sourceDliItem.State = DliItem.ItemState.Converting;
             sourceDliItem.Progress = (float)percentsComplete;
 
-            progress = convItem.CalculateProgress(GetProvider().getBool(PropertyNames.ConversionNeeded.ToString()));
+            progress = DownloadUtilities.CalculateProgress(convItem, GetProvider().getBool(PropertyNames.ConversionNeeded.ToString()));
 
             convItem.Progress = progress > 0 ? progress : 0;
             convItem.Status = String.Format(CommonRes.ConversionStopFormat, progress);
@@ -275,10 +276,10 @@ namespace FreeAllDownload
                     DownloadCaptionFiles(item);
 
                 dialogWidth++;
-                UpdateItemView(item);
-                // The view is updated before the state becomes Completed, so that update still
-                // sees the earlier state.
+                // The state becomes Completed before the view is updated, so that update records
+                // the item among the completed ones.
                 item.State = DliItem.ItemState.Completed;
+                UpdateItemView(item);
                 MarkDownloaded(item);
                 ApplyArtworkToConversion(item);
 

@@ -42,14 +42,14 @@ namespace FreeAllDownload
 
                 // Use the specific text for the code when one exists, and fall back to the generic
                 // conversion text when it is null or empty.
-                error = GetVideoError(subItemInfo.LastError);
+                error = GetErrorDescription(subItemInfo.LastError);
                 if (string.IsNullOrEmpty(error))
-                    error = GetConversionErrorText();
+                    error = (string)GetConversionErrorText();
                 subItemInfo.LastErrorMessage = error;
 
                 // The generic conversion text is passed here, not the resolved message stored just
                 // above.
-                sendItemConvertResult(subItem, subItemInfo.LastError, GetConversionErrorText());
+                sendItemConvertResult(subItem, subItemInfo.LastError, (string)GetConversionErrorText());
                 subItem.State = DliItem.ItemState.Failed;
                 WriteTestLog(subItem, TestResult.ConversionFailed, true);
 
@@ -63,12 +63,12 @@ namespace FreeAllDownload
             {
                 itemInfo.LastError = (uint)errorCode;
 
-                error = GetVideoError(itemInfo.LastError);
+                error = GetErrorDescription(itemInfo.LastError);
                 if (string.IsNullOrEmpty(error))
-                    error = GetConversionErrorText();
+                    error = (string)GetConversionErrorText();
                 itemInfo.LastErrorMessage = error;
 
-                sendItemConvertResult(item, itemInfo.LastError, GetConversionErrorText());
+                sendItemConvertResult(item, itemInfo.LastError, (string)GetConversionErrorText());
                 item.State = DliItem.ItemState.Failed;
             }
 
@@ -100,7 +100,7 @@ namespace FreeAllDownload
             }
 
             // stat
-            if (IsStatisticsEnabled())
+            if (IsStatManagerReady())
                 statistics_onConvertMediaItemFailed(errorCode);
 
             // This runs after every error, so the last failing item can start the follow-up work
@@ -147,23 +147,21 @@ namespace FreeAllDownload
                 childInfo.DownloadSpeed = 0;
                 childInfo.LastError = (uint)errorCode;
 
-                // The signature check reads the parent's LastError, not the child's code just
-                // stored, so a sub-item failure reports URLs only when the parent already holds
-                // 4003 and its message splits into URLs.
-                if (parent.LastError == SignatureErrorCode && TrySplitUrls(parent.LastErrorMessage, out urls))
+                // The signature check reads the child's code just stored, so a sub-item failure
+                // reports URLs when it is 4003 and the child's message splits into URLs.
+                if (childInfo.LastError == SignatureErrorCode && TrySplitUrls(childInfo.LastErrorMessage, out urls))
                     ReportSignatureError(urls);
 
-                // A message already on the parent suppresses the child's own text, so the child
-                // keeps whatever LastErrorMessage it had before.
-                if (string.IsNullOrEmpty(parent.LastErrorMessage))
+                // A message already on the child is kept; otherwise the text for its code is set.
+                if (string.IsNullOrEmpty(childInfo.LastErrorMessage))
                 {
-                    error = GetVideoError(childInfo.LastError);
+                    error = GetErrorDescription(childInfo.LastError);
                     if (string.IsNullOrEmpty(error))
-                        error = GetDownloadErrorText();
+                        error = (string)GetDownloadingErrorText();
                     childInfo.LastErrorMessage = error;
                 }
 
-                sendItemConvertResult(subItem, childInfo.LastError, GetDownloadErrorText());
+                sendItemConvertResult(subItem, childInfo.LastError, (string)GetDownloadingErrorText());
                 subItem.State = DliItem.ItemState.Failed;
 
                 // A sub-item with no stream definitions is reported as not found, not as a
@@ -204,13 +202,13 @@ namespace FreeAllDownload
 
                 if (string.IsNullOrEmpty(parent.LastErrorMessage))
                 {
-                    error = GetVideoError(parent.LastError);
+                    error = GetErrorDescription(parent.LastError);
                     if (string.IsNullOrEmpty(error))
-                        error = GetDownloadErrorText();
+                        error = (string)GetDownloadingErrorText();
                     parent.LastErrorMessage = error;
                 }
 
-                sendItemConvertResult(item, parent.LastError, GetDownloadErrorText());
+                sendItemConvertResult(item, parent.LastError, (string)GetDownloadingErrorText());
                 item.State = DliItem.ItemState.Failed;
 
                 if (File.Exists(parent.OutputFileNameAfterDownloading))
@@ -258,7 +256,7 @@ namespace FreeAllDownload
             }
 
             // stat
-            if (IsStatisticsEnabled())
+            if (IsStatManagerReady())
             {
                 // Multi-items send an empty URL to statistics, and single items send their
                 // original URL.

@@ -10,18 +10,12 @@ namespace FreeAllDownload
     using AlnoZa.VideoUtils;
     using AlnoZa.YouTubeResources;
     using Newtonsoft.Json;
-    using RtmpDownloader;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Text;
     using System.Threading;
     using System.Windows.Forms;
-    using tag;
-    using tag.autodetection;
-    using tag.autodetection.YtYD;
-    using tag.dataset;
-    using tag.media;
     using AlnoZa.SubscriptionMgr2;
     using AlnoZa.TroubleShooter;
 
@@ -50,7 +44,7 @@ namespace FreeAllDownload
                 && ((text.Length - separatorPlaylistEnd.Length - posPlaylist) <= requiredEndLength)
             )
             {
-                text = DownloadHelpers.DownloadUtilities.SecondaryLabel;
+                text = (string)DownloadHelpers.DownloadUtilities.SecondaryLabel;
             }
 
             string content = "";
@@ -135,7 +129,7 @@ namespace FreeAllDownload
             CheckedMessageBox cmb = new CheckedMessageBox(this);
             bool bChecked = false;
             RestoreIfMinimized();
-            System.Windows.Forms.DialogResult res = cmb.Show(MessageBoxTitle(), PasteAsPlaylistQuestion(), MessageBoxDoNotAskAgain(), ref bChecked);
+            System.Windows.Forms.DialogResult res = cmb.Show(GetMessageCaption(), (string)GetVideoMaybePartOfPlaylistText(), (string)GetDontAskAgainText2(), ref bChecked);
             GetProvider().set(PropertyNames.PasteVideoAsPlaylist.ToString(), (res == DialogResult.Yes)); // save reply
             // Ticking the checkbox stops this question from being asked again.
             GetProvider().set(PropertyNames.AskToPastePlaylist.ToString(), !bChecked); // disable question?
@@ -155,12 +149,12 @@ namespace FreeAllDownload
             string afterPasteText = "";
 
             if (!string.IsNullOrEmpty(userDuplicatedSites))
-                afterPasteText = string.Format(StringTable.Get(12048), Environment.NewLine, userDuplicatedSites, key, GetUrlsSeparator(), CommonSiteMark());
+                afterPasteText = string.Format(StringTable.Get(12048), Environment.NewLine, userDuplicatedSites, key, GetVideoAlreadyInListText(), GetReDownloadUrlText());
             else
-                afterPasteText = string.Format(StringTable.Get(12010), Environment.NewLine, key, GetUrlsSeparator(), CommonSiteMark());
+                afterPasteText = string.Format(StringTable.Get(12010), Environment.NewLine, key, GetVideoAlreadyInListText(), GetReDownloadUrlText());
 
             RestoreIfMinimized();
-            System.Windows.Forms.DialogResult res = cmb.Show(MessageBoxTitle(), afterPasteText, MessageBoxDoNotAskAgain(), ref bChecked);
+            System.Windows.Forms.DialogResult res = cmb.Show(GetMessageCaption(), afterPasteText, (string)GetDontAskAgainText2(), ref bChecked);
             GetProvider().set(PropertyNames.PasteAddedUrls.ToString(), (res == DialogResult.Yes)); // save reply
             GetProvider().set(PropertyNames.AskToPasteAddedUrls.ToString(), !bChecked); // disable question?
         }
@@ -199,12 +193,12 @@ namespace FreeAllDownload
             DliItemInfo ii = dli.UserData as DliItemInfo;
 
             // For subtype 1, an empty entry list means the item is removed and its original URL is
-            // loaded again as a plain list. The rest of this method still runs on the removed
-            // item.
+            // loaded again as a plain list; nothing more is done with the removed item.
             if (string.IsNullOrEmpty(enteredUrls) && ii.OriginalUrlSubtype == 1)
             {
                 RemoveItem(dli, false);
                 LoadUrlList(ii.OriginalUrl, false, true, true, false, false);
+                return;
             }
 
             // Metadata lines start with '$' and come before the URLs, so the scan stops at the
@@ -250,9 +244,9 @@ namespace FreeAllDownload
             if (appExitRequestedEvent.WaitOne(0))
                 return;
 
-            RefreshItem(dli);
+            ReleaseResource(dli);
 
-            if (enteredUrls.Length > 0)
+            if (!string.IsNullOrEmpty(enteredUrls))
                 playlistUrls = new List<string>(enteredUrls.Split(separators.ToArray(), StringSplitOptions.RemoveEmptyEntries));
 
             if (playlistUrls.Count > 0)
@@ -264,7 +258,7 @@ namespace FreeAllDownload
                 dli.User = user;
                 ii.InfoDetectedSuccessfully = true;
                 // The format label shows the playlist label and the entry count.
-                dli.SelectedFormat = string.Format(StringTable.Get(11776), GetPlaylistLabel(), playlistUrls.Count, Environment.NewLine);
+                dli.SelectedFormat = string.Format(StringTable.Get(11776), GetPlaylistText(), playlistUrls.Count, Environment.NewLine);
                 AddPlaylistItems(dli, playlistUrls, dli.Thumbnail);
                 dli.State = DliItem.ItemState.Ready;
                 UpdateStartButton();
@@ -280,7 +274,7 @@ namespace FreeAllDownload
                 {
                     // A file name index is assigned before the download starts.
                     AssignFileNameIndex(dli);
-                    StartItemDownload(dli);
+                    ProcessDownloads(dli);
                 }
 
                 if (!(appExtender is DummyExtender))
@@ -294,12 +288,12 @@ namespace FreeAllDownload
                 // only when none has been set.
                 if (string.IsNullOrEmpty(ii.LastErrorMessage))
                 {
-                    string errorMessage = GetErrorMessage(ii.LastError);
+                    string errorMessage = GetErrorDescription(ii.LastError);
                     if (string.IsNullOrEmpty(errorMessage))
-                        errorMessage = DefaultErrorMessage();
+                        errorMessage = (string)GetDownloadingErrorText();
                     ii.LastErrorMessage = errorMessage;
                 }
-                SetItemError(dli, ii.LastError, DefaultErrorMessage());
+                ForwardNativeCall(dli, ii.LastError, GetDownloadingErrorText());
 
                 if (GetProvider().get<int>(PropertyNames.EnableTestLogs.ToString(), 0) == 1)
                 {
@@ -331,16 +325,16 @@ namespace FreeAllDownload
                     ContinuePostDownload();
             }
 
-            if (!ShouldReportItem())
+            if (!IsStatManagerReady())
                 return;
             // Items still pending are not reported yet.
             if (pendingItems2.Contains(dli))
                 return;
-            // While the form is closing, only the URL type is reported instead of an added media
-            // item.
+            // With the extended statistics method (IsClosing), the original URL is reported along
+            // with the URL type.
             if (IsClosing)
             {
-                ReportUrlType(ii.UrlType, ii.OriginalUrl);
+                reportItemAdded(ii.UrlType, ii.OriginalUrl);
                 return;
             }
             ReportMediaItemAdded(ii.UrlType);

@@ -85,9 +85,9 @@ namespace FreeAllDownload {
 		retryLink.TabStop = true;
 		retryLink.Text = StringTable.GetString(42998) + GetRetryLinkText() + StringTable.GetString(43008) + GetRetryDescription();
 		retryLink.UseCompatibleTextRendering = true;
-		retryLink.LinkClicked += OnRetryLinkClicked;
+		retryLink.LinkClicked += OnUserActivityLinkClicked;
 		controls.Add(retryLink);
-		width = this.GetGraphics().MeasureString(retryLink.Text, retryLink.Font).Width;
+		width = this.CreateGraphics().MeasureString(retryLink.Text, retryLink.Font).Width;
 
 		siteLink.AutoSize = true;
 		siteLink.Location = new System.Drawing.Point(12, 122);
@@ -99,7 +99,7 @@ namespace FreeAllDownload {
 		siteLink.UseCompatibleTextRendering = true;
 		siteLink.Links.Add(4 + GetSiteIntroText().Length, GetSiteLinkText().Length, m);
 		siteLink.LinkClicked += OnLinkDataClicked;
-		measured = this.GetGraphics().MeasureString(siteLink.Text, siteLink.Font).Width;
+		measured = this.CreateGraphics().MeasureString(siteLink.Text, siteLink.Font).Width;
 		if (measured > width) {
 			width = measured;
 		}
@@ -111,7 +111,7 @@ namespace FreeAllDownload {
 		firewallLabel.Size = new System.Drawing.Size(388, 13);
 		firewallLabel.TabIndex = 5;
 		firewallLabel.Text = StringTable.GetString(43140) + GetFirewallText();
-		measured = this.GetGraphics().MeasureString(firewallLabel.Text, firewallLabel.Font).Width;
+		measured = this.CreateGraphics().MeasureString(firewallLabel.Text, firewallLabel.Font).Width;
 		if (measured > width) {
 			width = measured;
 		}
@@ -125,7 +125,7 @@ namespace FreeAllDownload {
 		proxyLink.TabIndex = 6;
 		proxyLink.TabStop = true;
 		proxyLink.Text = StringTable.GetString(43202) + GetProxyIntroText() + StringTable.GetString(43212) + GetProxyLinkText() + StringTable.GetString(43218) + GetProxySuffixText();
-		measured = this.GetGraphics().MeasureString(proxyLink.Text, proxyLink.Font).Width;
+		measured = this.CreateGraphics().MeasureString(proxyLink.Text, proxyLink.Font).Width;
 		if (measured > width) {
 			width = measured;
 		}
@@ -154,17 +154,17 @@ namespace FreeAllDownload {
 
 		AlnoZa.DialogForms.CommonLinkedMsgBox dialog = new AlnoZa.DialogForms.CommonLinkedMsgBox(this);
 		dialog.Size = new System.Drawing.Size((int)width + 30, 347);
-		dialog.Text = GetDialogTitle();
+		dialog.Text = GetConnectionErrorText();
 		dialog.Show(controls);
 	}
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	void ResetStartupTexts() {
 		RemoveItems(null);
-		ApplyTexts(this, StringTable.GetString(43332), StringTable.GetString(43554));
+		ShowMessageBoxWithOwner(this, StringTable.GetString(43332), StringTable.GetString(43554));
 	}
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	void ResetMainTexts() {
-		ApplyTexts(this, StringTable.GetString(43588), StringTable.GetString(43826));
+		ShowMessageBoxWithOwner(this, StringTable.GetString(43588), StringTable.GetString(43826));
 	}
 	}
 }

@@ -3,6 +3,7 @@ using AlnoZa.AppFxApi;
 using AlnoZa.DialogForms;
 using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
+using AlnoZa.SlibPinv;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -68,7 +69,7 @@ namespace FreeAllDownload
 					// failure the whole queue is cleaned up rather than left half-started.
 					if (!HasEnoughDiskSpace(null, out requiredSpace))
 					{
-						MessageBox.Show(string.Format(GetLowDiskSpaceText().Replace(StringTable.Get(12152), StringTable.Get(12160)), FormatFileSize(requiredSpace, false), GetDriveName(getOutputFolder())), GetMessageCaption(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+						MessageBox.Show(string.Format(((string)GetNotEnoughSpaceText()).Replace(StringTable.Get(12152), StringTable.Get(12160)), DownloadUtilities.FormatFileSize(requiredSpace, false), GetDirectoryRootPath(getOutputFolder())), GetMessageCaption(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 						CleanupOutputFiles(null);
 						return;
 					}
@@ -186,7 +187,7 @@ namespace FreeAllDownload
 					}
 					foreach (DliItem subItem in info.CheckedSubItems)
 					{
-						(subItem.UserData as DliItemInfo).IndexToAddToFileName = info.CheckedSubItems.IndexOf(subItem);
+						(subItem.UserData as DliItemInfo).IndexToAddToFileName = GetProvider().getBool(PropertyNames.ReverseEnumeration.ToString()) ? info.CheckedSubItems.Count - info.CheckedSubItems.IndexOf(subItem) - 1 : info.CheckedSubItems.IndexOf(subItem);
 					}
 				}
 				else
@@ -219,7 +220,7 @@ namespace FreeAllDownload
 				Thread.Sleep(1000);
 				foreach (DliItem current in downloadList.Items)
 				{
-					if (!IsValidState(current.State))
+					if (!DownloadUtilities.IsActiveState(current))
 					{
 						continue;
 					}
@@ -247,7 +248,7 @@ namespace FreeAllDownload
 						DliItemInfo dliItemInfo = current.UserData as DliItemInfo;
 						foreach (DliItem checkedSubItem in dliItemInfo.CheckedSubItems)
 						{
-							if (IsValidState(checkedSubItem.State))
+							if (DownloadUtilities.IsActiveState(checkedSubItem))
 							{
 								try
 								{

@@ -11,12 +11,12 @@ using AlnoZa.AppFxApi;
 using AlnoZa.DialogForms;
 using AlnoZa.Presets;
 using AlnoZa.Resources;
+using AlnoZa.SlibPinv;
 using AlnoZa.SubscriptionMgr2;
 using AlnoZa.TroubleShooter;
 using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
 using AlnoZa.YouTubeResources;
-using RtmpDownloader;
 using TagAdapterLib;
 
 namespace FreeAllDownload
@@ -81,8 +81,8 @@ namespace FreeAllDownload
 			}
 
 			if (!GetProvider().getBool(PropertyNames.SaveCover.ToString()))
-				ReleaseCover(e);
-			ReleaseItemData(e);
+				ReleaseNativeObject(e);
+			ShowNotice(e);
 
 			if (!batchMode)
 			{
@@ -332,7 +332,7 @@ namespace FreeAllDownload
 				newItem.State = DliItem.ItemState.Ready;
 				newItem.Thumbnail = null;
 
-				DliItemInfo itemInfo2 = new DliItemInfo(0, null);
+				DliItemInfo itemInfo2 = new DliItemInfo();
 				newItem.UserData = itemInfo2;
 				newItem.Checked = true;
 				itemInfo2.BelongsToPlaylist = true;
@@ -422,7 +422,7 @@ namespace FreeAllDownload
 						if (!downloadList.Items.Contains(item))
 							break;
 
-						AddSubItemTask(subItem);
+						ReleaseResource(subItem);
 					}
 				}
 			}

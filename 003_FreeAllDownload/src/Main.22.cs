@@ -11,7 +11,7 @@ using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
 using AlnoZa.DialogForms;
 using AlnoZa.Utils;
-using AlnoZa.Utils.VssHelpers;
+using static AlnoZa.Utils.VssHelpers;
 using AlnoZa.AdsHelper;
 using AlnoZa.SubscriptionMgr2;
 using AlnoZa.VideoUtils;
@@ -168,7 +168,7 @@ namespace FreeAllDownload
             {
                 // Any non-paused item that passes the check ends the method without pausing the
                 // download.
-                if (pU6Qb270y7cOQVuxYL8(item) && item.State != DliItem.ItemState.Paused)
+                if (IsNativeWrapper(item) && item.State != DliItem.ItemState.Paused)
                     return;
             }
             PauseDownload();
@@ -285,7 +285,7 @@ namespace FreeAllDownload
             bool convertVisible;
             DliItemInfo info;
 
-            openFolderMenuItem.Enabled = Yhafa3M3f0uGGagmXD4(cancelButton);
+            openFolderMenuItem.Enabled = IsControlEnabled(cancelButton);
             copyLinkMenuItem2.Enabled = HasActiveItems();
             CugnrIF661.Enabled = itemsCount > 0;
             clearMenuItem.Enabled = itemsCount > 0;
@@ -303,15 +303,15 @@ namespace FreeAllDownload
             if (itemsCount == 1)
             {
                 info = downloadList.SelectedItems[0].UserData as DliItemInfo;
-                if (info != null && !IsNullOrEmptyText(zgDG7Jrx6P35qhyM9wN(info.OutputFileNameAfterDownloading)))
+                if (info != null && !IsNullOrEmptyText(info.OutputFileNameAfterDownloading))
                 {
                     // The command becomes visible only once the item is completed, but its text is
                     // set whenever the name is present.
                     convertVisible = downloadList.SelectedItems[0].State == DliItem.ItemState.Completed;
                     if (VideoDefs.IsVideoFormat(info.OutputFileNameAfterDownloading))
-                        HkRWaqMsPmRLqbGAV1P(convertMenuItem, CBTmqkMDBwmVjvDxeHw());
+                        SetToolStripItemText(convertMenuItem, GetPlayDownloadedVideoText());
                     else
-                        HkRWaqMsPmRLqbGAV1P(convertMenuItem, PEVDadMGTkEq1uWE0Sj());
+                        SetToolStripItemText(convertMenuItem, GetPlayDownloadedAudioFileText());
                 }
             }
             convertMenuItem.Visible = convertVisible;

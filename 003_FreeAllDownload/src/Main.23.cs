@@ -34,7 +34,7 @@ namespace FreeAllDownload {
         [MethodImpl(MethodImplOptions.NoInlining)] private bool AreSelectedItemsQueued() {
             bool result = false;
             foreach (DliItem item in downloadList.SelectedItems) {
-                if (IsItemBusy(item))
+                if (IsNativeWrapper(item))
                     return false;
                 if (!connectionInfo.QueueItems.Contains(item))
                     result = true;
@@ -83,9 +83,9 @@ namespace FreeAllDownload {
         [MethodImpl(MethodImplOptions.NoInlining)] private static string GetPresetDisplayName(object presetObject) {
             Preset preset = (Preset)presetObject;
             string name = preset.Name;
-            if (MatchesText(preset.Extension.ToLower(), StringTable.StringTable.GetString(13332)))
+            if (StringsEqual(preset.Extension.ToLower(), StringTable.StringTable.GetString(13332)))
                 name = name + StringTable.StringTable.GetString(13342);
-            return FormatText(StringTable.StringTable.GetString(13350), name, preset.Description);
+            return (string)FormatThreeArguments(StringTable.StringTable.GetString(13350), name, preset.Description);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)] private void OnPresetMenuClick2(object sender, EventArgs args) {
@@ -104,7 +104,7 @@ namespace FreeAllDownload {
                     // Items in an active state are skipped, so a running download keeps its
                     // format.
                     if (!DownloadUtilities.IsActiveState(item)) {
-                        DownloadUtilities.ApplyPreset(presetCollection2.Presets, presetIndex, item,
+                        DownloadUtilities.SetItemFileToUsePresetFor(presetCollection2.Presets, presetIndex, item,
                             GetProvider().getBool(nameof(PropertyNames.PreferMP4)));
                         // For a multi-item entry the preset index also becomes the default
                         // playlist format, and its size estimate is worked out again.
@@ -121,7 +121,7 @@ namespace FreeAllDownload {
             item = new ToolStripMenuItem();
             // Names are numbered from 1 by the current entry count, so the third entry added is
             // numbered 3.
-            item.Name = FormatText(NumberedLabelFormat, optionsMenuItem.DropDownItems.Count + 1);
+            item.Name = (string)FormatString(NumberedLabelFormat, optionsMenuItem.DropDownItems.Count + 1);
             item.Size = new Size(164, 22);
             item.Text = text;
         }
@@ -150,7 +150,7 @@ namespace FreeAllDownload {
         [MethodImpl(MethodImplOptions.NoInlining)] private void ProcessPath(string path, bool firstFlag = false,
             bool secondFlag = false) {
             Log.Debug(StringTable.StringTable.GetString(13374) + path);
-            string urlList = ReadTextFile(path);
+            string urlList = (string)ReadFileText(path);
             // An empty or unreadable file loads nothing, but the end of processing is still
             // logged.
             if (!string.IsNullOrEmpty(urlList))
@@ -161,7 +161,7 @@ namespace FreeAllDownload {
         [MethodImpl(MethodImplOptions.NoInlining)] private void RefreshItemList(bool openSelected = true) {
             if (Log.IsInfoEnabled)
                 Log.Info(StringTable.StringTable.GetString(13438));
-            ReloadQueue(connectionInfo);
+            LoadQueueSavedState(connectionInfo);
             // Count-change refreshes are held off while the selected item opens, then one full
             // refresh runs afterwards.
             downloadList.RefreshUpdateOnItemCountChanged = false;
@@ -184,17 +184,17 @@ namespace FreeAllDownload {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)] private void ClearHistory() {
             foreach (DliItem item in connectionInfo.QueueItems) {
-                ResetHistoryItem(item);
+                ReleaseNativeObject(item);
                 if (downloadList.Items.IndexOf(item) >= 0) {
-                    DeleteItemFiles(item);
+                    ShowNotice(item);
                     downloadList.Items.Remove(item, false);
                     collectedItems.Remove(item);
                     pendingItems.Remove(item);
                 }
             }
-            ClearQueueItems(connectionInfo);
+            ClearDliItems(connectionInfo.QueueItems);
             foreach (DliItem item in connectionInfo.LoadedItems)
-                ResetHistoryItem(item);
+                ReleaseNativeObject(item);
             // The clear time is saved as ticks of the current time before the history interval is
             // applied, so the interval works from this moment.
             GetProvider().@set(nameof(PropertyNames.LastClearHistoryTme), GetCurrentTime().Ticks);
@@ -202,7 +202,7 @@ namespace FreeAllDownload {
             downloadList.Refresh();
             // Loaded items are reset before being cleared, and the queue is saved only after both
             // clears, so the saved queue holds neither.
-            ClearLoadedItems(connectionInfo);
+            ClearDliList(connectionInfo.LoadedItems);
             connectionInfo.SaveQueue(true);
             UpdateEmptyState();
         }

@@ -38,8 +38,8 @@ namespace FreeAllDownload
                 RestoreIfMinimized();
 
                 CheckedMessageBox e_m_b = new CheckedMessageBox(this);
-                e_m_b.Show(GetWarningCaption(), GetWarningMessageTemplate().Replace(Strings.GetString(13614), Strings.GetString(13622)),
-                             GetWarningCheckText(), ref dont_show_tcf, CheckedMessageBox.BtnsMode.SingleBtn);
+                e_m_b.Show((string)GetWarningText(), ((string)GetThirdPartyAccountNoteText()).Replace(Strings.GetString(13614), Strings.GetString(13622)),
+                             (string)GetDontAskAgainText(), ref dont_show_tcf, CheckedMessageBox.BtnsMode.SingleBtn);
 
                 GetProvider().set(PropertyNames.DontShow3rdPartyWarning.ToString(), dont_show_tcf);
             }
@@ -85,7 +85,7 @@ namespace FreeAllDownload
 
             // Each site edition supplies its own value for the description format; any edition not
             // listed uses SecondaryConfigValue.
-            SRam87kE0Q.Text = string.Format(GetDescriptionFormat(), bDailymotion ? PrimaryConfigValue : bNicoVideo ? TertiaryConfigValue : bInstagram ? QuaternaryConfigValue : bCoub21 ? TextValue : SecondaryConfigValue);
+            SRam87kE0Q.Text = string.Format((string)GetCopyLinkPasteHereText(), bDailymotion ? PrimaryConfigValue : bNicoVideo ? TertiaryConfigValue : bInstagram ? QuaternaryConfigValue : bCoub21 ? TextValue : SecondaryConfigValue);
 
             if (bNicoVideo)
                 aboutLink.Text = Strings.GetString(13646);
@@ -120,13 +120,13 @@ namespace FreeAllDownload
             // the edition needs an account; the options form then opens on the Accounts tab.
             if (m_bRunningFirstTimeAfterInstallation && GetProvider().getBool(PropertyNames.NeedAccount.ToString()))
             {
-                MessageBox.Show(GetAccountMessage(), GetAccountCaption(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show((string)GetLoginNicoVideoAccountText(), (string)GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 GetOptionsForm().SetNecessaryTab(OptionsForm.TabType.Accounts);
                 LoadSettings(this, null);
             }
 
             CheckBrowserCookies();
-            ShowPrerequisiteForm();
+            CheckForPrerequisites();
 
             // The command-line URL is loaded last, after options, account setup and prerequisites
             // have been handled.

@@ -16,7 +16,7 @@ namespace FreeAllDownload
 	    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		    private void OnRowAction(
 		  object sender,
-		  Controls.Dl2View.RowActionEventArgs args )
+		  AlnoZa.Controls.Dl2View.RowActionEventArgs args )
 	    {
 			string urlToOpen;
 			string fileToOpen;
@@ -29,14 +29,14 @@ namespace FreeAllDownload
 
 			switch (args.ActionType)
 			{
-				case Controls.ListItemActionType.Click:
-				case Controls.ListItemActionType.MouseRightButtonClicked:
-				case Controls.ListItemActionType.ComboIndexChanged:
-				case Controls.ListItemActionType.SelectedStateChanged:
-				case Controls.ListItemActionType.CheckClicked:
+				case AlnoZa.Controls.ListItemActionType.Click:
+				case AlnoZa.Controls.ListItemActionType.MouseRightButtonClicked:
+				case AlnoZa.Controls.ListItemActionType.ComboIndexChanged:
+				case AlnoZa.Controls.ListItemActionType.SelectedStateChanged:
+				case AlnoZa.Controls.ListItemActionType.CheckClicked:
 					return;
 
-				case Controls.ListItemActionType.DoubleClick:
+				case AlnoZa.Controls.ListItemActionType.DoubleClick:
 					if (args.Item.State == Utils.DliItem.ItemState.Failed)
 					{
 						HandleDownloadError(args.Item);
@@ -53,7 +53,7 @@ namespace FreeAllDownload
 						OnOpenFolderClicked(sender, null);
 					return;
 
-				case Controls.ListItemActionType.DoubleClickCtrl:
+				case AlnoZa.Controls.ListItemActionType.DoubleClickCtrl:
 					urlToOpen = args.Item.Url;
 					if (IsNullOrEmptyText(urlToOpen))
 						return;
@@ -61,12 +61,12 @@ namespace FreeAllDownload
 						Log.Error(StringTable.StringTable.GetString(13886) + urlToOpen + StringTable.StringTable.GetString(13928));
 					return;
 
-				case Controls.ListItemActionType.TitleChanged:
+				case AlnoZa.Controls.ListItemActionType.TitleChanged:
 					if (args.Item.IsMultiItem)
 						PrepareOutputFolder(args.Item, getOutputFolder());
 					return;
 
-				case Controls.ListItemActionType.RemoveButtonClicked:
+				case AlnoZa.Controls.ListItemActionType.RemoveButtonClicked:
 					if (args.Item == null)
 						return;
 					RemoveItem(args.Item, false);
@@ -74,7 +74,7 @@ namespace FreeAllDownload
 					UpdateEmptyState();
 					return;
 
-				case Controls.ListItemActionType.StartButtonClicked:
+				case AlnoZa.Controls.ListItemActionType.StartButtonClicked:
 					// For this program, a start while the stop button is hidden runs the full
 					// page-loaded path instead of starting this single row.
 					if (Utils.Programs.GetProgramID(Id) == Utils.Programs.ID.FreeYouTubeToDVDConverter &&
@@ -84,18 +84,18 @@ namespace FreeAllDownload
 						return;
 					}
 					getBannerParamsAndShowBannerInThread(100);
-					StartDownload(args.Item);
+					ProcessDownloads(args.Item);
 					return;
 
-				case Controls.ListItemActionType.PauseButtonClicked:
+				case AlnoZa.Controls.ListItemActionType.PauseButtonClicked:
 					UpdateDownloadingItems(args.Item);
 					return;
 
-				case Controls.ListItemActionType.StopButtonClicked:
+				case AlnoZa.Controls.ListItemActionType.StopButtonClicked:
 					CleanupOutputFiles(args.Item);
 					return;
 
-				case Controls.ListItemActionType.FormatButtonClicked:
+				case AlnoZa.Controls.ListItemActionType.FormatButtonClicked:
 					if (args.Item.IsMultiItem)
 					{
 						ShowDownloadOptions(args.Item);
@@ -107,7 +107,7 @@ namespace FreeAllDownload
 						userData.StreamDefs == null ||
 						userData.StreamDefs.Count <= 1)
 					{
-						downloadList.NotifyParentEvent(Controls.Dl2View.ParentEvent.Activated);
+						downloadList.NotifyParentEvent(AlnoZa.Controls.Dl2View.ParentEvent.Activated);
 						return;
 					}
 					// Seeded from the first stream and then ANDed over all streams, so it stays
@@ -121,21 +121,21 @@ namespace FreeAllDownload
 					}
 					if (onlyUnknownVF)
 					{
-						downloadList.NotifyParentEvent(Controls.Dl2View.ParentEvent.Activated);
+						downloadList.NotifyParentEvent(AlnoZa.Controls.Dl2View.ParentEvent.Activated);
 						return;
 					}
 					ShowStreamContextMenu(args.Item);
 					return;
 
-				case Controls.ListItemActionType.LearnMoreButtonClicked:
+				case AlnoZa.Controls.ListItemActionType.LearnMoreButtonClicked:
 					HandleDownloadError(args.Item);
 					return;
 
-				case Controls.ListItemActionType.OutputFolderButtonClicked:
+				case AlnoZa.Controls.ListItemActionType.OutputFolderButtonClicked:
 					OpenOutputFolder();
 					return;
 
-				case Controls.ListItemActionType.PlayButtonClicked:
+				case AlnoZa.Controls.ListItemActionType.PlayButtonClicked:
 					if (args.Item.IsMultiItem)
 						return;
 					// Prefers the converted output and falls back to the downloaded file when the
@@ -143,13 +143,13 @@ namespace FreeAllDownload
 					fileToOpen = (args.Item.UserData as Utils.DliItemInfo).OutputFileNameAfterConversion;
 					if (!FileExists(fileToOpen))
 						fileToOpen = (args.Item.UserData as Utils.DliItemInfo).OutputFileNameAfterDownloading;
-					OpenFile(fileToOpen);
+					DownloadHelpers.DownloadUtilities.OpenFileOrUrl(fileToOpen);
 					return;
 
-				case Controls.ListItemActionType.CancelOpeningClick:
+				case AlnoZa.Controls.ListItemActionType.CancelOpeningClick:
 					// Parsing is stopped only after the user confirms with Yes.
-					drslt = MessageBoxEx.Show(this, StringTable.StringTable.GetString(13956),
-						GetMessageBoxTitle(), System.Windows.Forms.MessageBoxButtons.YesNo);
+					drslt = Utils.MessageBoxEx.Show(this, StringTable.StringTable.GetString(13956),
+						GetMessageCaption(), System.Windows.Forms.MessageBoxButtons.YesNo);
 					if (drslt == System.Windows.Forms.DialogResult.Yes)
 						StopPlaylistParser(args.Item);
 					return;
@@ -249,7 +249,7 @@ namespace FreeAllDownload
 	    }
 
 	    /// <summary>
-	    /// Returns early when a cancel has been requested. Passing null to StartDownload starts the
+	    /// Returns early when a cancel has been requested. Passing null to ProcessDownloads starts the
 	    /// list as a whole rather than one row.
 	    /// </summary>
 	    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -267,7 +267,7 @@ namespace FreeAllDownload
 
 	        bannerShown = true;
 	        getBannerParamsAndShowBannerInThread(100);
-	        StartDownload(null);
+	        ProcessDownloads(null);
 	    }
 
 	    /// <summary>
@@ -279,12 +279,12 @@ namespace FreeAllDownload
 		  EventArgs e)
 	    {
 		    string CbtText;
-		        if ( !GetControlEnabled( cancelButton ) )
+		        if ( !IsControlEnabled( cancelButton ) )
 			        return;
 		        if ( !ClipboardContainsText() )
 			        return;
 
-		        CbtText = GetClipboardText();
+		        CbtText = (string)GetClipboardText();
 		        GetTextLength( CbtText );
 
 		    LoadUrlList( CbtText, false, false, true, false, false );
@@ -328,7 +328,7 @@ namespace FreeAllDownload
 			audioSize = ( bestAudio != null ?
 				( ulong )bestAudio.Size : 0 );
 
-			if (GetIsMultiItem(item))
+			if (item.IsMultiItem)
 				return;
 
 			// The selected file id must be set first, because both strings below read it back

@@ -248,7 +248,7 @@ namespace FreeAllDownload
 				QueueItemsForDownload();
 			}
 
-			RefreshPresetSelection();
+			ApplyVideoPresetInformation();
 			GetProvider().set(Defs.PN.LastPresetIndex.ToString(),			iCurSelectedItem);
 			GetProvider().set(Main.PropertyNames.ConversionNeeded.ToString(),	IsProgramSupported());
 

@@ -57,14 +57,14 @@ namespace FreeAllDownload {
 			}
 
 			if (!allCompleted) {
-				ShowMessage(GetTsrMessage(), Defs.IDS.ID_STR_TAGS_NOT_FOUND_ON_COMPUTER, MessageBoxButtons.OK);
+				ShowMessage(GetBeAbleSetTagsText(), GetInformationText());
 				return;
 			}
 
 			TagsFormStateData sTags;
 			IList<ConversionInfo> convInfos = CollectConversionInfos(downloadList.SelectedItems, out sTags);
 			TagsFormStateData newTags;
-			if (GetTagsAppendApi().ShowModal(this, convInfos, out newTags, sTags, true)) {
+			if (GetTagsForm().ShowModal(this, convInfos, out newTags, sTags, true)) {
 				AssignConversionInfos(convInfos, newTags);
 				// Conversion runs on a separate thread and receives the live SelectedItems
 				// collection, not a copy.
@@ -142,9 +142,10 @@ namespace FreeAllDownload {
 			e.DrawFocusRectangle();
 			if (e.Index < 0)
 				return;
-			// The drawn row is offset by one from the preset collection: row e.Index shows
-			// Presets[e.Index + 1], so the collection's first entry never appears as a row.
-			string text = String.Format("{0}\n{1}", presetCollection.Presets[e.Index + 1].Category, presetCollection.Presets[e.Index + 1].Name);
+			// Each row draws its own combo entry: the preset's category and name, or the entry's text
+			// for the row that holds no preset (download only).
+			Preset preset = (presetComboBox.Items[e.Index] as ComboBoxItem<Preset>)?.Value;
+			string text = preset == null ? presetComboBox.Items[e.Index].ToString() : String.Format("{0}\n{1}", preset.Category, preset.Name);
 			e.Graphics.DrawString(text, this.Font, new SolidBrush(e.ForeColor), e.Bounds);
 		}
 
@@ -172,7 +173,7 @@ namespace FreeAllDownload {
 		// --------------------------------------------------------------------------
 
 		void UpdateProgress(bool forceUpdate = false) {
-			float maximum = GetMaximum();
+			float maximum = GetTotalProgress();
 			int finished = 0, totalNumber = 0;
 
 			// With the stop button hidden or a negative or NaN maximum, the progress display is

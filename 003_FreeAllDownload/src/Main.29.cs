@@ -137,19 +137,19 @@ namespace FreeAllDownload
             // while the window still exists.
             OpenSelectedInBrowser(sender, e);
             StopDownloads();
-            FinishClosing();
+            ExitApplication();
         }
 
         private void CleanUpAndClose(object sender, EventArgs e)
         {
             StopDownloads();
-            FinishClosing();
+            ExitApplication();
         }
 
         private void OnSupportLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             var reportProblem = DvsUrls.SupportUrl;
-            if (NetUtils.OpenUrlInBrowser(reportProblem) == false)
+            if (NetUtils.OpenUrlInBrowser(reportProblem) != 0)
             {
                 Log.Error("Unable to open link " + reportProblem + " in browser");
             }
@@ -169,7 +169,7 @@ namespace FreeAllDownload
             // LinkData that is not a string yields null, and the failure is logged instead of
             // thrown.
             var reportProblem = e.Link.LinkData as string;
-            if (NetUtils.OpenUrlInBrowser(reportProblem) == false)
+            if (NetUtils.OpenUrlInBrowser(reportProblem) != 0)
             {
                 Log.Error("Unable to open link " + reportProblem + " in browser");
             }

@@ -163,7 +163,7 @@ namespace FreeAllDownload
 			// Both statistics defaults come from runtime state rather than constants, so they can
 			// differ between runs.
 			helper.addStorableValue(PropertyNames.CollectStatisticsExtMethod.ToString(), IsClosing);
-			helper.addStorableValue(PropertyNames.CollectStatistics.ToString(), HimeOBMiRp());
+			helper.addStorableValue(PropertyNames.CollectStatistics.ToString(), IsBusy);
 		}
 
 		/// <summary>

@@ -242,14 +242,14 @@ namespace FreeAllDownload
             // before the FAQ address is built and return early.
             if (errorCode == 4002)
             {
-                string prompt = GetExternalActionPrompt();
+                string prompt = (string)GetInstallFlashPlayerText();
                 if (MessageBox.Show(prompt, GetMessageCaption(), MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) == DialogResult.OK)
                 {
                     try
                     {
                         // A failure starting the external action is only logged, so the error
                         // prompt never throws.
-                        RunExternalAction(StringTable.GetString(16226), DownloadUtilities.ExtraLabel);
+                        StartProcess(StringTable.GetString(16226), DownloadUtilities.ExtraLabel);
                     }
                     catch (Exception e)
                     {
@@ -263,7 +263,7 @@ namespace FreeAllDownload
             // the whole upper range.
             if (errorCode >= VssErrCodes.WinInetErrorCodeBase)
             {
-                ShowWinInetError(errorCode, item.Url);
+                ShowConnectionError(errorCode, item.Url);
                 return;
             }
 
@@ -340,15 +340,15 @@ namespace FreeAllDownload
             // unless the failure was a connection error.
             if (!connectionError &&
                 (string.IsNullOrEmpty(status) ||
-                 status == GetFaqStatusText1() ||
-                 status == GetFaqStatusText2() ||
-                 status == GetFaqStatusText3()))
+                 status == (string)GetNoVideoToDownloadText() ||
+                 status == (string)GetDownloadingErrorText() ||
+                 status == (string)GetConversionErrorText()))
             {
                 NetUtils.OpenUrlInBrowser(faqUrl);
                 return;
             }
 
-            string linkText = GetFaqLinkText();
+            string linkText = (string)GetContactToSupportText();
             // The item's last error message is preferred; the status text is used only when that
             // message is empty.
             string text = string.IsNullOrEmpty(errorMessage) ? status : errorMessage;

@@ -98,8 +98,8 @@ namespace FreeAllDownload
             catch(Exception)
             {
             }
-            // The worker closes the progress form itself; StartTagging shows it modally only after
-            // the thread has started.
+            // The worker closes the progress form itself; StartTagging creates it before the thread
+            // starts and shows it modally after.
             if(this.tagsForm2 != null)
             {
                 this.tagsForm2.CloseForm();
@@ -120,11 +120,12 @@ namespace FreeAllDownload
             {
                 return;
             }
+            // The form is created before the thread starts so that the worker, however fast, closes
+            // this form; ShowModal blocks here until the worker closes it at the end of
+            // ProcessConversionTags.
+            this.tagsForm2 = new GettingTagsForm(this.GetTagsForm());
             t = new Thread(new ParameterizedThreadStart(this.TagWorkerThreadEntry));
             t.Start(convItem);
-            // ShowModal blocks here until the worker closes the form at the end of
-            // ProcessConversionTags.
-            this.tagsForm2 = new GettingTagsForm(this.GetTagsEditor());
             this.tagsForm2.ShowModal(Path.GetFileName(convItem.OutFilePath));
         }
 
@@ -154,13 +155,13 @@ namespace FreeAllDownload
             switch(e)
             {
                 case 1287:
-                    MessageBox.Show(this.GetTagsEditor(), dvs.S500145, dvs.S500082);
+                    MessageBox.Show(this.GetTagsForm(), dvs.S500145, dvs.S500082);
                     break;
                 case 1288:
                 case 1289:
                     break;
                 default:
-                    MessageBox.Show(this.GetTagsEditor(), dvs.S500146, dvs.S500082);
+                    MessageBox.Show(this.GetTagsForm(), dvs.S500146, dvs.S500082);
                     break;
             }
             Log.Error("TryToSaveTags() ad.Title = " + ad.Title + ", retCode = " + e);
@@ -172,7 +173,7 @@ namespace FreeAllDownload
             {
                 return;
             }
-            if(this.GetTagsEditor().Visible)
+            if(this.GetTagsForm().Visible)
             {
                 // While the tags editor is open, the result is written into a copy of the tags
                 // rather than the item's own object, and the copy is what gets passed to the
@@ -248,9 +249,9 @@ namespace FreeAllDownload
                     m.ArtworkFileName = fileName;
                 }
             }
-            if(this.GetTagsEditor().Visible)
+            if(this.GetTagsForm().Visible)
             {
-                this.GetTagsEditor().Update(m);
+                this.GetTagsForm().Update(m);
             }
         }
 

@@ -8,7 +8,6 @@ using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
 using AlnoZa.Controls;
 using AlnoZa.Utils;
-using RtmpDownloader;
 using AlnoZa.SlibPinv;
 using System.Windows.Forms.Design;
 using AlnoZa.TroubleShooter;
@@ -107,10 +106,10 @@ namespace FreeAllDownload
             {
                 MessageBox.Show(
                     string.Format(
-                        GetNotEnoughSpaceText().Replace(StringTable.StringTable.GetString(17150), StringTable.StringTable.GetString(17158)),
+                        ((string)GetNotEnoughSpaceText()).Replace(StringTable.StringTable.GetString(17150), StringTable.StringTable.GetString(17158)),
                         AlnoZa.Utils.U.ToSmartSizeString(totalSize, false),
-                        FormatFolderPath(getOutputFolder())),
-                    GetAppTitle(),
+                        GetDirectoryRootPath(getOutputFolder())),
+                    GetMessageCaption(),
                     MessageBoxButtons.OK, MessageBoxIcon.Information
                 );
 
@@ -241,7 +240,7 @@ namespace FreeAllDownload
             }
 
             // Items with no merger kind have no sub-items to update.
-            if (item.Kind == MergerKind.None)
+            if ((MergerKind)item.Kind == MergerKind.None)
                 return;
 
             DliItemInfo info;
@@ -330,7 +329,7 @@ namespace FreeAllDownload
 
             // A plain item moves Paused to Downloading or Ready to Enqueued; other states stay as
             // they are.
-            if (item.Kind == MergerKind.None)
+            if ((MergerKind)item.Kind == MergerKind.None)
             {
                 if (item.State == DliItem.ItemState.Paused)
                 {

@@ -91,7 +91,7 @@ namespace FreeAllDownload
                     // Files are deleted only for sub-items that still have an active task. Files
                     // from finished sub-items are kept at this step, although the output folder is
                     // then handled as a whole.
-                    if (IsActiveTask(o))
+                    if (DownloadHelpers.DownloadUtilities.IsActiveState(o))
                     {
                         try { File.Delete((o.UserData as AlnoZa.Utils.DliItemInfo).OutputFileNameAfterDownloading); }
                         catch { }
@@ -174,7 +174,7 @@ namespace FreeAllDownload
 
             foreach (AlnoZa.Utils.DliItem v in dii.CheckedSubItems)
             {
-                if (IsActiveTask(v) || (v.Kind == 0))
+                if (DownloadHelpers.DownloadUtilities.IsActiveState(v) || (v.Kind == 0))
                 {
                     v.State = AlnoZa.Utils.DliItem.ItemState.Ready;
                     v.Progress = 0.0f;

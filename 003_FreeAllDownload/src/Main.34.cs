@@ -27,7 +27,7 @@ namespace FreeAllDownload
 			if (string.IsNullOrEmpty(updateInfo))
 				return;
 
-			string versions = null;
+			string versions = updateInfo;
 			int n = updateInfo.IndexOf('#');
 			if (n != -1)
 			{
@@ -102,7 +102,7 @@ namespace FreeAllDownload
 			}
 
 			if (appOutdated)
-				this.Invoke(new MethodInvoker(this.htwex4WHva));
+				this.Invoke(new MethodInvoker(this.ShowUpdateAvailableNotice));
 
 			this.resumeEvent.Set();
 
@@ -157,7 +157,7 @@ namespace FreeAllDownload
 				GetProvider().set(Defs.PN.LastCategoryIndex.ToString(), (object)cat);
 			}
 
-			int num = this.GetPresetsInCategory(cat).IndexOf(preset);
+			int num = cat >= 0 ? this.GetPresetsInCategory(cat).IndexOf(preset) : -1;
 			if (num >= 0)
 			{
 				GetProvider().set(Defs.PN.LastPresetIndex.ToString(), (object)num);
@@ -199,12 +199,12 @@ namespace FreeAllDownload
 			t.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
 			t.Start();
 
-			this.connectionInfo.Load();
-			if (!File.Exists(this.connectionInfo.FilePath))
+			this.connectionInfo.LoadItems();
+			if (!File.Exists(this.connectionInfo.GetQueueFilePath()))
 			{
 				this.connectionInfo.PopularItems = this.BuildPopularList();
 			}
-			this.gUAKN1Edug(this.connectionInfo.PopularItems);
+			this.UpdatePopListMenu(this.connectionInfo.PopularItems);
 
 			this.downloadList.Refresh();
 

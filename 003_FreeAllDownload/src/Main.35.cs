@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
 using AlnoZa.Controls;
+using AlnoZa.DialogForms;
 using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
 using DownloadHelpers;

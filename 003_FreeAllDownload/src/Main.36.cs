@@ -31,14 +31,14 @@ namespace FreeAllDownload {
 			if(workerThread!=null && workerThread.IsAlive) {
 				workerThread.Abort();
 			}
-			connectionInfo.Clear();
+			connectionInfo.Reset();
 			StartDownloadThread();
-			connectionInfo.Save();
+			connectionInfo.SaveState();
 			// Output and temporary files are deleted only after the queue state is saved, so the
 			// saved state is written before those files are removed.
 			DownloadUtilities.DeleteOutputFiles(GetProvider().getString(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString()), true);
 			DownloadUtilities.DeleteTemporaryFiles(GetProvider().getString(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString()), true);
-			CleanupLegacyRegistration();
+			UpdateAutoStart();
 			int sleepState = SysUtils.ActivateSystemSleep();
 			Log.Debug("ActivateSystemSleep: " + sleepState);
 		}
@@ -136,7 +136,7 @@ namespace FreeAllDownload {
 			{
 				foreach(DliItem value in downloadList.SelectedItems) {
 					if(value.IsMultiItem) {
-						foreach(DliItem info in ((DliItemInfo)value.UserData).SubItems) {
+						foreach(DliItem info in ((DliItemInfo)value.UserData).CheckedSubItems) {
 							// Infos are handed out in order across all selected items and their
 							// sub-items, so they must be in the same order CollectConversionInfos
 							// produced; any extra items beyond infos.Count are left unchanged.

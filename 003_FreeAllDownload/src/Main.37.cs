@@ -199,7 +199,7 @@ namespace FreeAllDownload
                     else
                     {
                         string programName = Programs.GetHumanName(Id);
-                        string message = MessageStrings.GetBrowserDisabled();
+                        string message = (string)GetInternetExplorerClosedMessage();
                         DialogResult res = MessageBox.Show(message, programName, MessageBoxButtons.OKCancel);
                         // The prompt repeats while the user presses OK and a helper process is
                         // still running; Cancel abandons the run.
@@ -240,11 +240,11 @@ namespace FreeAllDownload
         private void OpenSelectedItem()
         {
             // An empty URL set is a no-op rather than loading an empty list.
-            if (connectionInfo.GetUrls().Count <= 0)
+            if (connectionInfo.GetPendingUrls().Count <= 0)
             {
                 return;
             }
-            string urls = connectionInfo.GetUrlsText();
+            string urls = connectionInfo.JoinUrls();
             LoadUrlList(urls, true, false, true, true, false);
         }
 
@@ -309,14 +309,14 @@ namespace FreeAllDownload
                 }
                 connectionInfo.QueueItems.Add(el);
                 // Queue membership is checked and extended outside the lock; only the list
-                // reordering and LastAddedItem update are serialized on syncLock2.
+                // reordering and CurrentItem update are serialized on syncLock2.
                 lock (syncLock2)
                 {
                     int ii = downloadList.Items.IndexOf(el);
                     int ind;
-                    if (connectionInfo.LastAddedItem != null)
+                    if (connectionInfo.CurrentItem != null)
                     {
-                        ind = downloadList.Items.IndexOf((DliItem)connectionInfo.LastAddedItem);
+                        ind = downloadList.Items.IndexOf((DliItem)connectionInfo.CurrentItem);
                     }
                     else
                     {
@@ -332,7 +332,7 @@ namespace FreeAllDownload
                         // of additions keeps its order.
                         downloadList.Items.Move(el, ind - ii - 1);
                     }
-                    connectionInfo.LastAddedItem = el;
+                    connectionInfo.CurrentItem = el;
                 }
             }
             catch (Exception e)
@@ -350,7 +350,7 @@ namespace FreeAllDownload
             {
                 downloadList.Items.Remove(item, false);
             }
-            connectionInfo.LastAddedItem = null;
+            connectionInfo.CurrentItem = null;
         }
     }
 }

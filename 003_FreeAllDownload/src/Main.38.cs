@@ -41,13 +41,13 @@ namespace FreeAllDownload {
 
                 // Switch to the preset's category first, then look the preset up again in the
                 // refreshed items.
-                presetComboBox.SelectedIndex = CArBc2LEvapohNY87Nr(presetComboBox.Items, preset.Category);
+                presetComboBox.SelectedIndex = FindComboItemIndex(presetComboBox.Items, preset.Category);
                 presetIndex = IndexOfPreset(preset);
             }
 
             // If the second lookup still fails, this assigns -1, which clears the selection.
             presetComboBox.SelectedIndex = presetIndex;
-            AlehfwL5h62MZ0l5E3o(presetComboBox);
+            RefreshControl(presetComboBox);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -60,7 +60,7 @@ namespace FreeAllDownload {
                     // If the topmost selected item is already first, nothing moves, so the
                     // selected block keeps its spacing and order.
                     if (firstIndex < 1) {
-                        NZpGhwLP3LGm2I7DA6P(downloadList);
+                        FocusControl(downloadList);
                         return;
                     }
                 }
@@ -84,7 +84,7 @@ namespace FreeAllDownload {
                     // Count - 2 is the last index that can still move down, so in a list of 5
                     // items an item at index 4 blocks the move.
                     if (lastIndex > (downloadList.Items.Count - 2)) {
-                        NZpGhwLP3LGm2I7DA6P(downloadList);
+                        FocusControl(downloadList);
                         return;
                     }
                 }
@@ -154,7 +154,7 @@ namespace FreeAllDownload {
                 SetOutputFolderForItems(null, outputFolder);
             } else {
                 // The chosen folder was not accepted, so nothing is stored.
-                TEeeypi83ocpqA1swk7(wLk9SyLzcNe3fgqwVTZ(), qyiXYcrv8PBKmZ396vB());
+                ShowMessage(GetDirectoryNotWritableMessage(), GetMessageCaption());
             }
         }
 
@@ -223,7 +223,7 @@ namespace FreeAllDownload {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnDialogClosed(object sender, EventArgs e) {
             MinimizeToTray = false;
-            QSM7ylrCbj2jjklxNmC();
+            ExitApplication();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -275,8 +275,8 @@ namespace FreeAllDownload {
             moveUpMenuItem.Enabled = HasActiveItems();
             // Preset choice applies to the selection, so it needs at least one selected item.
             presetsMenuItem.Enabled = (downloadList.SelectedItems.Count > 0);
-            moveDownMenuItem.Enabled = YpS1CNirv1KCEEig9i7(connectionInfo);
-            smumGnY00k.Enabled = NBcxxViTsgBQKqJEqOT(connectionInfo);
+            moveDownMenuItem.Enabled = IsDownloadReady(connectionInfo);
+            smumGnY00k.Enabled = IsDownloadComplete(connectionInfo);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

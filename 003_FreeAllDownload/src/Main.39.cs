@@ -27,11 +27,11 @@ namespace FreeAllDownload {
             foreach (DliItem y in connectionInfo.LoadedItems) {
                 items.Add (y);
             }
-            // GetHistoryPageGui is called separately here and on the next line. The closing
+            // GetHistoryForm is called separately here and on the next line. The closing
             // handler is attached before ShowHistory, so a close that happens during display still
             // reaches OnHistoryFormClosing.
-            GetHistoryPageGui ().FormClosing += this.OnHistoryFormClosing;
-            GetHistoryPageGui ().ShowHistory (items, GetProvider ());
+            GetHistoryForm ().FormClosing += this.OnHistoryFormClosing;
+            GetHistoryForm ().ShowHistory (items, GetProvider ());
         }
         /// <summary>
         /// Differs from OnOpenPageOneClick only in the fourth LoadUrlList argument, which is true

@@ -35,7 +35,7 @@ namespace FreeAllDownload
 			SetControlVisible(startupControl, false);
 			LayoutControls2();
 
-			SetControlText(this, controller.PropMan[App_Title_PN]);
+			SetControlText(this, propman[App_Title_PN.ToString()]);
 			SetLabelTabStop(downloadLinkLabel, false);
 			SetLabelTabStop(folderLink, false);
 			SetLabelTabStop(SRam87kE0Q, false);
@@ -79,7 +79,7 @@ namespace FreeAllDownload
 		{
 			SetControlVisible(startupControl, false);
 			SetControlVisible(contentPanel, true);
-			LgyXP2Odwr();
+			LayoutControls();
 			LayoutControls2();
 		}
 

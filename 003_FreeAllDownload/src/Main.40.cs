@@ -34,7 +34,7 @@ namespace FreeAllDownload
             StringBuilder sb = new StringBuilder();
             // Saved links come first, then queued links, one per line with CRLF. A link in both
             // lists is written twice.
-            foreach (string url in connectionInfo.GetUrls())
+            foreach (string url in connectionInfo.GetPendingUrls())
             {
                 sb.AppendFormat("{0}\r\n", url);
             }
@@ -56,7 +56,7 @@ namespace FreeAllDownload
             // and one that is enabled is turned off when nothing is selected or the queue is empty
             // or not ready.
             checkUpdateMenuItem.Enabled = checkUpdateMenuItem.Enabled && (downloadList.SelectedItems.Count > 0);
-            buyMenuItem.Enabled = buyMenuItem.Enabled && (connectionInfo.QueueItems.Count > 0) && connectionInfo.IsReady;
+            buyMenuItem.Enabled = buyMenuItem.Enabled && (connectionInfo.QueueItems.Count > 0) && connectionInfo.IsActive;
         }
         [MethodImpl(MethodImplOptions.NoInlining)] void OnPresetMenuClick(object sender, EventArgs e)
         {
@@ -215,15 +215,15 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)] private void ConfigurePopularList(object sender, EventArgs e)
         {
             System.Collections.Generic.IList<MediaFormatHelper.PopularListItem> categories;
-            categories = LoadPopularList();
+            categories = GetPopularListItems();
             popularListForm = new ConfigurePopularListForm(this);
             popularListForm.ResetToDefaultClick += new AlnoZa.AppFxApi.VoidDelegate(RefreshPopularList);
             categories = popularListForm.ShowModal(categories);
-            ApplyPopularList(categories);
+            UpdatePopListMenu(categories);
             // The cast only succeeds when the form returns a List. The edited list is saved right
             // away.
             connectionInfo.PopularItems = (List<MediaFormatHelper.PopularListItem>)categories;
-            connectionInfo.Save();
+            connectionInfo.SavePopularList();
         }
         [MethodImpl(MethodImplOptions.NoInlining)] void OnHistoryTimerTick(object sender, EventArgs e)
         {

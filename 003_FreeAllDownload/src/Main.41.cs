@@ -81,7 +81,7 @@ namespace FreeAllDownload
             {
                 // A nonzero return means the browser could not be opened; the failure is only
                 // logged.
-                if (NetUtils.OpenUrlInBrowser(DownloadUtilities.SecondaryLabel) != 0)
+                if (NetUtils.OpenUrlInBrowser((string)DownloadUtilities.SecondaryLabel) != 0)
                 {
                     Log.Error(Resources.GetString(Id, ResKey.PRODUCT_ERROR) + "(" + DownloadUtilities.SecondaryLabel + ")" +
                               Res.Common.GetString("ERROR_OPEN_DEFAULT_BRWOSER"));

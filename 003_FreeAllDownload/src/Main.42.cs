@@ -235,12 +235,12 @@ namespace FreeAllDownload
         private void refreshLayout(bool bNewVersionAvailable = false)
 		{
             if (!bNewVersionAvailable) {
-                SetControlText(progressLabel, FormatText(GetNewVersionFormat(), AlnoZa.Utils.Programs.GetHumanName(legacyDvsProgId)));
+                SetControlText(progressLabel, FormatString(GetNewVersionAvailableMessage(), AlnoZa.Utils.Programs.GetHumanName(legacyDvsProgId)));
                 SetControlVisible(detailsLink, true);
                 // The details link is placed flush after the end of the label text, raised 1 pixel
                 // to line up with it. It must therefore be positioned after the label text is set.
                 SetControlLocation(detailsLink, new System.Drawing.Point(GetControlLeft(progressLabel) + GetControlWidth(progressLabel), GetControlTop(progressLabel) - 1));
-                SetControlText(detailsLink, GetDownloadLinkText());
+                SetControlText(detailsLink, GetDownloadItNowText());
                 SetControlTop(bottomPanel, GetControlTop(downloadList));
                 // The panel width excludes the list's scrollbar so it does not overlap it.
                 SetControlWidth(bottomPanel, GetControlWidth(downloadList) - downloadList.ScrollerWidth);
@@ -318,15 +318,15 @@ namespace FreeAllDownload
             // The "latest version" box is shown only when the form is visible, so a check with the
             // window hidden stays silent.
             if (result == AlnoZa.Utils.UpdateCheckResult.UpdateIsNotAvailable && IsControlVisible(this)) {
-                ShowMessageBox(GetLatestVersionText(), GetMessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                ShowMessageBoxWithIcon(GetVersionUpToDateText(), GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return;
             }
 
             if (result == AlnoZa.Utils.UpdateCheckResult.NoConnection) {
                 // The formatted error text has one StringTable entry replaced by another before it
                 // is shown.
-                string msg = (string)ReplaceText(FormatText(GetUpdateErrorFormat(), updateChecker.LastErrorCode), StringTable.GetString(30732), StringTable.GetString(30740));
-                ShowOwnedMessageBox(this, msg, GetErrorBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                string msg = (string)ReplaceText(FormatString(GetUpdateCheckFailedMessage(), updateChecker.LastErrorCode), StringTable.GetString(30732), StringTable.GetString(30740));
+                ShowMessageBoxWithOwner(this, msg, GetConnectionErrorText(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 

@@ -43,7 +43,7 @@ namespace FreeAllDownload
             }
             // The fractional part is truncated, so 99.9 shows as 99.
             progressBar.Position = (int)value;
-            AlehfwL5h62MZ0l5E3o(progressBar);
+            RefreshControl(progressBar);
         }
         #endregion
 
@@ -53,9 +53,9 @@ namespace FreeAllDownload
         {
             // These registry steps run before the thread check, so when called off the UI thread
             // they run once on the caller's thread and again after the Invoke.
-            RegistryKey settingsKey = (RegistryKey)wDXvKtiHmtGfVQtS34b(Registry.CurrentUser, StringTable.Gefvp2KgxB(30746));
-            IjalHULNFu1W8BdU16q(settingsKey, StringTable.Gefvp2KgxB(30842));
-            f2JqWhi1BVxTbLXEO3E(settingsKey);
+            RegistryKey settingsKey = (RegistryKey)OpenRegistrySubKeyDefault(Registry.CurrentUser, StringTable.Gefvp2KgxB(30746));
+            GetRegistryValue(settingsKey, StringTable.Gefvp2KgxB(30842));
+            CloseRegistryKey(settingsKey);
 
             if (InvokeRequired)
             {
@@ -115,7 +115,7 @@ namespace FreeAllDownload
                     {
                     }
 
-                    QSM7ylrCbj2jjklxNmC();
+                    ExitApplication();
                     break;
                 }
                 catch (Exception Ex)
@@ -133,7 +133,7 @@ namespace FreeAllDownload
 
             // Reached only after every launch failed; the user may choose to open the program's
             // web page instead.
-            DialogResult Result = MessageBox.Show(vaRVtcimD7LmPgFPEx1(), Uk3OD5TqHMURXmqSyNq(), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+            DialogResult Result = MessageBox.Show((string)GetNewVersionFoundMessage(), GetMessageCaption(), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
             if (Result != DialogResult.Yes)
             {
                 return;
@@ -195,19 +195,19 @@ namespace FreeAllDownload
 
         private void SaveDownloadSubtitlesOption(object sender, EventArgs e)
         {
-            GetProvider().set(PropertyNames.DownloadSubtitles.ToString(), (KKfirWLheg6oN6h2F71(UnphPhnSwL)));
+            GetProvider().set(PropertyNames.DownloadSubtitles.ToString(), (IsMenuItemChecked(UnphPhnSwL)));
         }
 
         private void SaveFullDetectionOption(object sender, EventArgs e)
         {
-            GetProvider().set(PropertyNames.FullDetection.ToString(), (KKfirWLheg6oN6h2F71(fullDetectionItem)));
+            GetProvider().set(PropertyNames.FullDetection.ToString(), (IsMenuItemChecked(fullDetectionItem)));
         }
 
-        private void OnPollTimerTick(object sender, EventArgs e)
+        private void OnAnimationTimerTick(object sender, EventArgs e)
         {
-            HQ7fZPrDDDQsclOSUwm(animationTimer);
+            StopTimer(animationTimer);
             // A tag of 1 on the firing timer selects the tutor variant of the premium offer.
-            bool isTimerTutor = (int)eRj0AiMM25Zm9vFbMxF(sender as Timer) == 1;
+            bool isTimerTutor = (int)GetTimerTag(sender as Timer) == 1;
             ShowPremiumOffer(isTimerTutor);
         }
 

@@ -67,7 +67,6 @@ namespace FreeAllDownload
 
 		internal static void InitializeSharedServices()
 		{
-			AppBootstrapper.Bootstrap.SFYyJAczU0Y9A();
 		}
 
 		/// <summary>

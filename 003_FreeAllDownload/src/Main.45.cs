@@ -1,7 +1,7 @@
 using AlnoZa.AppFx;
 using AlnoZa.Resources;
 using AlnoZa.Utils;
-using AlnoZa.Utils.VssHelpers;
+using static AlnoZa.Utils.VssHelpers;
 using AlnoZa.YouTubeResources;
 using DownloadCore;
 using DownloadHelpers;
@@ -215,7 +215,7 @@ namespace FreeAllDownload
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetControlCursor(object e, object m)
+		internal static void K6xa3arG3Tq00h3kvnp(object e, object m)
 		{
 			((Control)e).Cursor = (Cursor)m;
 		}
@@ -494,7 +494,7 @@ namespace FreeAllDownload
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object WrapNativeHandle(uint e)
+		internal static string GetErrorDescription(uint e)
 		{
 			return DownloadUtilities.GetErrorMessage(e);
 		}

@@ -271,7 +271,7 @@ namespace FreeAllDownload
 			((ToolStripItemCollection)items).Clear();
 		}
 
-		internal static void SetToolStripItemName(object item, object name)
+		internal static void ttOIAAMkuOpgbBs278j(object item, object name)
 		{
 			((ToolStripItem)item).Name = (string)name;
 		}
@@ -510,7 +510,7 @@ namespace FreeAllDownload
 			((Control)control).AutoSize = autoSize;
 		}
 
-		internal static void SetControlName2(object control, object name)
+		internal static void ySc7yOL7YL04FRONafg(object control, object name)
 		{
 			((Control)control).Name = (string)name;
 		}
@@ -614,7 +614,7 @@ namespace FreeAllDownload
 			return AlnoZa.YouTubeResources.Strings.LatestFunnyFrom;
 		}
 
-		internal static object GetConnectionErrorText()
+		internal static string GetConnectionErrorText()
 		{
 			return CommonData.ConnectionError;
 		}

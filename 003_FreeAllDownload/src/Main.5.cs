@@ -12,13 +12,13 @@ namespace FreeAllDownload
 
     #endregion
 
-    public partial class Main : BrareniaMain
+    public partial class Main : DvsMain
     {
         private void InitializeActionCombo()
         {
-            if(AlnoZa.AppFx.BrareniaMain.Log.IsTraceEnabled)
+            if(AlnoZa.AppFx.DvsMain.Log.IsTraceEnabled)
             {
-                AlnoZa.AppFx.BrareniaMain.Log.Trace(StringTable.StringTable.GetString(3118));
+                AlnoZa.AppFx.DvsMain.Log.Trace(StringTable.StringTable.GetString(3118));
             }
 
             // This program skips the whole rebuild, so the download-only entry in the branch below
@@ -93,9 +93,9 @@ namespace FreeAllDownload
 
         public void SetActionComboItems(IList<Preset> presets)
         {
-            if(AlnoZa.AppFx.BrareniaMain.Log.IsTraceEnabled)
+            if(AlnoZa.AppFx.DvsMain.Log.IsTraceEnabled)
             {
-                AlnoZa.AppFx.BrareniaMain.Log.Trace(StringTable.StringTable.GetString(3238));
+                AlnoZa.AppFx.DvsMain.Log.Trace(StringTable.StringTable.GetString(3238));
             }
 
             // The handler is detached while items are added so that filling the list does not save
@@ -125,9 +125,9 @@ namespace FreeAllDownload
 
             presetComboBox.SelectedIndexChanged += SavePresetSettings;
 
-            if(AlnoZa.AppFx.BrareniaMain.Log.IsTraceEnabled)
+            if(AlnoZa.AppFx.DvsMain.Log.IsTraceEnabled)
             {
-                AlnoZa.AppFx.BrareniaMain.Log.Trace(StringTable.StringTable.GetString(3538));
+                AlnoZa.AppFx.DvsMain.Log.Trace(StringTable.StringTable.GetString(3538));
             }
         }
 
@@ -155,7 +155,7 @@ namespace FreeAllDownload
                     if(CanConvertItem(item, false))
                         canStart = true;
 
-                    if(IsItemActive(item))
+                    if(DownloadHelpers.DownloadUtilities.IsActiveState(item))
                         hasActive = true;
 
                     if(item.State == DliItem.ItemState.Opening)
@@ -206,9 +206,9 @@ namespace FreeAllDownload
                 return;
             }
 
-            if(AlnoZa.AppFx.BrareniaMain.Log != null && AlnoZa.AppFx.BrareniaMain.Log.IsTraceEnabled)
+            if(AlnoZa.AppFx.DvsMain.Log != null && AlnoZa.AppFx.DvsMain.Log.IsTraceEnabled)
             {
-                AlnoZa.AppFx.BrareniaMain.Log.Trace(StringTable.StringTable.GetString(3590));
+                AlnoZa.AppFx.DvsMain.Log.Trace(StringTable.StringTable.GetString(3590));
             }
 
             // While the stop button is shown the start button stays as it is.
@@ -231,9 +231,9 @@ namespace FreeAllDownload
 
         private void UpdateMenuItems()
         {
-            if(AlnoZa.AppFx.BrareniaMain.Log.IsTraceEnabled)
+            if(AlnoZa.AppFx.DvsMain.Log.IsTraceEnabled)
             {
-                AlnoZa.AppFx.BrareniaMain.Log.Trace(StringTable.StringTable.GetString(3646));
+                AlnoZa.AppFx.DvsMain.Log.Trace(StringTable.StringTable.GetString(3646));
             }
 
             bool hasActive = false;
@@ -293,9 +293,9 @@ namespace FreeAllDownload
                 return;
             }
 
-            if(AlnoZa.AppFx.BrareniaMain.Log != null)
+            if(AlnoZa.AppFx.DvsMain.Log != null)
             {
-                AlnoZa.AppFx.BrareniaMain.Log.Trace(StringTable.StringTable.GetString(3728));
+                AlnoZa.AppFx.DvsMain.Log.Trace(StringTable.StringTable.GetString(3728));
             }
 
             // Items only ever hide the startup control here; an empty list does not show it again.

@@ -137,7 +137,7 @@ namespace FreeAllDownload
 
             if (connectionInfo.LoadedItems.Count == 0)
             {
-                UpdateQueueState(connectionInfo, false);
+                SetBusyState(connectionInfo, false);
             }
             // The queue is saved before the loaded list is cleared, so the save still sees the
             // current items.

@@ -51,7 +51,7 @@ namespace FreeAllDownload
                 // The SaveCover setting is read again for each item; when it is off, every item's
                 // cover is removed.
                 if (!GetProvider().getBool(PropertyNames.SaveCover.ToString()))
-                    RemoveItemCover(item);
+                    DownloadHelpers.DownloadUtilities.CleanupItemFiles(item);
             }
             // The proxy password is blanked in the stored settings unless remembering it was
             // chosen.
@@ -97,7 +97,7 @@ namespace FreeAllDownload
             if (webBanner != null && webBanner.Visible)
             {
                 webBanner.Location = new Point(0, headerLabel.Top - webBanner.Height);
-                webBanner.LinkText = string.Format(GetSubscriptionLinkFormat(), SUBSCRIPTION_PRICE);
+                webBanner.LinkText = string.Format((string)GetBuyJustForTemplate(), SUBSCRIPTION_PRICE);
                 downloadList.Height -= webBanner.Height;
             }
             UpdateEmptyState();

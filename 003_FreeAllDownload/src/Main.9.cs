@@ -148,8 +148,8 @@ namespace FreeAllDownload
             CheckedMessageBox messageBox = new CheckedMessageBox(this);
             bool dontShowAgain = false;
             messageBox.Show(GetMessageCaption(),
-                GetUnsupportedFilesMessage().Replace("\\n", "\n"),
-                GetDontShowAgainText(),
+                ((string)GetUnsupportedFilesByiTunesText()).Replace("\\n", "\n"),
+                (string)GetDontAskAgainText(),
                 ref dontShowAgain,
                 CheckedMessageBox.BtnsMode.SingleBtn);
             // The setting keeps the opposite of the checkbox. Ticking "don't show again" stores
@@ -292,11 +292,12 @@ namespace FreeAllDownload
         {
             if (!GetProvider().getBool(Defs.PN.ShutDown.ToString()))
                 return;
-            // A real extender can veto the shutdown offer through its own ShutDown value. A
-            // missing extender or a DummyExtender never does.
+            // A real extender can veto the shutdown offer through its own ShutDown value (false;
+            // an extender that gives no value does not). A missing extender or a DummyExtender
+            // never does.
             if (appExtender != null
                 && !(appExtender is DummyExtender)
-                && !(bool)appExtender.Get(Defs.PN.ShutDown))
+                && appExtender.Get(Defs.PN.ShutDown) as bool? == false)
                 return;
 
             ShutDownWarningForm shutDownWarningForm = new ShutDownWarningForm(this);

@@ -256,7 +256,7 @@ namespace FreeAllDownload
         private DataGridViewTextBoxColumn dateColumn;
         private ContextMenuStrip listContextMenu;
         private ToolStripMenuItem openFolderMenuItem;
-        private ToolStripMenuItem listPlayMenuItem;
+        private ToolStripMenuItem CugnrIF661;
         private ToolStripMenuItem copyLinkMenuItem2;
         private ToolStripSeparator listSeparatorAfterCopy;
         private ToolStripMenuItem deleteMenuItem;
@@ -264,17 +264,17 @@ namespace FreeAllDownload
         private ToolStripMenuItem removeFromListMenuItem;
         private ComboBox presetComboBox;
         private ToolStripMenuItem exportMenuItem;
-        private ToolStripSeparator exportSeparator;
+        private ToolStripSeparator kwin8gKody;
         private ToolStripMenuItem importMenuItem;
         private Button startButton;
-        private ToolStripSeparator startSeparator;
+        private ToolStripSeparator KStndy6g4N;
         private ToolStripMenuItem optionsMenuItem;
         private ToolStripMenuItem aboutMenuItem;
         private ToolStripSeparator toolsSeparator;
         private ToolStripSeparator fileSeparator;
         private SaveFileDialog saveFileDialog;
         private OpenFileDialog importFileDialog;
-        private ToolStripSeparator clearSeparator;
+        private ToolStripSeparator c5knorQuXf;
         private ToolStripMenuItem clearMenuItem;
         private ToolStripMenuItem updateMenuItem;
         private ToolStripMenuItem supportMenuItem;
@@ -283,7 +283,7 @@ namespace FreeAllDownload
         private Button stopButton;
         private ToolStripMenuItem pauseMenuItem;
         private ToolStripMenuItem stopMenuItem;
-        private ToolStripMenuItem subscriptionMenuItem;
+        private ToolStripMenuItem BMTn46ALSQ;
         private ToolStripMenuItem activationMenuItem;
         private ToolStripMenuItem resumeMenuItem;
         private ToolStripMenuItem cancelMenuItem2;
@@ -296,9 +296,9 @@ namespace FreeAllDownload
         private ToolStripSeparator playSeparator;
         private ToolStripMenuItem tagsMenuItem;
         private ToolStripSeparator tagsSeparator;
-        private ToolStripMenuItem settingsMenuItem;
+        private ToolStripMenuItem NROmioEk0L;
         private ToolStripMenuItem presetsMenuItem;
-        private ToolStripMenuItem addPresetMenuItem;
+        private ToolStripMenuItem UnphPhnSwL;
         private ToolStripMenuItem editPresetMenuItem;
         private ToolStripMenuItem deletePresetMenuItem;
         private ToolStripMenuItem proxyMenuItem2;
@@ -336,10 +336,10 @@ namespace FreeAllDownload
         private Button cancelButton;
         private Panel contentPanel;
         private LinkLabel downloadLinkLabel;
-        private Label hintLabel;
+        private Label SRam87kE0Q;
         private ToolStripMenuItem cancelMenuItem;
         private ToolStripMenuItem newPlaylistMenuItem;
-        private ToolStripSeparator playlistSeparator;
+        private ToolStripSeparator x4EmbIkfog;
         private ToolStripMenuItem popularMenu;
         private ToolStripMenuItem clearRecentMenuItem;
         private ToolStripMenuItem dailymotionMenuItem;
@@ -356,7 +356,7 @@ namespace FreeAllDownload
         private ToolStripSeparator updateSeparator;
         private ToolStripMenuItem downloadAllMenuItem;
         private IconButton addButton;
-        private IconButton pasteButton;
+        private IconButton w76mzoWika;
         private IconButton browseButton;
         private ToolStripMenuItem fileOpenMenuItem;
         private ToolStripMenuItem fileSaveMenuItem;
@@ -412,7 +412,7 @@ namespace FreeAllDownload
         private AdvancedProgressBar progressBar;
         private ContextMenuStrip itemContextMenu;
         private ToolStripMenuItem itemCopyMenuItem;
-        private ToolStripMenuItem itemPasteMenuItem;
+        private ToolStripMenuItem smumGnY00k;
         private ToolStripMenuItem fullDetectionItem;
         private System.Windows.Forms.Timer animationTimer;
         private ToolStripSeparator itemSeparator;
@@ -423,5 +423,25 @@ namespace FreeAllDownload
         private LinkLabel detailsLink;
         private ToolStripMenuItem forumMenuItem;
         private ToolStripMenuItem manualMenuItem;
+
+        public Main()
+        {
+            syncLock = new object();
+            syncLock2 = new object();
+            lastSelection = new object();
+            lastFilter = new object();
+            pendingData = new object();
+            cachedItems = new object();
+            cachedState = new object();
+            stopEvent = new ManualResetEvent(false);
+            resumeEvent = new ManualResetEvent(false);
+            pendingItems = new List<DliItem>();
+            collectedItems = new List<DliItem>();
+            finishedItems = new List<DliItem>();
+            pendingItems2 = new List<DliItem>();
+            currentState = new SettingsStore();
+            proxyConfig = new StreamComparer();
+            InitializeComponent();
+        }
     }
 }

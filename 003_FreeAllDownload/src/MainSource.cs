@@ -15,9 +15,9 @@ namespace FreeAllDownload
         /// </summary>
         internal static void AddDropDownOpenedHandler(object e, object m) => ((ToolStripDropDownItem)e).DropDownOpened += (EventHandler)m;
 
-        internal static void SetCheckOnClick(object e, bool m) => ((ToolStripMenuItem)e).CheckOnClick = m;
+        internal static void AMM0R6aaPT8fHy06U6y(object e, bool m) => ((ToolStripMenuItem)e).CheckOnClick = m;
 
-        internal static void AddCheckedChangedHandler(object e, object m) => ((ToolStripMenuItem)e).CheckedChanged += (EventHandler)m;
+        internal static void iTFqZ5aBvq5qonJMOi1(object e, object m) => ((ToolStripMenuItem)e).CheckedChanged += (EventHandler)m;
 
         internal static void SetToolStripForeColor(object e, Color m) => ((ToolStripItem)e).ForeColor = m;
 
@@ -33,7 +33,7 @@ namespace FreeAllDownload
 
         internal static Color GetWindowColor() => SystemColors.Window;
 
-        internal static void SetContextMenuStrip(object e, object m) => ((Control)e).ContextMenuStrip = (ContextMenuStrip)m;
+        internal static void H5NAqgaGfJ84MaKuk5y(object e, object m) => ((Control)e).ContextMenuStrip = (ContextMenuStrip)m;
 
         internal static void SetTabStop(object e, bool m) => ((Control)e).TabStop = m;
 
@@ -47,7 +47,7 @@ namespace FreeAllDownload
 
         internal static void SetAutoScaleMode(object e, AutoScaleMode m) => ((ContainerControl)e).AutoScaleMode = m;
 
-        internal static object GetControls(object e) => ((Control)e).Controls;
+        internal static object neWG81abj1l5PIEMimR(object e) => ((Control)e).Controls;
 
         internal static void SetControlName(object e, object m) => ((Control)e).Name = (string)m;
 
@@ -63,9 +63,9 @@ namespace FreeAllDownload
 
         internal static void AddResizeHandler(object e, object m) => ((Control)e).Resize += (EventHandler)m;
 
-        internal static void ResumeLayoutWith(object e, bool m) => ((Control)e).ResumeLayout(m);
+        internal static void eRHdqgamFp2TgAMKLwx(object e, bool m) => ((Control)e).ResumeLayout(m);
 
-        internal static void PerformControlLayout(object e) => ((Control)e).PerformLayout();
+        internal static void aCaecdaQ9vQHCyr6QBf(object e) => ((Control)e).PerformLayout();
 
         internal static void EndInitialization(object e) => ((ISupportInitialize)e).EndInit();
 
@@ -77,27 +77,27 @@ namespace FreeAllDownload
         /// These read the resource string on every call, so the text follows the culture in effect
         /// at that moment.
         /// </summary>
-        internal static object GetInternetConnectionErrorText() => global::AlnoZa.YouTubeResources.Strings.InternetConnectionError;
+        internal static string GetTimeoutHint() => global::AlnoZa.YouTubeResources.Strings.InternetConnectionError;
 
-        internal static object GetNetworkConnectionRefusedText() => global::AlnoZa.YouTubeResources.Strings.NetworkConnectionRefused;
+        internal static string GetConnectionHint() => global::AlnoZa.YouTubeResources.Strings.NetworkConnectionRefused;
 
         internal static void SetTabIndex(object e, int m) => ((Control)e).TabIndex = m;
 
-        internal static object GetDescriptionText() => global::AlnoZa.YouTubeResources.Strings.Description;
+        internal static string GetErrorCaption() => global::AlnoZa.YouTubeResources.Strings.Description;
 
-        internal static object GetResolutionText() => global::AlnoZa.YouTubeResources.Strings.Resolution;
+        internal static string GetSuggestionsHeader() => global::AlnoZa.YouTubeResources.Strings.Resolution;
 
-        internal static object GetTryYtDownloaderLiteText() => global::AlnoZa.YouTubeResources.Strings.TryYTDownloaderLite;
+        internal static string GetRetryLinkText() => global::AlnoZa.YouTubeResources.Strings.TryYTDownloaderLite;
 
         internal static void SetLinkArea(object e, LinkArea m) => ((LinkLabel)e).LinkArea = m;
 
-        internal static object GetToDownloadSingleLinkText() => global::AlnoZa.YouTubeResources.Strings.ToDownloadSingleLink;
+        internal static string GetRetryDescription() => global::AlnoZa.YouTubeResources.Strings.ToDownloadSingleLink;
 
         internal static void SetUseCompatibleTextRendering(object e, bool m) => ((LinkLabel)e).UseCompatibleTextRendering = m;
 
-        internal static object GetMakeSureYouCanSuccessfullyText() => global::AlnoZa.YouTubeResources.Strings.MakeSureYouCanSuccessfully;
+        internal static string GetSiteIntroText() => global::AlnoZa.YouTubeResources.Strings.MakeSureYouCanSuccessfully;
 
-        internal static object GetAccessVideoWithBrowserText() => global::AlnoZa.YouTubeResources.Strings.AccessVideoWithBrowser;
+        internal static string GetSiteLinkText() => global::AlnoZa.YouTubeResources.Strings.AccessVideoWithBrowser;
 
         internal static object GetLinks(object e) => ((LinkLabel)e).Links;
 
@@ -107,19 +107,19 @@ namespace FreeAllDownload
         /// </summary>
         internal static object AddLink(object e, int m, int o, object x) => ((LinkLabel.LinkCollection)e).Add(m, o, x);
 
-        internal static object GetTemporarilyDisableSoftwareText() => global::AlnoZa.YouTubeResources.Strings.TemporarilyDisableSoftware;
+        internal static string GetFirewallText() => global::AlnoZa.YouTubeResources.Strings.TemporarilyDisableSoftware;
 
-        internal static object GetIfNetworkBehindProxyText() => global::AlnoZa.YouTubeResources.Strings.IfNetworkBehindProxy;
+        internal static string GetProxyIntroText() => global::AlnoZa.YouTubeResources.Strings.IfNetworkBehindProxy;
 
-        internal static object GetConfigureOurSoftwareText() => global::AlnoZa.YouTubeResources.Strings.ConfigureOurSoftware;
+        internal static string GetProxyLinkText() => global::AlnoZa.YouTubeResources.Strings.ConfigureOurSoftware;
 
-        internal static object GetToUseProxyText() => global::AlnoZa.YouTubeResources.Strings.ToUseProxy;
+        internal static string GetProxySuffixText() => global::AlnoZa.YouTubeResources.Strings.ToUseProxy;
 
-        internal static object GetContactSupportTeamText() => global::AlnoZa.YouTubeResources.Strings.ContactSupportTeam;
+        internal static string GetSupportLinkText() => global::AlnoZa.YouTubeResources.Strings.ContactSupportTeam;
 
-        internal static object GetDescribeProblemText() => global::AlnoZa.YouTubeResources.Strings.DescribeProblem;
+        internal static string GetSupportSuffixText() => global::AlnoZa.YouTubeResources.Strings.DescribeProblem;
 
-        internal static object GetContactInternetProviderText() => global::AlnoZa.YouTubeResources.Strings.ContactInternetProvider;
+        internal static string GetFooterText() => global::AlnoZa.YouTubeResources.Strings.ContactInternetProvider;
 
         internal class AppVersion
         {
@@ -203,7 +203,6 @@ namespace FreeAllDownload
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal static void ShowFailure()
             {
-                AppBootstrapper.Bootstrap.SFYyJAczU0Y9A();
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -291,6 +290,7 @@ namespace FreeAllDownload
             public override void Init(Form resizeForm = null)
             {
                 base.Init(resizeForm);
+                owner = resizeForm;
                 baseFont = GetControlFont(((Main)owner).contentPanel);
                 originalTopLocation = GetControlLocation(((Main)owner).presetComboBox);
                 originalBottomLocation = GetControlLocation(((Main)owner).cancelButton);

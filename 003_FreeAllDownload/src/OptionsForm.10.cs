@@ -306,6 +306,7 @@ namespace FreeAllDownload
             // 
             resources.ApplyResources(numericTextBox, StringTable.Get(52550));
             numericTextBox.Name = StringTable.Get(52578);
+            numericTextBox.Validating += ValidateNumericField;
             // 
             // ProxyTypeCombo
             // 
@@ -440,6 +441,7 @@ namespace FreeAllDownload
             resources.ApplyResources(settingsButton, StringTable.Get(53622));
             settingsButton.Name = StringTable.Get(53656);
             settingsButton.UseVisualStyleBackColor = true;
+            settingsButton.Click += RaiseSaved;
             // 
             // SettingsCheck6
             // 
@@ -675,15 +677,6 @@ namespace FreeAllDownload
             PresetListView.Columns.AddRange(new ColumnHeader[] { presetColumnHeader });
             resources.ApplyResources(PresetListView, StringTable.Get(55598));
             PresetListView.HeaderStyle = ColumnHeaderStyle.None;
-            PresetListView.Items.AddRange(new ListViewItem[]
-            {
-                (ListViewItem)resources.GetObject(StringTable.Get(55620)),
-                (ListViewItem)resources.GetObject(StringTable.Get(55654)),
-                (ListViewItem)resources.GetObject(StringTable.Get(55690)),
-                (ListViewItem)resources.GetObject(StringTable.Get(55726)),
-                (ListViewItem)resources.GetObject(StringTable.Get(55762)),
-                (ListViewItem)resources.GetObject(StringTable.Get(55798))
-            });
             PresetListView.Name = StringTable.Get(55834);
             PresetListView.ShowGroups = false;
             PresetListView.UseCompatibleStateImageBehavior = false;
@@ -865,7 +858,7 @@ namespace FreeAllDownload
             resources.ApplyResources(keepOpenCheck, StringTable.Get(57578));
             keepOpenCheck.Name = StringTable.Get(57614);
             keepOpenCheck.UseVisualStyleBackColor = true;
-            keepOpenCheck.CheckedChanged += OnKeepOpenStateChanged;
+            keepOpenCheck.CheckedChanged += OnExclusiveCheckChanged;
             // 
             // OutputCheck5
             // 
@@ -1284,7 +1277,7 @@ namespace FreeAllDownload
             ShowInTaskbar = false;
             Activated += OnPlaceholderClick;
             FormClosing += OnClosingCleanup;
-            Load += OnOptionsFormLoad;
+            Load += OnLoadSettings;
             Shown += OnTabSelectedChanged;
             KeyUp += OnShortcutKeyDown;
             folderMenuStrip.ResumeLayout(false);

@@ -18,62 +18,21 @@ namespace FreeAllDownload
 	{
 		#region Error control
 
-		private Color DefaultTextColor;
 
-		private Color HighlightColor;
 
-		private Color DisabledColor;
 
 		#endregion
 		#region Design time
 
-		private ToolTip ToolTipHelper;
-		private IconButton PrimaryIconButton;
-		private ComboBox LanguageCombo;
-		private Button ConfirmButton;
-		private Button CancelButton;
-		private ComboBox LogLevelCombo;
-		private IconButton AddButton;
-		private IconButton RemoveButton;
-		private Label ListHintLabel;
-		private Label FirstHintLabel;
-		private Label SecondHintLabel;
-		private Label ThirdHintLabel;
-		private ListView PresetListView;
-		private ComboBox PresetCombo;
-		private ComboBox QualityCombo;
-		private NumericUpDown TimeoutUpDown;
-		private Label TimeoutLabel;
-		private CheckBox FirstOptionCheck;
-		private CheckBox LeadingOptionCheck;
-		private NumericUpDown RetryCountUpDown;
-		private Label RetryCountLabel;
-		private NumericUpDown ThreadCountUpDown;
-		private Label ThreadCountLabel;
-		private NumericUpDown BufferSizeUpDown;
-		private CheckBox BufferEnabledCheck;
-		private ComboBox DateFormatCombo;
-		private ComboBox ThemeCombo;
-		private Label ThemeLabel;
-		private ComboBox CodecCombo;
-		private System.Windows.Forms.CheckBox VerboseCheck;
-		private System.Windows.Forms.NumericUpDown PriorityUpDown;
+		private CheckBox LeadingOptionCheck => secondOptionCheck;
+		private Label ThreadCountLabel => generalLabel1;
 		#endregion
 		#region Content lists
 
-		private static IDictionary<string, string> NamedValues;
-		private IList<Preset> AvailablePresets;
-		private static string[] DateFormats;
 		#endregion
 
 		#region Item declarations
 
-		private System.Windows.Forms.ListViewItem FirstOptionItem;
-		private System.Windows.Forms.ListViewItem SecondOptionItem;
-		private System.Windows.Forms.ListViewItem ThirdOptionItem;
-		private System.Windows.Forms.ListViewItem FourthOptionItem;
-		private System.Windows.Forms.ListViewItem FifthOptionItem;
-		private System.Windows.Forms.ListViewItem SixthOptionItem;
 
 		#endregion
 
@@ -237,7 +196,7 @@ namespace FreeAllDownload
 					continue;
 				}
 
-				string title = resources.GetString(preset.Name);
+				string title = null; try { title = resources.GetString(preset.Name); } catch (MissingManifestResourceException) { }
 				// The preset name is shown when the resource has no string for it or the string is
 				// empty.
 				QualityCombo.Items.Add(string.IsNullOrEmpty(title) ? preset.Name : title);

@@ -9,7 +9,7 @@ public partial class OptionsForm : OptionsFormBase
 	public override void SetCulture(string culture)
 	{
 		base.SetCulture(culture);
-		this.InitSeparatorMap();
+		InitSeparatorMap();
 		this.FillNamedValues();
 		this.LoadProxySettings();
 		this.LoadDateFormat();
@@ -44,7 +44,7 @@ public partial class OptionsForm : OptionsFormBase
 				// Records the current order from the item Tags, which hold NamePart values. It is
 				// joined with a separator so BuildFileName can split it again and keep the user's
 				// order after a language change.
-				e = e + (!string.IsNullOrEmpty(e) ? StringTable.GetString(49218) : "") + (int)m.Tag;
+				e = e + (!string.IsNullOrEmpty(e) ? StringTable.GetString(63058) : "") + (int)m.Tag;
 			}
 		}
 		this.BuildFileName(e);
@@ -98,7 +98,7 @@ public partial class OptionsForm : OptionsFormBase
 	{
 		this.PresetListView.BeginUpdate();
 		this.PresetListView.Items.Clear();
-		string[] array3 = e.Split(StringTable.GetString(49336).ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+		string[] array3 = e.Split(StringTable.GetString(63058).ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 		string[] array4;
 		if (array3.Length == 6)
 		{

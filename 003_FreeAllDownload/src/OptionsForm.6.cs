@@ -12,6 +12,7 @@ using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
 using AlnoZa.AppFx;
 using AlnoZa.Resources;
+using AlnoZa.Resources.Linguist.App;
 
 
 using System.Reflection;

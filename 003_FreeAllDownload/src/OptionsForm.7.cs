@@ -13,11 +13,10 @@ using AlnoZa.SubscriptionMgr2.Subscriptions;
 using AlnoZa.SubscriptionMgr2.SubscriptionControllers;
 using AlnoZa.SubscriptionMgr2.SubscriptionHandlers;
 using AlnoZa.Utils;
-using AlnoZa.Utils.Programs;
+using static AlnoZa.Utils.Programs;
 using AlnoZa.YouTubeResources;
 using AlnoZa.TroubleShooter;
 
-using RtmpDownloader.Tools;
 
 namespace FreeAllDownload
 {
@@ -102,7 +101,7 @@ namespace FreeAllDownload
 			{
 				if (li.Tag != null)
 				{
-					nameFormatOrder = string.Concat(nameFormatOrder, !string.IsNullOrEmpty(nameFormatOrder) ? StringTable.Get(50264) : "", (int)li.Tag);
+					nameFormatOrder = string.Concat(nameFormatOrder, !string.IsNullOrEmpty(nameFormatOrder) ? StringTable.Get(63058) : "", (int)li.Tag);
 				}
 				// Each row also saves whether that name part is included; parts not listed in the
 				// switch save no flag.

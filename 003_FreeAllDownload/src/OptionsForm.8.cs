@@ -5,7 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
-using AlnoZa.AppFxApi.Defs;
+using static AlnoZa.AppFxApi.Defs;
 using AlnoZa.DialogForms;
 using AlnoZa.Utils;
 using AlnoZa.Controls;
@@ -201,7 +201,7 @@ namespace FreeAllDownload
 			// every index above 0.
 			bool bUseCredentials = proxyTypeCombo.SelectedIndex == 2;
 			proxyUserLabel.Enabled = bUseCredentials;
-			numericTextBox.Enabled = bUseCredentials;
+			proxyUserNameTextBox.Enabled = bUseCredentials;
 			proxyPasswordLabel.Enabled = bUseCredentials;
 			proxyPasswordTextBox.Enabled = bUseCredentials;
 			proxyHostLabel.Enabled = bUseProxy;
@@ -230,7 +230,7 @@ namespace FreeAllDownload
 			int maxWidth = labelSize.Width - 40;
 			int trimmed = 0;
 			int width = (int)GetGraphics().MeasureString(result, titleLabel.Font).Width;
-			while (width > maxWidth)
+			while (width > maxWidth && trimmed < text.Length)
 			{
 				// Each pass drops one more trailing character from the full text and appends the
 				// suffix, so the result is always the original prefix plus suffix. If maxWidth is

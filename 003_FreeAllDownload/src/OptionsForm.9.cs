@@ -50,14 +50,14 @@ namespace FreeAllDownload
 			/*
 			 * Create thread to serve registration process
 			 * */
-			Thread thread = new Thread(new ParameterizedThreadStart(this.PerformRegistration));
+			Thread thread = new Thread(new ParameterizedThreadStart(this.ThreadProcRegisterUser));
 			thread.Start(registrationData);
 		}
 		/// <summary>
 		/// Runs on a worker thread started by OnActivateClick; anything that touches controls must
 		/// go through AfterPerformRegistration.
 		/// </summary>
-		private void PerformRegistration(object e)
+		private void ThreadProcRegisterUser(object e)
 		{
 			if (!(e is ActivationData))
 			{
@@ -128,7 +128,7 @@ namespace FreeAllDownload
 		private void OnLinkClicked(object e, LinkLabelLinkClickedEventArgs m)
 		{
 			OptionsForm.LinkType linkType = (OptionsForm.LinkType)m.Link.LinkData;
-			if (linkType == OptionsForm.LinkType.Store)
+			if (linkType == OptionsForm.LinkType.BuySubscription)
 			{
 				if (AlnoZa.Utils.NetUtils.OpenStoreUrl() != 0)
 				{

@@ -9,12 +9,12 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void HandleItemChecked(object e, System.Windows.Forms.ItemCheckedEventArgs m)
         {
-            switch (m.Item.Index)
+            switch ((int)m.Item.Tag)
             {
                 case 0:
                     confirmCheck.Enabled = m.Item.Checked;
                     autoStartCheck.Enabled = m.Item.Checked;
-                    andkNCC3AI.Checked = m.Item.Checked;
+                    FirstOptionItem.Checked = m.Item.Checked;
                     break;
                 case 1:
                     SecondOptionItem.Checked = m.Item.Checked;
@@ -26,7 +26,7 @@ namespace FreeAllDownload
                     ThirdOptionItem.Checked = m.Item.Checked;
                     break;
                 case 4:
-                    ahakBc05ig.Checked = m.Item.Checked;
+                    FifthOptionItem.Checked = m.Item.Checked;
                     break;
                 case 5:
                     SixthOptionItem.Checked = m.Item.Checked;

@@ -75,7 +75,7 @@ namespace FreeAllDownload
         private Button secondaryButton;
         private ToolTip ToolTipHelper;
         private Label infoLabel;
-        private LinkLabel helpLinkLabel;
+        private LinkLabel helpLinkLabel => websiteLinkLabel;
         private FolderBrowserDialog folderBrowserDialog;
         private IconButton PrimaryIconButton;
         private ContextMenuStrip contextMenu;
@@ -167,17 +167,17 @@ namespace FreeAllDownload
         private CheckBox advancedCacheCheckBox;
         private CheckBox advancedCookieCheckBox;
         private CheckBox FirstOptionCheck;
-        private CheckBox SecondOptionCheck;
+        private CheckBox SecondOptionCheck => secondOptionCheck;
         private CheckBox ThirdOptionCheck;
         private CheckBox advancedCompressCheckBox;
         private TabPage proxyTab;
         private TextBox customFolderTextBox;
-        private Label proxyHostLabel;
+        private Label proxyHostLabel => generalLabel2;
         private LinkLabel proxyHelpLinkLabel;
         private NumericUpDown RetryCountUpDown;
         private Label RetryCountLabel;
         private CheckBox accelerateEncodingCheckBox;
-        private Label proxyUserLabel;
+        private Label proxyUserLabel => generalLabel4;
         private PictureBox activationPictureBox;
         private CheckBox delayCheck;
         private LinkLabel gpuHintLinkLabel;
@@ -263,7 +263,7 @@ namespace FreeAllDownload
             // The controls must exist before FormInitializer gets the form and before
             // LogLevelCombo is filled, or these lines hit null fields.
             InitializeComponent();
-            initializer = new FormInitializer(this);
+            initializer = new FormInitializer { OwnerForm = this };
             AvailablePresets = presets;
             // Each form has its own combo, so the levels are added once per instance without
             // duplicates. They are in place before Init and InitializeListItems run.
@@ -292,11 +292,6 @@ namespace FreeAllDownload
             add { ReloadCallback += value; }
             remove { ReloadCallback -= value; }
         }
-
-        /// <summary>
-        /// Subscribers get a single bool named registred_status.
-        /// </summary>
-        public delegate void PerformRegistrationDelegate(bool registred_status);
 
         /// <summary>
         /// Handlers are kept in performRegistration. The field stays null until a handler is added.

@@ -191,7 +191,7 @@ namespace FreeAllDownload
 
         private void OnForumLinkClicked(object e, LinkLabelLinkClickedEventArgs m)
         {
-            string tag = m.Link.Tag as string;
+            string tag = m.Link.LinkData as string;
             if (NetUtils.OpenUrlInBrowser(tag) != 0)
             {
                 log.Error(string.Concat(StringTable.Get(50574), tag, StringTable.Get(50616)));
@@ -201,7 +201,7 @@ namespace FreeAllDownload
 
         private void OnWebsiteLinkClicked(object e, LinkLabelLinkClickedEventArgs m)
         {
-            string tag = m.Link.Tag as string;
+            string tag = m.Link.LinkData as string;
             if (NetUtils.OpenUrlInBrowser(tag) != 0)
             {
                 log.Error(string.Concat(StringTable.Get(50644), tag, StringTable.Get(50686)));

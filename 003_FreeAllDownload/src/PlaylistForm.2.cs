@@ -172,6 +172,7 @@ namespace FreeAllDownload
       listItem.Checked = e.Checked;
       // This subscription keeps the row in step with later changes to the item through
       // OnItemFieldUpdated.
+      e.FieldUpdatedEventHandler -= OnItemFieldUpdated;
       e.FieldUpdatedEventHandler += OnItemFieldUpdated;
 
       playlistView.Items.Add(listItem);
@@ -245,7 +246,7 @@ namespace FreeAllDownload
       DliItem mItem;
 
       mItem = e.Item.Tag as DliItem;
-      SetItemChecked(mItem, e.Item.Checked);
+      OnMainChechChangedInternal(mItem, e.Item.Checked);
       UpdateSelectAllState();
     }
 
@@ -325,7 +326,7 @@ namespace FreeAllDownload
 
     private void OnSelectAllCheckedChanged(object sender, EventArgs e)
     {
-      SetAllItemsChecked((sender as CheckBox).Checked, false);
+      UpdateControlsSelectionState((sender as CheckBox).Checked, false);
     }
     #endregion
   }

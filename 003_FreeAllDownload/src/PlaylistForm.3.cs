@@ -55,7 +55,7 @@ namespace FreeAllDownload
 			// once for each item. It is reattached only after the main item's state has been
 			// applied.
 			if (IsListViewActive(playlistView))
-				playlistView.ItemChecked -= new ItemCheckedEventHandler(OnPlaylistItemChecked);
+				playlistView.ItemChecked -= new ItemCheckedEventHandler(OnItemChecked);
 
 			// With bSelectedOnly, only the filtered selection is touched and items outside it keep
 			// their check.
@@ -70,7 +70,7 @@ namespace FreeAllDownload
 			ApplyMainItemSelectionState(GetMainItemSelectionState());
 
 			if (IsListViewActive(playlistView))
-				playlistView.ItemChecked += new ItemCheckedEventHandler(OnPlaylistItemChecked);
+				playlistView.ItemChecked += new ItemCheckedEventHandler(OnItemChecked);
 
 			UpdateVideosInfo();
 			UpdateSelectAllState();
@@ -106,7 +106,7 @@ namespace FreeAllDownload
 			case ListItemActionType.StartButtonClicked:
 				if (DownloadUtilities.TryGetItemInfo(e.Item, out info))
 				{
-					ItemCancelAction.Invoke(currentItem, info.Id);
+					if (ItemCancelAction != null) ItemCancelAction.Invoke(currentItem, info.Id);
 				}
 				break;
 			case ListItemActionType.PlayButtonClicked:
@@ -117,7 +117,7 @@ namespace FreeAllDownload
 					String file = info.OutputFileNameAfterConversion;
 					if (String.IsNullOrEmpty(file))
 						file = info.OutputFileNameAfterDownloading;
-					StartProcess(file);
+					DownloadUtilities.OpenFileOrUrl(file);
 				}
 				break;
 			case ListItemActionType.OutputFolderButtonClicked:
@@ -144,8 +144,8 @@ namespace FreeAllDownload
 					ItemStartAction.Invoke(currentItem, info.Id);
 				}
 
-				String msg = String.Format("Can't check ready item due to '{0}'.", GetMessageCaption(), GetMessageDetails());
-				if (ConfirmDialog(this, msg))
+				String msg = String.Format("Can't check ready item due to '{0}'. {1}", GetMessageCaption(), GetMessageDetails());
+				if (DownloadUtilities.ConfirmYesNo(this, msg))
 				{
 					item.Checked = false;
 					return false;
@@ -177,7 +177,7 @@ namespace FreeAllDownload
 
 				// A newly checked ready item under an active playlist follows the playlist's
 				// state: it becomes Paused if the playlist is paused, otherwise it stays Ready.
-				if (item.State == DliItem.ItemState.Ready && item.Checked && IsItemActive(currentItem))
+				if (item.State == DliItem.ItemState.Ready && item.Checked && DownloadUtilities.IsActiveState(currentItem))
 				{
 					item.State = (currentItem.State == DliItem.ItemState.Paused) ?
 						DliItem.ItemState.Paused : DliItem.ItemState.Ready;
@@ -203,7 +203,7 @@ namespace FreeAllDownload
 			// after that.
 			foreach (DliItem it in currentItemInfo.SubItems)
 			{
-				if (IsItemActive(it))
+				if (DownloadUtilities.IsActiveState(it))
 					bSomethingActive = true;
 				else if (it.State == DliItem.ItemState.Completed)
 					bSomethingCompleted = true;

@@ -34,7 +34,7 @@ namespace FreeAllDownload
 		    {
 		        return false;
 		    }
-		    return !IsItemBusy(currentItem);
+		    return !currentItem.IsBusy;
 		}
 
 		private void InitializeView(object sender, EventArgs e)
@@ -74,7 +74,7 @@ namespace FreeAllDownload
 			// check handler.
 			if (IsLargePlaylist())
 			{
-				playlistView.ItemChecked += OnPlaylistItemChecked;
+				playlistView.ItemChecked += OnItemChecked;
 			}
 		}
 
@@ -246,7 +246,7 @@ namespace FreeAllDownload
 		public void DisableControls(UInt64 taskId)
 		{
 			// Ignores requests for tasks other than the one this dialog shows.
-			if (currentItemInfo.Id == taskId)
+			if (currentItemInfo != null && currentItemInfo.Id == taskId)
 			{
 				SetControlsEnabled(false);
 			}

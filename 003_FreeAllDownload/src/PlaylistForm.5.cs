@@ -40,9 +40,9 @@ namespace FreeAllDownload
 
         private void OnShowAllFormatsClicked(object sender, EventArgs e)
         {
-            // Assumes one row is selected; with none, SelectedItems[0] throws.
+            // The id is that of the video whose format menu is open (contextMenu.Tag).
             if (openFolderHandler != null)
-                openFolderHandler(currentItem, (downloadView.SelectedItems[0].UserData as DliItemInfo).Id);
+                openFolderHandler(currentItem, (contextMenu.Tag as DliItemInfo).Id);
         }
 
         private void OnFormatItemClicked(object sender, EventArgs e)
@@ -146,11 +146,11 @@ namespace FreeAllDownload
 
         private ItemComparer GetItemComparer()
         {
-            if (NtW09pFulr == null)
+            if (itemComparer == null)
             {
-                NtW09pFulr = new ItemComparer();
+                itemComparer = new ItemComparer();
             }
-            return NtW09pFulr;
+            return itemComparer;
         }
 
         private void ApplySort(MediaFormatHelper.SortType sortType)

@@ -23,10 +23,10 @@ namespace FreeAllDownload
 			foreach (DliItem item in (currentItem.UserData as DliItemInfo).SubItems)
 			{
 				// Plain concatenation, so OutputFolder must already end with a path separator.
-				string str = output + DownloadUtilities.BuildOutputFileName(propsProvider, item, conversionPreset.Extension, (currentItem.UserData as DliItemInfo).IndexToAddToFileName, true);
+				string str = output + DownloadUtilities.BuildOutputFileName(propsProvider, item, conversionPreset != null ? conversionPreset.Extension : "", (currentItem.UserData as DliItemInfo).IndexToAddToFileName, true);
 				// The second argument is true only when the expected output file is missing, so
 				// only those entries are downloaded anew.
-				SafeRunAction(item, !File.Exists(str));
+				OnMainChechChangedInternal(item, !File.Exists(str));
 			}
 			UpdateSelectAllState();
 		}

@@ -61,7 +61,6 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InvokeExternalAction()
         {
-            AppBootstrapper.Bootstrap.SFYyJAczU0Y9A();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

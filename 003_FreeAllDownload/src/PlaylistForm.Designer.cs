@@ -21,7 +21,7 @@ namespace FreeAllDownload
 			cancelMenuItem.Enabled=false;
 			copyUrlMenuItem2.Enabled=false;
 			deleteMenuItem.Enabled=(o>0);
-			restartMenuItem.Enabled=!currentItem.IsBusy&&CanRestartItem();
+			restartMenuItem.Enabled=!currentItem.IsBusy&&HasFailedItems();
 			pauseMenuItem.Enabled=currentItem.State==DliItem.ItemState.Processing;
 			copyUrlMenuItem.Enabled=(o>0);
 			copyTitleMenuItem.Enabled=(o>0);
@@ -93,7 +93,7 @@ namespace FreeAllDownload
 			if(GetSelectedVideoItems().Count==0)return;
 		foreach(DliItem o in GetSelectedVideoItems())
 		{string x=o.Url;
-		if(string.IsNullOrEmpty(x))return;
+		if(string.IsNullOrEmpty(x))continue;
 		if(NetUtils.OpenUrlInBrowser(x)==0)continue;
 		logWriter.Error(StringTable.Get(44412)+x+StringTable.Get(44454));
 		}
@@ -195,7 +195,7 @@ namespace FreeAllDownload
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		void HandleFilterChanged(object e,EventArgs m)
 		{
-			SetAllChecked(selectAllCheckBox.Checked,false);
+			UpdateControlsSelectionState(selectAllCheckBox.Checked,false);
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		void HandleConfirm(object e,EventArgs m)

@@ -15,8 +15,8 @@ namespace FreeAllDownload
 {
     public partial class PlaylistForm : LocalizableForm, IPlaylist
     {
-        private static ILogWriter logWriter = AlnoZa.Utils.Logger.GetLogWriter(typeof(PlaylistForm), false);
-        private static ILogWriter errorLogWriter = AlnoZa.Utils.Logger.GetLogWriter(typeof(PlaylistForm));
+        private static ILogWriter logWriter = AlnoZa.AppFx.Logger.GetLogWriter(typeof(PlaylistForm).Name);
+        private static ILogWriter errorLogWriter = AlnoZa.AppFx.Logger.GetLogWriter(typeof(PlaylistForm).Name);
         private DliItem currentItem;
         private DliItemInfo currentItemInfo;
         private List<Preset> presetList;

@@ -199,14 +199,13 @@ namespace FreeAllDownload
 
             while(m_requests.Count > 0)
             {
-                // получаем текущий запрос
-                m_currentRequest = popRequest();
-
-                // The stop check comes after the pop, so a request taken here is dropped with no
-                // callback.
+                // The stop check comes before the pop, so the next request stays queued.
                 if (m_bStop) {
                     break;
                 }
+
+                // получаем текущий запрос
+                m_currentRequest = popRequest();
 
                 // очищаем входные и выходные данные
                 m_bufferUrl.Length = 0;

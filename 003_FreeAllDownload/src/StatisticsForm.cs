@@ -13,6 +13,13 @@ namespace FreeAllDownload
         private System.Windows.Forms.Form m_parentForm;
         private bool m_centerToParent;
 
+        public StatisticsForm(System.Windows.Forms.Form parentForm)
+        {
+            m_parentForm = parentForm;
+            m_centerToParent = true;
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Runs on Load, not Shown. Centering happens only when a parent form is set and
         /// CenterToParentForm is true; otherwise the form keeps the position set by its resources.

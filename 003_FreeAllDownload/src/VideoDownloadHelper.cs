@@ -473,7 +473,7 @@ namespace FreeAllDownload
         {
             if (!stopped && progressEventHandler != null)
             {
-                progressEventHandler(currentTaskId, currentChildId, new DownloadProgressData(progress, speed, timeLeft));
+                progressEventHandler(currentTaskId, currentChildId, new DownloadProgressData(progress, timeLeft, speed));
             }
         }
 
@@ -785,7 +785,7 @@ namespace FreeAllDownload
                         if (result != 0)
                         {
                             log.Error(StringTable.StringTable.GetString(66878) + result);
-                            ReportDetectionError((int)info.LastError);
+                            ReportDetectionError(result);
                             detectionDoneEvent.Set();
                             return;
                         }

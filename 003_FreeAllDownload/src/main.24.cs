@@ -87,7 +87,8 @@ namespace FreeAllDownload
 				return;
             foreach (DliItem item in downloadList.SelectedItems)
 			{
-				string sFileName = (item.UserData as DliItemInfo).OutputFileNameAfterDownloading;
+				// The converted file is played when it exists; the downloaded one is often deleted after conversion.
+				string sFileName = File.Exists((item.UserData as DliItemInfo).OutputFileNameAfterConversion) ? (item.UserData as DliItemInfo).OutputFileNameAfterConversion : (item.UserData as DliItemInfo).OutputFileNameAfterDownloading;
 				// An item with no output file stops the loop, so selected items after it are not
 				// opened.
 				if(string.IsNullOrEmpty(sFileName))

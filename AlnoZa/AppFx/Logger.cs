@@ -15,8 +15,26 @@ namespace AlnoZa.AppFx
         private static readonly object fileLock = new object();
         private readonly string name;
 
-        /// <summary>The lowest level written; the options' log level sets it.</summary>
-        public static Level MinLevel = Level.Debug;
+        private static Level minLevel;
+        private static DateTime minLevelRead = DateTime.MinValue;
+
+        /// <summary>
+        /// The lowest level written. It follows the options' log level in the registry (0 = off,
+        /// 1 = errors ... 5 = trace; 5 when unset), read again at most every two seconds.
+        /// </summary>
+        public static Level MinLevel
+        {
+            get
+            {
+                if ((DateTime.Now - minLevelRead).TotalSeconds > 2)
+                {
+                    int level = Regedit.ReadInt(false, Programs.DVS_REG_ROOT + AppFxApi.Defs.PN.Logger, AppFxApi.Defs.PN.LogLevel.ToString(), 5);
+                    minLevel = level <= 0 ? Level.Off : (Level)Math.Max(0, 5 - level);
+                    minLevelRead = DateTime.Now;
+                }
+                return minLevel;
+            }
+        }
 
         public static string LogFilePath
         {

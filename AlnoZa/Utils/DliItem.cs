@@ -7,7 +7,7 @@ namespace AlnoZa.Utils
     /// One row of the download list: a single media URL or a playlist. What the engine found out
     /// about it is kept in UserData, a DliItemInfo.
     /// </summary>
-    public class DliItem
+    public partial class DliItem
     {
         public enum ItemState
         {
@@ -16,15 +16,20 @@ namespace AlnoZa.Utils
 
         public enum ItemKind
         {
-            Single, Playlist
+            Video, File, Playlist
         }
 
         public DliItem(string url)
         {
             Url = url;
             State = ItemState.Opening;
-            Kind = ItemKind.Single;
+            Kind = ItemKind.Video;
             Checked = true;
+        }
+
+        public DliItem(ItemKind kind) : this((string)null)
+        {
+            Kind = kind;
         }
 
         public string Url;
@@ -37,11 +42,13 @@ namespace AlnoZa.Utils
         public string YTArtworkPath;
         public string EstimatedSize;
         public string SelectedFormat;
-        public double Duration;
+        public int Duration;
         public float Progress;
         public bool Checked;
         public bool IsActive;
         public bool IsFailedFatally;
+        /// <summary>Set while a verification page for the item is open in the browser.</summary>
+        public bool CaptchaDlgIsShown;
         public int VideoCount;
         public int CheckedVideoCount;
         public object UserData;
@@ -51,6 +58,16 @@ namespace AlnoZa.Utils
         public bool IsMultiItem
         {
             get { return Kind == ItemKind.Playlist; }
+        }
+
+        /// <summary>Lets the user type a new title for the row.</summary>
+        public void EditTitle()
+        {
+            string title = Microsoft.VisualBasic.Interaction.InputBox("", "", Title);
+            if (!string.IsNullOrEmpty(title))
+            {
+                Title = title;
+            }
         }
 
         public bool IsEmpty()

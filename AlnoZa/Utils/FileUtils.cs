@@ -4,7 +4,7 @@ using System.IO;
 namespace AlnoZa.Utils
 {
     /// <summary>Folder and file-name helpers.</summary>
-    public static class FileUtils
+    public static partial class FileUtils
     {
         public enum DvsFolderType { AppData, CommonBin }
 
@@ -23,6 +23,63 @@ namespace AlnoZa.Utils
                 }
                 return folder;
             }
+        }
+
+        /// <summary>The folder the maker's programs are installed in: the parent of this program's folder.</summary>
+        public static string InstallDir
+        {
+            get { return Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)); }
+        }
+
+        public static string GetMyVideoFolderPath()
+        {
+            return Environment.GetFolderPath(Environment.SpecialFolder.MyVideos, Environment.SpecialFolderOption.DoNotVerify);
+        }
+
+        public static string GetMyMusicFolderPath()
+        {
+            return Environment.GetFolderPath(Environment.SpecialFolder.MyMusic, Environment.SpecialFolderOption.DoNotVerify);
+        }
+
+        public static string GetMyPicturesFolderPath()
+        {
+            return Environment.GetFolderPath(Environment.SpecialFolder.MyPictures, Environment.SpecialFolderOption.DoNotVerify);
+        }
+
+        public static void CreateFolder(string folder)
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public static bool IsFileExists(string path)
+        {
+            return File.Exists(path);
+        }
+
+        public static void DeleteFile(string path)
+        {
+            File.Delete(path);
+        }
+
+        /// <summary>Free bytes on the drive that holds the folder.</summary>
+        public static ulong GetFreeSpaceOnDriveEx(string folder)
+        {
+            string path = Path.GetFullPath(string.IsNullOrEmpty(folder) ? "." : folder);
+            DriveInfo best = null;
+            foreach (DriveInfo drive in DriveInfo.GetDrives())
+            {
+                if (drive.IsReady && path.StartsWith(drive.RootDirectory.FullName) && (best == null || drive.RootDirectory.FullName.Length > best.RootDirectory.FullName.Length))
+                {
+                    best = drive;
+                }
+            }
+            return best != null ? (ulong)best.AvailableFreeSpace : 0;
+        }
+
+        /// <summary>Opens the folder that holds the file, in the system's file manager.</summary>
+        public static void OpenContainingFolder(string path)
+        {
+            OpenDirectory(Path.GetDirectoryName(path));
         }
 
         public static string GetDvsPath(DvsFolderType type, string leaf)

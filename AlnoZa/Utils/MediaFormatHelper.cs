@@ -4,11 +4,19 @@ using AlnoZa.dlhpr_extern;
 namespace AlnoZa.Utils
 {
     /// <summary>Media formats by file extension, the list sort kinds and the popular list's entries.</summary>
-    public static class MediaFormatHelper
+    public static partial class MediaFormatHelper
     {
         public enum SortType { ById, ByTitle, ByDuration, BySize, ByUploadDate, ByDownloadDate }
 
-        public enum PopularListCategory { None, YouTube, Other }
+        /// <summary>The resource names of the popular list's pictures.</summary>
+        public const string POPULAR_LIST_YOU_TUBE_HISTORY_IMAGE = "youtube_history";
+        public const string POPULAR_LIST_YOU_TUBE_EXPLORE_IMAGE = "youtube_explore";
+        public const string POPULAR_LIST_YOU_TUBE_TOPLIST_WORLDWIDE_TOP_IMAGE = "youtube_worldwide_top";
+        public const string POPULAR_LIST_YOU_TUBE_TOPLIST_MUSIC_TOP_IMAGE = "youtube_music_top";
+        public const string POPULAR_LIST_YOU_TUBE_TOPLIST_RECENTLY_IMAGE = "youtube_recently";
+        public const string POPULAR_LIST_YOU_TUBE_TOPLIST_TRENDING_IMAGE = "youtube_trending";
+
+        public enum PopularListCategory { None, Latest, LatestFunny }
 
         public class PopularListItem
         {

@@ -14,14 +14,22 @@ namespace AlnoZa.Utils
         void Write(IDictionary<string, string> values);
     }
 
+    /// <summary>Registers the settings that are kept between runs.</summary>
+    public interface IPropsSaveToHelper
+    {
+        /// <summary>Marks the value as kept, and sets it to the default while it has no value.</summary>
+        void addStorableValue(string key, object defaultValue);
+    }
+
     /// <summary>
     /// The program's settings: named values, read from an IPropsReader at the start and written
     /// back to it on Save. Values read from the store are text until a typed get converts them.
     /// </summary>
-    public class PropsProvider : IPropsCache
+    public partial class PropsProvider : IPropsCache, IPropsSaveToHelper
     {
         private readonly IPropsReader reader;
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private readonly List<string> storableKeys = new List<string>();
         private readonly object sync = new object();
 
         public PropsProvider(IPropsReader reader)
@@ -34,18 +42,34 @@ namespace AlnoZa.Utils
                 foreach (KeyValuePair<string, string> pair in stored)
                 {
                     values[pair.Key] = pair.Value;
+                    storableKeys.Add(pair.Key);
                 }
             }
         }
 
-        /// <summary>The names of the values that Save keeps.</summary>
+        /// <summary>The names of the values that Save keeps: those registered and those read from the store.</summary>
         public IList<string> StorableKeys
         {
             get
             {
                 lock (sync)
                 {
-                    return new List<string>(values.Keys);
+                    return new List<string>(storableKeys);
+                }
+            }
+        }
+
+        public void addStorableValue(string key, object defaultValue)
+        {
+            lock (sync)
+            {
+                if (!storableKeys.Contains(key))
+                {
+                    storableKeys.Add(key);
+                }
+                if (!values.ContainsKey(key))
+                {
+                    values[key] = defaultValue;
                 }
             }
         }

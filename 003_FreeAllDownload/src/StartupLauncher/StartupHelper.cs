@@ -19,6 +19,7 @@ namespace StartupLauncher {
         private static object instanceMutex;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        [STAThread]
         internal static void Main() {
             // The crash handler is set up first so that failures during the rest of start-up are
             // covered.
@@ -60,7 +61,7 @@ namespace StartupLauncher {
                     // further arguments are not looked at here.
                     if (args.Length > 1) {
                         string run = args[1];
-                        if (IndexOfText(run, StringTable.StringTable.GetString(48022)) != 0 ||
+                        if (IndexOfText(run, StringTable.StringTable.GetString(48022)) != 0 &&
                             IndexOfText(run, StringTable.StringTable.GetString(48048)) != 0) {
                             x.m_sUrlFromTheCommandLine = run;
                         }
@@ -158,7 +159,7 @@ namespace StartupLauncher {
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void ReleaseResources() { AppBootstrapper.Bootstrap.Initialize();
+        internal static void ReleaseResources() {
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
