@@ -246,7 +246,7 @@ namespace AlnoZa.AppFx
         /// <summary>The name of the presets file that ships beside the program.</summary>
         protected string GetProfileXmlFileName()
         {
-            return Id + "Presets.xml";
+            return appAsmName + "Presets.xml";
         }
 
         protected string GetMessageCaption()

@@ -209,13 +209,24 @@ namespace AlnoZa.Controls
         {
             DliItem item = (DliItem)row.Tag;
             row.SubItems[0].Text = string.IsNullOrEmpty(item.Title) ? item.Url : item.Title;
-            row.SubItems[1].Text = string.IsNullOrEmpty(item.Status) || !DisplayProgressInStatus ? item.State.ToString() : item.Status;
+            row.SubItems[1].Text = StatusText(item);
             row.SubItems[2].Text = item.Progress > 0 ? ((int)item.Progress).ToString() + "%" : "";
             row.SubItems[3].Text = item.EstimatedSize ?? "";
             if (view.CheckBoxes && row.Checked != item.Checked)
             {
                 row.Checked = item.Checked;
             }
+        }
+
+        /// <summary>The row's status: the item's own text, a failed item's error text, else its state.</summary>
+        private string StatusText(DliItem item)
+        {
+            DliItemInfo info = item.UserData as DliItemInfo;
+            if (item.State == DliItem.ItemState.Failed && string.IsNullOrEmpty(item.Status) && info != null && !string.IsNullOrEmpty(info.LastErrorMessage))
+            {
+                return info.LastErrorMessage;
+            }
+            return string.IsNullOrEmpty(item.Status) || !DisplayProgressInStatus ? item.State.ToString() : item.Status;
         }
 
         public void NotifyParentEvent(ParentEvent parentEvent)

@@ -1,0 +1,112 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using AlnoZa.Utils;
+
+namespace FreeAllDownload.Tests
+{
+    /// <summary>
+    /// Starts the program's main window in this process the way its start does (new Main, then
+    /// the first Show runs Init and Shown), in a data folder of its own, and reaches its members.
+    /// </summary>
+    internal sealed class MainHarness
+    {
+        public readonly Main Main;
+        public readonly string DataFolder;
+
+        private MainHarness(Main main, string dataFolder)
+        {
+            Main = main;
+            DataFolder = dataFolder;
+        }
+
+        /// <summary>Runs the test body on a UI thread against a shown main window, then closes it.</summary>
+        public static void Run(Action<MainHarness> body, string dataFolder = null)
+        {
+            dataFolder = dataFolder ?? TestEnvironment.NewFolder("data");
+            TestEnvironment.OnUiThread(() =>
+            {
+                Environment.SetEnvironmentVariable("FREEALLDOWNLOAD_DATA", dataFolder);
+                Main main = new Main();
+                bool shown = false;
+                main.Shown += (s, e) => shown = true;
+                main.Show();
+                TestEnvironment.WaitFor(() => shown, 20000);
+                try
+                {
+                    body(new MainHarness(main, dataFolder));
+                }
+                finally
+                {
+                    main.Close();
+                    main.Dispose();
+                }
+            });
+        }
+
+        public object Call(string method, params object[] args)
+        {
+            MethodInfo info = null;
+            foreach (MethodInfo m in typeof(Main).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+            {
+                if (m.Name == method && m.GetParameters().Length == args.Length)
+                {
+                    info = m;
+                }
+            }
+            if (info == null)
+            {
+                throw new MissingMethodException(typeof(Main).Name, method);
+            }
+            return info.Invoke(Main, args);
+        }
+
+        public T Field<T>(string name)
+        {
+            for (Type type = typeof(Main); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                {
+                    return (T)field.GetValue(Main);
+                }
+            }
+            throw new MissingFieldException(typeof(Main).Name, name);
+        }
+
+        public PropsProvider Settings
+        {
+            get { return Main.GetProvider(); }
+        }
+
+        public AlnoZa.Controls.Dl2View List
+        {
+            get { return Field<AlnoZa.Controls.Dl2View>("downloadList"); }
+        }
+
+        /// <summary>Adds URLs the way Paste does (Main.14 LoadUrlList).</summary>
+        public void Paste(string urls)
+        {
+            Call("LoadUrlList", urls, true, false, true, false, false);
+        }
+
+        /// <summary>Waits, pumping messages, until the list has an item in the state.</summary>
+        public DliItem WaitForItem(Func<DliItem, bool> condition, int timeoutMs = 60000)
+        {
+            DliItem found = null;
+            TestEnvironment.WaitFor(() =>
+            {
+                foreach (DliItem item in List.Items.ToArray())
+                {
+                    if (condition(item))
+                    {
+                        found = item;
+                        return true;
+                    }
+                }
+                return false;
+            }, timeoutMs);
+            return found;
+        }
+    }
+}
