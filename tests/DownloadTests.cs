@@ -86,5 +86,54 @@ namespace FreeAllDownload.Tests
             string file = Assert.Single(Directory.GetFiles(output));
             Assert.Equal(File.ReadAllBytes(clip), File.ReadAllBytes(file));
         }
+    
+        [Fact]
+        public void UrlFileOnTheCommandLineDownloadsEachUrl()
+        {
+            string www = TestEnvironment.NewFolder("www");
+            TestEnvironment.MakeMedia(www, "one.mp4");
+            TestEnvironment.MakeMedia(www, "two.mp3", "-vn -c:a libmp3lame");
+            string output = TestEnvironment.NewFolder("out");
+            using (var server = new LocalServer(www))
+            {
+                string urlFile = Path.Combine(TestEnvironment.NewFolder("list"), "urls.txt");
+                File.WriteAllText(urlFile, server.BaseUrl + "one.mp4\n" + server.BaseUrl + "two.mp3\n");
+                string log;
+                int exit = TestEnvironment.RunProgram("-urlfile " + urlFile + " -output " + output + " -exit", TestEnvironment.NewFolder("data"), out log);
+                Assert.True(exit == 0, log);
+            }
+            Assert.Equal(2, Directory.GetFiles(output).Length);
+        }
+
+        [Fact]
+        public void ListAndHistorySurviveARestart()
+        {
+            string www = TestEnvironment.NewFolder("www");
+            TestEnvironment.MakeMedia(www, "kept.mp4");
+            TestEnvironment.MakeMedia(www, "waiting.mp4");
+            string data = TestEnvironment.NewFolder("data");
+            string output = TestEnvironment.NewFolder("out");
+            using (var server = new LocalServer(www))
+            {
+                MainHarness.Run(h =>
+                {
+                    h.Settings.set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), output);
+                    h.Paste(server.BaseUrl + "kept.mp4");
+                    DliItem kept = h.WaitForItem(i => i.State == DliItem.ItemState.Ready, 20000);
+                    h.Call("ProcessDownloads", kept);
+                    Assert.NotNull(h.WaitForItem(i => i.State == DliItem.ItemState.Completed, 30000));
+                    h.Paste(server.BaseUrl + "waiting.mp4");
+                    Assert.NotNull(h.WaitForItem(i => i.Url.EndsWith("waiting.mp4") && i.State == DliItem.ItemState.Ready, 20000));
+                }, data);
+                MainHarness.Run(h =>
+                {
+                    // The waiting URL is back in the list; the completed one is in the history.
+                    Assert.NotNull(h.WaitForItem(i => i.Url.EndsWith("waiting.mp4"), 20000));
+                    var store = h.Field<DownloadCore.DownloadQueueStore>("connectionInfo");
+                    h.Call("StopProcessing", store);
+                    Assert.Contains(store.LoadedItems, i => i.Url.EndsWith("kept.mp4") && i.State == DliItem.ItemState.Completed);
+                }, data);
+            }
+        }
     }
 }
