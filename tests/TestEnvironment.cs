@@ -139,7 +139,7 @@ namespace FreeAllDownload.Tests
     /// <summary>Serves the files of one folder on 127.0.0.1, with Range requests, until disposed.</summary>
     internal sealed class LocalServer : IDisposable
     {
-        private readonly HttpListener listener = new HttpListener();
+        private HttpListener listener;
         private readonly string folder;
         private readonly Thread thread;
 
@@ -156,13 +156,15 @@ namespace FreeAllDownload.Tests
                 try
                 {
                     BaseUrl = "http://127.0.0.1:" + port + "/";
-                    listener.Prefixes.Clear();
+                    listener = new HttpListener();
                     listener.Prefixes.Add(BaseUrl);
                     listener.Start();
                     break;
                 }
-                catch (HttpListenerException)
+                catch (Exception e) when (e is HttpListenerException || e is System.Net.Sockets.SocketException)
                 {
+                    // The port is taken (Mono reports it as a socket error): try the next one.
+                    listener.Close();
                 }
             }
             thread = new Thread(Serve) { IsBackground = true };

@@ -695,6 +695,8 @@ namespace FreeAllDownload
 			SetComboDropDownStyle(presetComboBox, ComboBoxStyle.DropDownList);
 			SetFormattingEnabled(presetComboBox, true);
 			ySc7yOL7YL04FRONafg(presetComboBox, StringTable.Gefvp2KgxB(42042));
+			// DrawItem and MeasureItem are raised only for an owner-drawn combo; no line here set it.
+			presetComboBox.DrawMode = DrawMode.OwnerDrawVariable;
 			AddComboDrawItemHandler(presetComboBox, new DrawItemEventHandler(OnDrawPresetItem));
 			AddComboMeasureItemHandler(presetComboBox, new MeasureItemEventHandler(OnMeasurePresetItem));
 			AddComboSelectedIndexChangedHandler(presetComboBox, new EventHandler(SavePresetSettings));

@@ -113,6 +113,8 @@ namespace AlnoZa.AppFx
             {
                 initDone = true;
                 Init(true);
+                // The window is shown in the current language: SetCulture builds the texts and menus its code makes.
+                LocalizeForm(locMgr);
             }
             base.SetVisibleCore(value);
         }
