@@ -155,7 +155,7 @@ namespace FreeAllDownload
             float progress;
             if (!item.IsMultiItem)
                 return;
-            progress = AppHelper.conversionFunction(item, GetProvider().getBool(PropertyNames.ConversionNeeded.ToString()));
+            progress = DownloadUtilities.CalculateProgress(item, GetProvider().getBool(PropertyNames.ConversionNeeded.ToString()));
             // Negative results are clamped to zero before they are stored.
             item.Progress = progress > 0 ? progress : 0;
             item.Status = string.Format("Progress (%)", progress);
