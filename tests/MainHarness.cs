@@ -24,6 +24,18 @@ namespace FreeAllDownload.Tests
         public static void Run(Action<MainHarness> body, string dataFolder = null)
         {
             dataFolder = dataFolder ?? TestEnvironment.NewFolder("data");
+            // One main window at a time: libgdiplus crashes when windows on several UI threads
+            // measure text at once (test classes run in parallel).
+            lock (OneWindowAtATime)
+            {
+                RunAlone(body, dataFolder);
+            }
+        }
+
+        private static readonly object OneWindowAtATime = new object();
+
+        private static void RunAlone(Action<MainHarness> body, string dataFolder)
+        {
             TestEnvironment.OnUiThread(() =>
             {
                 Environment.SetEnvironmentVariable("FREEALLDOWNLOAD_DATA", dataFolder);

@@ -164,6 +164,10 @@ namespace FreeAllDownload.Tests
                 catch (HttpListenerException)
                 {
                 }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    // Mono reports a port that another test already holds this way.
+                }
             }
             thread = new Thread(Serve) { IsBackground = true };
             thread.Start();

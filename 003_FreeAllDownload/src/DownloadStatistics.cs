@@ -2,29 +2,30 @@ namespace FreeAllDownload
 {
     /// <summary>
     /// The counts that Main.GetDownloadStatistics takes from the list, in the order the statistics
-    /// window shows them.
+    /// window shows them. "Finished" items are those in the store's QueueItems, where Main puts an
+    /// item once its download ends (AddDownloadItem); every other item in the list is still waiting.
     /// </summary>
     public class DownloadStatistics
     {
-        private readonly int notStarted;
-        private readonly int scheduled;
-        private readonly int notStartedMulti;
-        private readonly int scheduledMulti;
+        private readonly int waiting;
+        private readonly int finished;
+        private readonly int waitingMulti;
+        private readonly int finishedMulti;
 
-        public DownloadStatistics(int notStarted, int scheduled, int notStartedMulti, int scheduledMulti)
+        public DownloadStatistics(int waiting, int finished, int waitingMulti, int finishedMulti)
         {
-            this.notStarted = notStarted;
-            this.scheduled = scheduled;
-            this.notStartedMulti = notStartedMulti;
-            this.scheduledMulti = scheduledMulti;
+            this.waiting = waiting;
+            this.finished = finished;
+            this.waitingMulti = waitingMulti;
+            this.finishedMulti = finishedMulti;
         }
 
-        public int GetTotalFiles() { return notStarted; }
+        public int GetTotalFiles() { return waiting; }
 
-        public int GetTotalSize() { return scheduled; }
+        public int GetTotalSize() { return finished; }
 
-        public int GetUploadedSize() { return notStartedMulti; }
+        public int GetUploadedSize() { return waitingMulti; }
 
-        public int GetRemainedSize() { return scheduledMulti; }
+        public int GetRemainedSize() { return finishedMulti; }
     }
 }

@@ -157,7 +157,7 @@ namespace FreeAllDownload
 
         private void OnProxyLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            GetOptionsForm().SetNecessaryTab(OptionsForm.TabType.Advanced);
+            GetOptionsForm().SetNecessaryTab(OptionsForm.TabType.Proxy);
             GetOptionsForm().SetFocusToProxyOptions();
             // The tab and proxy focus are set first so that the options form opens on the proxy
             // settings.

@@ -146,10 +146,10 @@ namespace FreeAllDownload
             if ( Log.IsDebugEnabled )
                 Log.Debug( StringTable.Get( 4890 ) );
 
-            // Settings are saved and reloaded before the extender is looked up, so it and
-            // InitProperties see the stored values.
-            SaveSettings();
+            // The counts are read before the defaults that use them are registered, and both
+            // before the extender is looked up, so it and InitProperties see the stored values.
             LoadSettings();
+            SaveSettings();
 
             appExtender = propman.GetCodeObject( "AppExtender" ) as IAppExtender;
 

@@ -19,9 +19,16 @@ namespace AlnoZa.Utils
         {
             foreach (Process process in Process.GetProcesses())
             {
-                if (process.ProcessName.StartsWith("avg", StringComparison.OrdinalIgnoreCase))
+                // A process that ends while the list is read has no name any more; it is passed over.
+                try
                 {
-                    return true;
+                    if (process.ProcessName.StartsWith("avg", StringComparison.OrdinalIgnoreCase))
+                    {
+                        return true;
+                    }
+                }
+                catch (InvalidOperationException)
+                {
                 }
             }
             return false;
