@@ -166,6 +166,10 @@ namespace FreeAllDownload.Tests
                     // The port is taken (Mono reports it as a socket error): try the next one.
                     listener.Close();
                 }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    // Mono reports a port that another test already holds this way.
+                }
             }
             thread = new Thread(Serve) { IsBackground = true };
             thread.Start();
