@@ -20,7 +20,7 @@ namespace FreeAllDownload.Tests
                 Assert.True(exit == 0, log);
             }
             string file = Assert.Single(Directory.GetFiles(output));
-            Assert.Equal(File.ReadAllBytes(clip), File.ReadAllBytes(file));
+            Assert.Equal(TestEnvironment.MediaDigest(clip), TestEnvironment.MediaDigest(file));
         }
 
         [Fact]
@@ -37,7 +37,7 @@ namespace FreeAllDownload.Tests
                 Assert.True(exit == 0, log);
             }
             string file = Assert.Single(Directory.GetFiles(output));
-            Assert.Equal(File.ReadAllBytes(clip), File.ReadAllBytes(file));
+            Assert.Equal(TestEnvironment.MediaDigest(clip), TestEnvironment.MediaDigest(file));
         }
 
         [Fact]
@@ -84,7 +84,7 @@ namespace FreeAllDownload.Tests
                 });
             }
             string file = Assert.Single(Directory.GetFiles(output));
-            Assert.Equal(File.ReadAllBytes(clip), File.ReadAllBytes(file));
+            Assert.Equal(TestEnvironment.MediaDigest(clip), TestEnvironment.MediaDigest(file));
         }
     }
 }

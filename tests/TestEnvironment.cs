@@ -45,6 +45,17 @@ namespace FreeAllDownload.Tests
             return path;
         }
 
+        /// <summary>
+        /// An MD5 of the file's audio and video packets, as ffmpeg gives it: the same for a download
+        /// that the program has since given tags and a cover.
+        /// </summary>
+        public static string MediaDigest(string path)
+        {
+            string output;
+            Run("ffmpeg", "-v error -i \"" + path + "\" -map 0:V? -map 0:a? -c copy -f md5 -", null, 60000, out output);
+            return output.Trim();
+        }
+
         /// <summary>Runs a program to its end and returns its exit code and output.</summary>
         public static int Run(string file, string args, string dataFolder, int timeoutMs, out string output)
         {
@@ -64,14 +75,18 @@ namespace FreeAllDownload.Tests
                 string stderr = null;
                 Thread errReader = new Thread(() => stderr = p.StandardError.ReadToEnd());
                 errReader.Start();
-                output = p.StandardOutput.ReadToEnd();
+                // Read beside the wait, so that a program that does not end is stopped at the timeout.
+                string stdout = null;
+                Thread outReader = new Thread(() => stdout = p.StandardOutput.ReadToEnd());
+                outReader.Start();
                 if (!p.WaitForExit(timeoutMs))
                 {
                     p.Kill();
                     throw new TimeoutException(file + " " + args + " did not end");
                 }
+                outReader.Join();
                 errReader.Join();
-                output += stderr;
+                output = stdout + stderr;
                 return p.ExitCode;
             }
         }

@@ -202,7 +202,9 @@ namespace FreeAllDownload
                     // keep one file's marks out of the next.
                     dictHelper.Clear();
                 }
-                if (tagsForm2 != null && tagsForm2.Visible)
+                // Closed whether or not it has shown yet: the worker can end before ShowModal
+                // shows the form, which would then wait for ever.
+                if (tagsForm2 != null)
                 {
                     tagsForm2.CloseForm();
                 }

@@ -112,11 +112,14 @@ namespace FreeAllDownload
             if (item != null && item.State == DliItem.ItemState.Completed)
             {
                 DliItemInfo dliItemInfo = item.UserData as DliItemInfo;
-                if (dliItemInfo != null && File.Exists(dliItemInfo.OutputFileNameAfterDownloading))
+                // The converted file when there is one (the download is deleted after conversion
+                // unless originals are kept), as TryCollectFile picks it for iTunes.
+                string outputFile = dliItemInfo != null && File.Exists(dliItemInfo.OutputFileNameAfterConversion) ? dliItemInfo.OutputFileNameAfterConversion : dliItemInfo?.OutputFileNameAfterDownloading;
+                if (dliItemInfo != null && File.Exists(outputFile))
                 {
                     // The track title is the file name without its extension, and the duration is
                     // cut to whole units by the cast, for example 215.9 becomes 215.
-                    m3uPlaylist.AddTrack(Path.GetFileNameWithoutExtension(dliItemInfo.OutputFileNameAfterDownloading), dliItemInfo.OutputFileNameAfterDownloading, (int) dliItemInfo.TotalDuration);
+                    m3uPlaylist.AddTrack(Path.GetFileNameWithoutExtension(outputFile), outputFile, (int) dliItemInfo.TotalDuration);
                 }
             }
         }

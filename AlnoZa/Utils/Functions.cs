@@ -19,9 +19,16 @@ namespace AlnoZa.Utils
         {
             foreach (Process process in Process.GetProcesses())
             {
-                if (process.ProcessName.StartsWith("avg", StringComparison.OrdinalIgnoreCase))
+                try
                 {
-                    return true;
+                    if (process.ProcessName.StartsWith("avg", StringComparison.OrdinalIgnoreCase))
+                    {
+                        return true;
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // The process ended after the list was taken.
                 }
             }
             return false;

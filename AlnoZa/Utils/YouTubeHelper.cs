@@ -34,12 +34,13 @@ namespace AlnoZa.Utils
             YouTube_Audiobooks
         }
 
-        public const string YOUTUBE_HISTORY_ID = "https://www.youtube.com/feed/history";
-        public const string YOUTUBE_EXPLORE_ID = "https://www.youtube.com/feed/explore";
-        public const string YOUTUBE_TOPLIST_WORLDWIDE_TOP_ID = "https://www.youtube.com/feed/charts";
-        public const string YOUTUBE_TOPLIST_MUSIC_TOP_ID = "https://www.youtube.com/feed/music";
-        public const string YOUTUBE_TOPLIST_RECENTLY_ID = "https://www.youtube.com/feed/recent";
-        public const string YOUTUBE_TOPLIST_TRENDING_ID = "https://www.youtube.com/feed/trending";
+        // The lists' pages hang off the service root (DvsUrls), so that no entry leads off this machine.
+        public static readonly string YOUTUBE_HISTORY_ID = DvsUrls.CompanyRootUrl + "feed/history";
+        public static readonly string YOUTUBE_EXPLORE_ID = DvsUrls.CompanyRootUrl + "feed/explore";
+        public static readonly string YOUTUBE_TOPLIST_WORLDWIDE_TOP_ID = DvsUrls.CompanyRootUrl + "feed/charts";
+        public static readonly string YOUTUBE_TOPLIST_MUSIC_TOP_ID = DvsUrls.CompanyRootUrl + "feed/music";
+        public static readonly string YOUTUBE_TOPLIST_RECENTLY_ID = DvsUrls.CompanyRootUrl + "feed/recent";
+        public static readonly string YOUTUBE_TOPLIST_TRENDING_ID = DvsUrls.CompanyRootUrl + "feed/trending";
 
         /// <summary>
         /// The date ("yyyy-MM-dd") of the chart now current for the list: the Monday that starts

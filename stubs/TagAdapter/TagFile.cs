@@ -1,5 +1,6 @@
 // Replaces the native tag library's interop (TagAdapterLib): the tags are written with TagLibSharp.
 using System;
+using System.Diagnostics;
 using AlnoZa.Utils;
 using TagLib;
 
@@ -14,7 +15,7 @@ namespace TagAdapterLib
         /// </summary>
         public static void Write(string filePath, TagsInfo tags, string pictureFile)
         {
-            using (File file = File.Create(filePath))
+            using (File file = Open(filePath))
             {
                 Tag tag = file.Tag;
                 if (!string.IsNullOrEmpty(tags.Title))
@@ -48,11 +49,54 @@ namespace TagAdapterLib
                 }
                 if (pictureFile != null)
                 {
-                    Picture picture = new Picture(pictureFile);
+                    // Read from the data, as the cover file's name may carry no extension to tell its type.
+                    Picture picture = new Picture(ByteVector.FromPath(pictureFile));
                     picture.Type = PictureType.FrontCover;
                     tag.Pictures = new IPicture[] { picture };
                 }
                 file.Save();
+            }
+        }
+
+        /// <summary>
+        /// TagLibSharp tells a file's type by its extension; a name without a known one (the program's
+        /// output names can carry none) is opened as the type ffprobe reads from the content.
+        /// </summary>
+        private static File Open(string filePath)
+        {
+            try
+            {
+                return File.Create(filePath);
+            }
+            catch (UnsupportedFormatException)
+            {
+                return File.Create(filePath, "taglib/" + ContentType(filePath), ReadStyle.Average);
+            }
+        }
+
+        /// <summary>The first format name ffprobe gives the file, as TagLibSharp names that type.</summary>
+        private static string ContentType(string filePath)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("ffprobe");
+            start.Arguments = string.Format("-v error -show_entries format=format_name -of default=nw=1:nk=1 \"{0}\"", filePath);
+            start.UseShellExecute = false;
+            start.CreateNoWindow = true;
+            start.RedirectStandardOutput = true;
+            string output;
+            using (Process process = Process.Start(start))
+            {
+                output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+            }
+            string format = output.Split(',')[0].Trim();
+            switch (format)
+            {
+                case "mov":
+                    return "mp4";
+                case "matroska":
+                    return "mkv";
+                default:
+                    return format;
             }
         }
     }
