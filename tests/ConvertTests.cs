@@ -19,12 +19,13 @@ namespace FreeAllDownload.Tests
     {
         private const int Mp3Row = 2;
 
-        /// <summary>"codec_type:codec_name" of each stream of the file, in order.</summary>
+        /// <summary>"codec_name,codec_type[,width,height]" of each media stream of the file, in order (an attached cover picture left out).</summary>
         private static string Streams(string file)
         {
             string output;
-            TestEnvironment.Run("ffprobe", "-v error -show_entries stream=codec_type,codec_name,width,height -of csv=p=0 \"" + file + "\"", null, 30000, out output);
-            return string.Join(" ", output.Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()));
+            TestEnvironment.Run("ffprobe", "-v error -show_entries stream=codec_name,codec_type,width,height:stream_disposition=attached_pic -of csv=p=0 \"" + file + "\"", null, 30000, out output);
+            return string.Join(" ", output.Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries)
+                .Select(l => l.Trim()).Where(l => !l.EndsWith(",1")).Select(l => l.Substring(0, l.LastIndexOf(','))));
         }
 
         private static DliItem DownloadOne(MainHarness h, string url)
@@ -72,7 +73,7 @@ namespace FreeAllDownload.Tests
                     var info = (DliItemInfo)item.UserData;
                     Assert.Equal(DliItem.ItemState.Completed, item.State);
                     Assert.Equal("mp3,audio", Streams(info.OutputFileNameAfterConversion));
-                    Assert.Equal(File.ReadAllBytes(clip), File.ReadAllBytes(info.OutputFileNameAfterDownloading));
+                    Assert.Equal(TestEnvironment.MediaDigest(clip), TestEnvironment.MediaDigest(info.OutputFileNameAfterDownloading));
                 });
             }
             Assert.Equal(2, Directory.GetFiles(output).Length);

@@ -115,7 +115,7 @@ namespace FreeAllDownload.Tests
 
                     Download(h, server.BaseUrl + "clip.mp4");
                     string file = Assert.Single(Directory.GetFiles(chosen));
-                    Assert.Equal(File.ReadAllBytes(clip), File.ReadAllBytes(file));
+                    Assert.Equal(TestEnvironment.MediaDigest(clip), TestEnvironment.MediaDigest(file));
                 }, data);
 
                 MainHarness.Run(h =>

@@ -52,6 +52,10 @@ namespace FreeAllDownload.Tests
                 {
                     main.Close();
                     main.Dispose();
+                    // A new process starts with the detection turn free; a window closed in the
+                    // middle of a detection must not hold it for the next test's window.
+                    ((System.Threading.ManualResetEvent)typeof(VideoDownloadHelper)
+                        .GetField("detectionDoneEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Set();
                 }
             });
         }
