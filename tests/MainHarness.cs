@@ -31,6 +31,10 @@ namespace FreeAllDownload.Tests
                 bool shown = false;
                 main.Shown += (s, e) => shown = true;
                 main.Show();
+                // Mono's WindowsFormsSynchronizationContext posts to a control of the first UI
+                // thread of the process; here each start has its own thread, so posts (e.g. the
+                // update check's answer) are sent to this window's thread, as in the program.
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new UiContext(main));
                 TestEnvironment.WaitFor(() => shown, 20000);
                 try
                 {
@@ -107,6 +111,32 @@ namespace FreeAllDownload.Tests
                 return false;
             }, timeoutMs);
             return found;
+        }
+    }
+
+    /// <summary>Runs posted and sent callbacks on the thread of one window.</summary>
+    internal sealed class UiContext : System.Threading.SynchronizationContext
+    {
+        private readonly Control control;
+
+        public UiContext(Control control)
+        {
+            this.control = control;
+        }
+
+        public override void Post(System.Threading.SendOrPostCallback d, object state)
+        {
+            control.BeginInvoke(d, state);
+        }
+
+        public override void Send(System.Threading.SendOrPostCallback d, object state)
+        {
+            control.Invoke(d, state);
+        }
+
+        public override System.Threading.SynchronizationContext CreateCopy()
+        {
+            return this;
         }
     }
 }

@@ -215,12 +215,11 @@ namespace FreeAllDownload
 
         SubscriptionMgr2.ActivationResult ActivateSubscription(SubscriptionMgr2.ActivationData oActivationData)
         {
-            // When called off the UI thread, the call is re-run on the UI thread, but this caller
-            // gets null whatever the outcome. Callers must handle a null result.
+            // When called off the UI thread, the call is re-run on the UI thread and its result
+            // is handed back to this caller.
             if (InvokeRequired)
             {
-                Invoke(new ActivationHandler(ActivateSubscription), new object[] { oActivationData });
-                return null;
+                return (SubscriptionMgr2.ActivationResult)Invoke(new ActivationHandler(ActivateSubscription), new object[] { oActivationData });
             }
 
             AlnoZa.Utils.NetUtils.ProxyConfiguration ptcfgProxyConfiguration = (NetUtils.ProxyConfiguration)GetProvider().getInt(Defs.CommonPN.UseProxy.ToString());

@@ -132,9 +132,9 @@ namespace FreeAllDownload
 
         private void reportItemDownloadedDetailed(int urlType, long downloadedBytes, string downloaderVersionString)
         {
-            // This method checks only for a null manager instead of calling IsStatManagerReady, so
-            // it can reach the manager in states the other reporters skip.
-            if (this.statManager == null) {
+            // Like the other reporters, nothing is reported unless the manager is ready and the
+            // CollectStatistics option is on.
+            if (!IsStatManagerReady()) {
                 return;
             }
 

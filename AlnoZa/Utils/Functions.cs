@@ -19,9 +19,16 @@ namespace AlnoZa.Utils
         {
             foreach (Process process in Process.GetProcesses())
             {
-                if (process.ProcessName.StartsWith("avg", StringComparison.OrdinalIgnoreCase))
+                try
                 {
-                    return true;
+                    if (process.ProcessName.StartsWith("avg", StringComparison.OrdinalIgnoreCase))
+                    {
+                        return true;
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // The process ended while the list was read.
                 }
             }
             return false;

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using AlnoZa.AppFx;
 
 namespace AlnoZa.Utils
 {
@@ -14,11 +15,21 @@ namespace AlnoZa.Utils
             ManualProxy = 2
         }
 
-        /// <summary>Opens the address in the default browser; 0 when it was handed over, else an error code.</summary>
+        /// <summary>
+        /// Opens the address in the default browser; 0 when it was handed over, else an error code.
+        /// Only pages on this machine (where DvsUrls' service root points) are handed over: an
+        /// address elsewhere is refused and logged, so nothing outside is opened.
+        /// </summary>
         public static int OpenUrlInBrowser(string url)
         {
             if (string.IsNullOrEmpty(url))
             {
+                return -1;
+            }
+            Uri uri;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || !(uri.IsLoopback || uri.IsFile))
+            {
+                Logger.GetLogger("NetUtils").Info("Not opened, not on this machine: " + url);
                 return -1;
             }
             try
