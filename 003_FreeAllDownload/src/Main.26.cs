@@ -172,7 +172,7 @@ namespace FreeAllDownload
 		        return;
 	        try
 	        {
-		        playlistParser.Stop();
+		        playlistParser.RemoveTask((item.UserData as Utils.DliItemInfo).Id);
 	        }
 	        catch ( Exception e ) {e.ToString();}
 	    }

@@ -101,8 +101,8 @@ namespace FreeAllDownload
                 // parser instead.
                 if (m_currentRequest != null && m_currentRequest.TaskId == taskId)
                 {
+                    // TaskLoop still reads the request once the parse returns, and reports it.
                     dlhpr.stopParsingPlaylist(m_currentRequest.Url);
-                    m_currentRequest = null;
                 }
 
                 // If the task is not queued, findRequest returns null and nothing is removed.

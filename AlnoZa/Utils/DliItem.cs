@@ -70,9 +70,10 @@ namespace AlnoZa.Utils
             }
         }
 
+        /// <summary>A playlist whose entries are not there yet: one that failed has none to wait for.</summary>
         public bool IsEmpty()
         {
-            return IsMultiItem && VideoCount == 0;
+            return IsMultiItem && VideoCount == 0 && State != ItemState.Failed;
         }
     }
 }

@@ -113,7 +113,7 @@ namespace AlnoZa.Utils
         {
             if (string.IsNullOrEmpty(name))
             {
-                return name;
+                return "";
             }
             char[] chars = name.ToCharArray();
             char[] invalid = Path.GetInvalidFileNameChars();

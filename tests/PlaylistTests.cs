@@ -1,0 +1,163 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using AlnoZa.Controls;
+using AlnoZa.Utils;
+using Xunit;
+
+namespace FreeAllDownload.Tests
+{
+    public class PlaylistTests
+    {
+        /// <summary>A page list.html linking count clips clip0.mp4...; the first three exist and differ.</summary>
+        private static string ServePlaylistPage(int count = 3)
+        {
+            string www = TestEnvironment.NewFolder("www");
+            StringBuilder page = new StringBuilder("<html><head><title>Clips</title></head><body>");
+            for (int i = 0; i < count; i++)
+            {
+                string name = "clip" + i + ".mp4";
+                if (i < 3)
+                {
+                    TestEnvironment.MakeMedia(www, name, "-c:v libx264 -pix_fmt yuv420p -c:a aac -metadata title=clip" + i);
+                }
+                page.Append("<a href=\"" + name + "\">" + name + "</a> ");
+            }
+            File.WriteAllText(Path.Combine(www, "list.html"), page.Append("</body></html>").ToString());
+            return www;
+        }
+
+        private static T Get<T>(object form, string field)
+        {
+            return (T)form.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        [Fact]
+        public void PastedPlaylistPageListsThreeEntriesAndDownloadsTheTwoChecked()
+        {
+            string www = ServePlaylistPage();
+            string output = TestEnvironment.NewFolder("out");
+            using (var server = new LocalServer(www))
+            {
+                MainHarness.Run(h =>
+                {
+                    h.Settings.set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), output);
+                    h.Paste(server.BaseUrl + "list.html");
+                    DliItem playlist = h.WaitForItem(i => i.IsMultiItem && i.State == DliItem.ItemState.Ready, 30000);
+                    Assert.True(playlist != null, "no playlist row: " + string.Join(", ", h.List.Items.Select(i => i.Url + " " + i.State)));
+                    DliItemInfo info = (DliItemInfo)playlist.UserData;
+                    Assert.Equal(3, playlist.VideoCount);
+                    Assert.True(TestEnvironment.WaitFor(() => info.ItemsReadyToDownload && info.SubItems.All(s => s.State == DliItem.ItemState.Ready && ((DliItemInfo)s.UserData).StreamDefs != null), 30000), "entries not detected");
+
+                    // The user opens the playlist window, unticks the third entry and presses OK.
+                    int shownEntries = -1;
+                    Timer timer = new Timer { Interval = 200 };
+                    timer.Tick += (s, e) =>
+                    {
+                        PlaylistForm form = Application.OpenForms.OfType<PlaylistForm>().FirstOrDefault();
+                        if (form == null || !form.Visible)
+                            return;
+                        ListView rows = (ListView)Get<Dl2View>(form, "downloadView").Controls[0];
+                        if (rows.Items.Count < 3)
+                            return;
+                        timer.Stop();
+                        shownEntries = rows.Items.Count;
+                        rows.Items[2].Checked = false;
+                        Get<Button>(form, "browseButton").PerformClick();
+                    };
+                    timer.Start();
+                    h.Call("ShowDownloadOptions", playlist);
+                    timer.Dispose();
+                    Assert.Equal(3, shownEntries);
+                    Assert.Equal(2, playlist.CheckedVideoCount);
+
+                    h.Call("ProcessDownloads", playlist);
+                    Assert.True(h.WaitForItem(i => i == playlist && i.State == DliItem.ItemState.Completed, 60000) != null, "playlist not completed: " + playlist.State);
+                });
+            }
+            byte[][] files = Directory.GetFiles(output).Select(File.ReadAllBytes).ToArray();
+            Assert.Equal(2, files.Length);
+            Assert.Contains(files, f => f.SequenceEqual(File.ReadAllBytes(Path.Combine(www, "clip0.mp4"))));
+            Assert.Contains(files, f => f.SequenceEqual(File.ReadAllBytes(Path.Combine(www, "clip1.mp4"))));
+        }
+
+        [Fact]
+        public void PlaylistPageOnTheCommandLineDownloadsAllItsEntries()
+        {
+            string www = ServePlaylistPage();
+            string output = TestEnvironment.NewFolder("out");
+            using (var server = new LocalServer(www))
+            {
+                string log;
+                int exit = TestEnvironment.RunProgram("-url " + server.BaseUrl + "list.html -output " + output + " -exit", TestEnvironment.NewFolder("data"), out log);
+                Assert.True(exit == 0, log);
+            }
+            byte[][] files = Directory.GetFiles(output).Select(File.ReadAllBytes).ToArray();
+            Assert.Equal(3, files.Length);
+            foreach (string clip in new[] { "clip0.mp4", "clip1.mp4", "clip2.mp4" })
+            {
+                Assert.Contains(files, f => f.SequenceEqual(File.ReadAllBytes(Path.Combine(www, clip))));
+            }
+        }
+
+        [Fact]
+        public void EmptyPlaylistEndsInFailedRow()
+        {
+            string www = TestEnvironment.NewFolder("www");
+            File.WriteAllText(Path.Combine(www, "empty.m3u"), "#EXTM3U\n");
+            using (var server = new LocalServer(www))
+            {
+                MainHarness.Run(h =>
+                {
+                    h.Paste(server.BaseUrl + "empty.m3u");
+                    DliItem row = h.WaitForItem(i => i.State == DliItem.ItemState.Failed, 20000);
+                    Assert.True(row != null, "not failed: " + h.List.Items[0].State);
+                    Assert.Equal(0, row.VideoCount);
+                });
+            }
+        }
+
+        [Fact]
+        public void WithoutActivationPlaylistIsCutToTwentyEntries()
+        {
+            string www = ServePlaylistPage(25);
+            using (var server = new LocalServer(www))
+            {
+                MainHarness.Run(h =>
+                {
+                    h.Settings.set(FreeAllDownload.Main.PropertyNames.MaxVideoCountForPlaylist.ToString(), 100);
+                    h.Paste(server.BaseUrl + "list.html");
+                    DliItem playlist = h.WaitForItem(i => i.IsMultiItem && i.State == DliItem.ItemState.Ready, 30000);
+                    Assert.True(playlist != null, "no playlist row: " + h.List.Items[0].State);
+                    Assert.Equal(20, ((DliItemInfo)playlist.UserData).SubItems.Count);
+                });
+            }
+        }
+
+        [Fact]
+        public void RemovingThePlaylistBeingReadLetsTheNextOneLoad()
+        {
+            string www = TestEnvironment.NewFolder("www");
+            TestEnvironment.MakeMedia(www, "a.mp4");
+            File.WriteAllText(Path.Combine(www, "slow.m3u"), "#EXTM3U\n" + new string('#', 100000) + "\na.mp4\n");
+            File.WriteAllText(Path.Combine(www, "next.m3u"), "#EXTM3U\na.mp4\n");
+            using (var server = new LocalServer(www) { BytesPerSecond = 20000 })
+            {
+                MainHarness.Run(h =>
+                {
+                    h.Paste(server.BaseUrl + "slow.m3u");
+                    h.Paste(server.BaseUrl + "next.m3u");
+                    DliItem slow = h.WaitForItem(i => i.Url.EndsWith("slow.m3u"), 5000);
+                    TestEnvironment.WaitFor(() => false, 1000);
+                    Assert.Equal(DliItem.ItemState.Opening, slow.State);
+                    h.Call("RemoveItem", slow, false);
+                    DliItem next = h.WaitForItem(i => i.Url.EndsWith("next.m3u") && i.State == DliItem.ItemState.Ready, 20000);
+                    Assert.True(next != null, "next playlist: " + h.List.Items.Last().State);
+                    Assert.Equal(1, next.VideoCount);
+                });
+            }
+        }
+    }
+}
