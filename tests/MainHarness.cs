@@ -56,8 +56,22 @@ namespace FreeAllDownload.Tests
                 {
                     main.Close();
                     main.Dispose();
-                    // A new process starts with the detection turn free; a window closed in the
-                    // middle of a detection must not hold it for the next test's window.
+                    // The program's process ends here; in the test process its workers are ended
+                    // instead, and the static detection turn is freed, so that the next test's
+                    // window starts as a new process would.
+                    foreach (string name in new[] { "downloadHelper", "detectHelper" })
+                    {
+                        VideoDownloadHelper helper = (VideoDownloadHelper)typeof(Main).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+                        if (helper != null)
+                        {
+                            helper.Close();
+                            System.Threading.Thread worker = (System.Threading.Thread)typeof(VideoDownloadHelper).GetField("workerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(helper);
+                            if (worker != null)
+                            {
+                                worker.Join(10000);
+                            }
+                        }
+                    }
                     ((System.Threading.ManualResetEvent)typeof(VideoDownloadHelper)
                         .GetField("detectionDoneEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Set();
                 }

@@ -21,7 +21,7 @@ namespace FreeAllDownload.Tests
                 string name = "clip" + i + ".mp4";
                 if (i < 3)
                 {
-                    TestEnvironment.MakeMedia(www, name, "-c:v libx264 -pix_fmt yuv420p -c:a aac -metadata title=clip" + i);
+                    TestEnvironment.MakeMedia(www, name, "-vf hue=h=" + (i * 60) + " -c:v libx264 -pix_fmt yuv420p -c:a aac -metadata title=clip" + i);
                 }
                 page.Append("<a href=\"" + name + "\">" + name + "</a> ");
             }
@@ -77,10 +77,10 @@ namespace FreeAllDownload.Tests
                     Assert.True(h.WaitForItem(i => i == playlist && i.State == DliItem.ItemState.Completed, 60000) != null, "playlist not completed: " + playlist.State);
                 });
             }
-            byte[][] files = Directory.GetFiles(output).Select(File.ReadAllBytes).ToArray();
+            string[] files = Directory.GetFiles(output).Select(TestEnvironment.MediaDigest).ToArray();
             Assert.Equal(2, files.Length);
-            Assert.Contains(files, f => f.SequenceEqual(File.ReadAllBytes(Path.Combine(www, "clip0.mp4"))));
-            Assert.Contains(files, f => f.SequenceEqual(File.ReadAllBytes(Path.Combine(www, "clip1.mp4"))));
+            Assert.Contains(TestEnvironment.MediaDigest(Path.Combine(www, "clip0.mp4")), files);
+            Assert.Contains(TestEnvironment.MediaDigest(Path.Combine(www, "clip1.mp4")), files);
         }
 
         [Fact]
@@ -94,11 +94,11 @@ namespace FreeAllDownload.Tests
                 int exit = TestEnvironment.RunProgram("-url " + server.BaseUrl + "list.html -output " + output + " -exit", TestEnvironment.NewFolder("data"), out log);
                 Assert.True(exit == 0, log);
             }
-            byte[][] files = Directory.GetFiles(output).Select(File.ReadAllBytes).ToArray();
+            string[] files = Directory.GetFiles(output).Select(TestEnvironment.MediaDigest).ToArray();
             Assert.Equal(3, files.Length);
             foreach (string clip in new[] { "clip0.mp4", "clip1.mp4", "clip2.mp4" })
             {
-                Assert.Contains(files, f => f.SequenceEqual(File.ReadAllBytes(Path.Combine(www, clip))));
+                Assert.Contains(TestEnvironment.MediaDigest(Path.Combine(www, clip)), files);
             }
         }
 

@@ -319,6 +319,7 @@ namespace FreeAllDownload
 			WeyyKqiF4kc9jduiyEM(dateColumn, StringTable.Gefvp2KgxB(34120));
 			JZgIl2iPyqy98KFedVP(componentResourceManager, dateColumn, StringTable.Gefvp2KgxB(34176));
 			SetTimerInterval(pollTimer, 25000);
+			SetTimerInterval(cleanupTimer, ThreeHoursInMilliseconds);
 			AddTimerTickHandler(pollTimer, new EventHandler(OnPollTimerTick));
 			AddTimerTickHandler(historyTimer, new EventHandler(OnHistoryTimerTick));
 			AddTimerTickHandler(cleanupTimer, new EventHandler(StartWorkerThread));

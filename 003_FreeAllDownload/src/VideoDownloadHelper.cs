@@ -410,12 +410,12 @@ namespace FreeAllDownload
         }
 
         /// <summary>
-        /// Recreates the buffer when the timer released it. An empty buffer is replaced as well, so
-        /// contents do not survive between uses.
+        /// Recreates the buffer when the timer released it. The same buffer is kept while it lives,
+        /// so the one DetectItem locks is the one the engine fills and the timer waits for.
         /// </summary>
         private StringBuilder GetMediaInfoBuffer()
         {
-            if (mediaInfoBuffer == null || mediaInfoBuffer.Length == 0)
+            if (mediaInfoBuffer == null)
             {
                 mediaInfoBuffer = new StringBuilder(MediaInfoBufferSize);
             }
@@ -428,10 +428,11 @@ namespace FreeAllDownload
         /// </summary>
         private void OnReleaseBufferTimer(object e)
         {
-            if (mediaInfoBuffer == null)
+            StringBuilder buffer = mediaInfoBuffer;
+            if (buffer == null)
                 return;
 
-            lock (mediaInfoBuffer)
+            lock (buffer)
             {
                 mediaInfoBuffer.Length = 0;
                 mediaInfoBuffer.Capacity = 1;
@@ -682,6 +683,13 @@ namespace FreeAllDownload
 
             currentItem = null;
             log.Debug(StringTable.StringTable.GetString(66538));
+
+            // An item queued while the end of the queue was being reported found this worker still
+            // alive, so Start began no other one: it is taken up here.
+            if (!stopped && queue.Count > 0)
+            {
+                ProcessQueue();
+            }
         }
 
         private bool IsDetectMode()

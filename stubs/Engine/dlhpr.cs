@@ -263,6 +263,7 @@ namespace AlnoZa.Utils
                     new JProperty("plugin", 0),
                     new JProperty("streams", streams));
                 Put(buf, info.ToString(Formatting.None), cap);
+                log.Debug("detected " + streams.Count + " stream(s): " + url);
                 return 0;
             }
             catch (WebException ex)
@@ -822,7 +823,7 @@ namespace AlnoZa.Utils
             try
             {
                 ProcessStartInfo start = new ProcessStartInfo("ffprobe",
-                    "-v error -show_entries stream=codec_type,width,height:format=duration -of json \"" + url.Replace("\"", "%22") + "\"");
+                    "-v error -rw_timeout 20000000 -show_entries stream=codec_type,width,height:format=duration -of json \"" + url.Replace("\"", "%22") + "\"");
                 start.UseShellExecute = false;
                 start.RedirectStandardOutput = true;
                 start.CreateNoWindow = true;
