@@ -19,6 +19,8 @@ namespace FreeAllDownload.Tests
                 Assert.True(h.Field<AlnoZa.Presets.PresetCollection>("presetCollection").Presets.Count > 0);
                 ComboBox combo = h.Field<ComboBox>("presetComboBox");
                 Assert.True(combo.Items.Count > 1);
+                // The shipped properties name no plug-in: the program fills its own preset combo.
+                Assert.IsType<DummyExtender>(h.Field<IAppExtender>("appExtender"));
             });
         }
     }

@@ -97,10 +97,13 @@ namespace FreeAllDownload.Tests
             return Run(file, args, dataFolder, timeoutMs, out output);
         }
 
-        /// <summary>Starts the program itself (its own entry point) with a command line, in its own data folder.</summary>
-        public static int RunProgram(string args, string dataFolder, out string output)
+        /// <summary>
+        /// Starts the program itself (its own entry point) with a command line, in its own data folder, from the
+        /// built program's folder or another copy of it.
+        /// </summary>
+        public static int RunProgram(string args, string dataFolder, out string output, string programFolder = null)
         {
-            return Run("mono", "--debug \"" + Path.Combine(ProgramFolder, "FreeAllDownload.exe") + "\" " + args, dataFolder, 180000, out output);
+            return Run("mono", "--debug \"" + Path.Combine(programFolder ?? ProgramFolder, "FreeAllDownload.exe") + "\" " + args, dataFolder, 180000, out output);
         }
 
         /// <summary>

@@ -27,10 +27,12 @@ namespace AlnoZa.AppFxApi
         /// <summary>Actions the program asks of its plug-in (IAppExtender.DoAction).</summary>
         public enum ACT
         {
-            Configure, CurPresetChanged, DefaultSettings, Description, Id, LoadSettings, ModifyForm,
+            Configure, CurPresetChanged, DefaultSettings, Description, Id, ModifyForm,
             OnAllItemsComplete, OnCultureChanged, OnMainAction, OnPresetChanged, OnShown, PersistPresets,
-            PrefsMatchModeChanged, PresetCollectionChanged, Reload, SaveSettings, ShowMatchingAccount,
-            SortCategoriesByRelevance, ToggleMatchAccount, UnloadSettings, UpdateSize
+            PrefsMatchModeChanged, Reload, SaveSettings, ShowMatchingAccount,
+            SortCategoriesByRelevance, ToggleMatchAccount, UnloadSettings, UpdateSize,
+            // One action under two names: the plug-in's names for the program's ModifyForm and OnPresetChanged.
+            LoadSettings = ModifyForm, PresetCollectionChanged = OnPresetChanged
         }
     }
 }
