@@ -19,27 +19,14 @@ namespace AlnoZa.DialogForms
         {
             this.owner = owner;
 
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            WindowUtils.MakeDialog(this);
 
-            FlowLayoutPanel layout = new FlowLayoutPanel();
-            layout.FlowDirection = FlowDirection.TopDown;
-            layout.AutoSize = true;
-            layout.Padding = new Padding(10);
-
-            messageLabel.AutoSize = true;
-            messageLabel.MaximumSize = new Size(400, 0);
+            FlowLayoutPanel layout = WindowUtils.NewMessageLayout(messageLabel);
             dontShowCheck.AutoSize = true;
             Button okButton = new Button();
             okButton.Text = "OK";
             okButton.DialogResult = DialogResult.OK;
 
-            layout.Controls.Add(messageLabel);
             layout.Controls.Add(dontShowCheck);
             layout.Controls.Add(okButton);
             Controls.Add(layout);

@@ -25,13 +25,7 @@ namespace AlnoZa.DialogForms
         {
             this.owner = owner;
 
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            WindowUtils.MakeDialog(this);
 
             TableLayoutPanel layout = new TableLayoutPanel();
             layout.ColumnCount = 2;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using AlnoZa.AppFx;
 
 namespace AlnoZa.DialogForms
 {
@@ -22,11 +23,7 @@ namespace AlnoZa.DialogForms
         public CommonLinkedMsgBox(Form owner)
         {
             this.owner = owner;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
-            StartPosition = owner != null ? FormStartPosition.CenterParent : FormStartPosition.CenterScreen;
+            WindowUtils.MakeDialog(this, owner != null, false);
         }
 
         public DialogResult Show(IList<Control> controls)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
 using AlnoZa.Utils;
 
@@ -29,11 +30,7 @@ namespace AlnoZa.DialogForms
         {
             this.owner = owner;
             Text = "Popular list";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            WindowUtils.MakeDialog(this, true, false);
             ClientSize = new Size(520, 320);
 
             itemsView = new ListView();

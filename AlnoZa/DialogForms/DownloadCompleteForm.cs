@@ -23,21 +23,9 @@ namespace AlnoZa.DialogForms
         {
             this.owner = owner;
 
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            WindowUtils.MakeDialog(this);
 
-            FlowLayoutPanel layout = new FlowLayoutPanel();
-            layout.FlowDirection = FlowDirection.TopDown;
-            layout.AutoSize = true;
-            layout.Padding = new Padding(10);
-
-            messageLabel.AutoSize = true;
-            messageLabel.MaximumSize = new Size(400, 0);
+            FlowLayoutPanel layout = WindowUtils.NewMessageLayout(messageLabel);
 
             FlowLayoutPanel buttons = new FlowLayoutPanel();
             buttons.AutoSize = true;
@@ -48,7 +36,6 @@ namespace AlnoZa.DialogForms
             buttons.Controls.Add(openFolderButton);
             buttons.Controls.Add(closeButton);
 
-            layout.Controls.Add(messageLabel);
             layout.Controls.Add(buttons);
             Controls.Add(layout);
             AcceptButton = closeButton;

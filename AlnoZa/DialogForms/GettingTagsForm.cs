@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using AlnoZa.AppFx;
 
 namespace AlnoZa.DialogForms
 {
@@ -26,11 +27,7 @@ namespace AlnoZa.DialogForms
         {
             this.owner = owner;
             Text = "Getting tags";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            WindowUtils.MakeDialog(this, true, false);
             ClientSize = new Size(360, 80);
 
             fileLabel = new Label();

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
+using AlnoZa.AppFx;
 using AlnoZa.Utils;
 
 namespace AlnoZa.DialogForms
@@ -34,13 +35,7 @@ namespace AlnoZa.DialogForms
             using (Form form = new Form())
             {
                 form.Text = caption;
-                form.FormBorderStyle = FormBorderStyle.FixedDialog;
-                form.MaximizeBox = false;
-                form.MinimizeBox = false;
-                form.ShowInTaskbar = false;
-                form.StartPosition = owner != null ? FormStartPosition.CenterParent : FormStartPosition.CenterScreen;
-                form.AutoSize = true;
-                form.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+                WindowUtils.MakeDialog(form, owner != null);
                 form.Padding = new Padding(12);
 
                 TableLayoutPanel table = new TableLayoutPanel();

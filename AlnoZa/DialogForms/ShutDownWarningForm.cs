@@ -24,22 +24,10 @@ namespace AlnoZa.DialogForms
         {
             this.owner = owner;
 
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
+            WindowUtils.MakeDialog(this);
             TopMost = true;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
 
-            FlowLayoutPanel layout = new FlowLayoutPanel();
-            layout.FlowDirection = FlowDirection.TopDown;
-            layout.AutoSize = true;
-            layout.Padding = new Padding(10);
-
-            messageLabel.AutoSize = true;
-            messageLabel.MaximumSize = new Size(400, 0);
+            FlowLayoutPanel layout = WindowUtils.NewMessageLayout(messageLabel);
 
             FlowLayoutPanel buttons = new FlowLayoutPanel();
             buttons.AutoSize = true;
@@ -52,7 +40,6 @@ namespace AlnoZa.DialogForms
             buttons.Controls.Add(okButton);
             buttons.Controls.Add(cancelButton);
 
-            layout.Controls.Add(messageLabel);
             layout.Controls.Add(buttons);
             Controls.Add(layout);
             AcceptButton = okButton;

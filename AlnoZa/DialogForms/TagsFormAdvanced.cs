@@ -43,11 +43,7 @@ namespace AlnoZa.DialogForms
         public TagsFormAdvanced()
         {
             Text = "Tags";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            WindowUtils.MakeDialog(this, true, false);
             ClientSize = new Size(560, 330);
 
             itemsList = new ListBox();

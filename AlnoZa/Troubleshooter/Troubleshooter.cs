@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
 using AlnoZa.TroubleShooter;
 using AlnoZa.Utils;
@@ -37,13 +38,7 @@ namespace AlnoZa.Troubleshooter
             this.log = log;
 
             Text = "Troubleshooter";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            WindowUtils.MakeDialog(this);
 
             TableLayoutPanel table = new TableLayoutPanel();
             table.ColumnCount = 2;

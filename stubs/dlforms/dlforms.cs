@@ -2,6 +2,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using AlnoZa.AppFx;
 
 namespace AlnoZa.Utils
 {
@@ -47,13 +48,8 @@ namespace AlnoZa.Utils
             using (Form form = new Form())
             {
                 form.Text = title;
-                form.FormBorderStyle = FormBorderStyle.FixedDialog;
-                form.StartPosition = owner != null ? FormStartPosition.CenterParent : FormStartPosition.CenterScreen;
-                form.MinimizeBox = false;
-                form.MaximizeBox = false;
+                WindowUtils.MakeDialog(form, owner != null);
                 form.ShowInTaskbar = owner == null;
-                form.AutoSize = true;
-                form.AutoSizeMode = AutoSizeMode.GrowAndShrink;
 
                 FlowLayoutPanel layout = new FlowLayoutPanel();
                 layout.FlowDirection = FlowDirection.TopDown;
