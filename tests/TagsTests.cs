@@ -56,6 +56,18 @@ namespace FreeAllDownload.Tests
             return item;
         }
 
+        /// <summary>Serves the song page and runs body in a shown main window with the page's URL and a new output folder.</summary>
+        private static void WithSongPage(Action<MainHarness, string, string> body)
+        {
+            string www = TestEnvironment.NewFolder("www");
+            MakeSongPage(www);
+            string output = TestEnvironment.NewFolder("out");
+            using (var server = new LocalServer(www))
+            {
+                MainHarness.Run(h => body(h, server.BaseUrl + "song.html", output));
+            }
+        }
+
         /// <summary>Runs answer on the UI thread once a modal window other than the main one shows.</summary>
         private static void WhenDialogShows(Action<Form> answer)
         {
@@ -116,111 +128,87 @@ namespace FreeAllDownload.Tests
         [Fact]
         public void GetTagsMenuPutsTheItemsTagsBackIntoTheFile()
         {
-            string www = TestEnvironment.NewFolder("www");
-            MakeSongPage(www);
-            string output = TestEnvironment.NewFolder("out");
-            using (var server = new LocalServer(www))
+            WithSongPage((h, url, output) =>
             {
-                MainHarness.Run(h =>
+                DownloadAsMp3(h, url, output);
+                string mp3 = FindMp3(output);
+                using (TagLib.File file = ReadMp3(mp3))
                 {
-                    DownloadAsMp3(h, server.BaseUrl + "song.html", output);
-                    string mp3 = FindMp3(output);
+                    file.RemoveTags(TagLib.TagTypes.AllTags);
+                    file.Save();
+                }
+                // The menu's handler (Main.40): the recognition stand-in finds nothing, the
+                // progress window closes, and the tags the item carries are written again.
+                h.Call("StartTagging", null, EventArgs.Empty);
+                Assert.True(TestEnvironment.WaitFor(() =>
+                {
                     using (TagLib.File file = ReadMp3(mp3))
                     {
-                        file.RemoveTags(TagLib.TagTypes.AllTags);
-                        file.Save();
+                        return file.Tag.Title == "My Song" && file.Tag.Pictures.Length == 1;
                     }
-                    // The menu's handler (Main.40): the recognition stand-in finds nothing, the
-                    // progress window closes, and the tags the item carries are written again.
-                    h.Call("StartTagging", null, EventArgs.Empty);
-                    Assert.True(TestEnvironment.WaitFor(() =>
-                    {
-                        using (TagLib.File file = ReadMp3(mp3))
-                        {
-                            return file.Tag.Title == "My Song" && file.Tag.Pictures.Length == 1;
-                        }
-                    }, 20000));
-                });
-            }
+                }, 20000));
+            });
         }
 
         [Fact]
         public void TagEditorWritesTheEditedTitleIntoTheMp3()
         {
-            string www = TestEnvironment.NewFolder("www");
-            MakeSongPage(www);
-            string output = TestEnvironment.NewFolder("out");
-            using (var server = new LocalServer(www))
+            WithSongPage((h, url, output) =>
             {
-                MainHarness.Run(h =>
+                DliItem item = DownloadAsMp3(h, url, output);
+                h.List.SelectItem(item);
+                // The tags window shows the item's title. "Auto tags" looks the file up (Main.31
+                // StartTagging; the stand-in finds nothing) and comes back; then the user changes
+                // the title and presses OK.
+                WhenDialogShows(dialog =>
                 {
-                    DliItem item = DownloadAsMp3(h, server.BaseUrl + "song.html", output);
-                    h.List.SelectItem(item);
-                    // The tags window shows the item's title. "Auto tags" looks the file up (Main.31
-                    // StartTagging; the stand-in finds nothing) and comes back; then the user changes
-                    // the title and presses OK.
-                    WhenDialogShows(dialog =>
-                    {
-                        dialog.Controls.OfType<Button>().Single(b => b.Text == "Auto tags").PerformClick();
-                        dialog.Controls.OfType<TextBox>().Single(b => b.Text == "My Song").Text = "Edited title";
-                        ((Button)dialog.AcceptButton).PerformClick();
-                    });
-                    h.Call("OnConvertClicked", null, EventArgs.Empty);
-                    string mp3 = FindMp3(output);
-                    Assert.True(TestEnvironment.WaitFor(() =>
-                    {
-                        using (TagLib.File file = ReadMp3(mp3))
-                        {
-                            return file.Tag.Title == "Edited title";
-                        }
-                    }, 20000));
+                    dialog.Controls.OfType<Button>().Single(b => b.Text == "Auto tags").PerformClick();
+                    dialog.Controls.OfType<TextBox>().Single(b => b.Text == "My Song").Text = "Edited title";
+                    ((Button)dialog.AcceptButton).PerformClick();
                 });
-            }
+                h.Call("OnConvertClicked", null, EventArgs.Empty);
+                string mp3 = FindMp3(output);
+                Assert.True(TestEnvironment.WaitFor(() =>
+                {
+                    using (TagLib.File file = ReadMp3(mp3))
+                    {
+                        return file.Tag.Title == "Edited title";
+                    }
+                }, 20000));
+            });
         }
 
         [Fact]
         public void GetTagsMenuClosesItsWindowWhenNoFileIsLeftToScan()
         {
-            string www = TestEnvironment.NewFolder("www");
-            MakeSongPage(www);
-            string output = TestEnvironment.NewFolder("out");
-            using (var server = new LocalServer(www))
+            WithSongPage((h, url, output) =>
             {
-                MainHarness.Run(h =>
+                DownloadAsMp3(h, url, output);
+                // The finished file was moved away: the worker skips it and ends before the
+                // progress window has shown; the window must close all the same.
+                foreach (string file in Directory.GetFiles(output))
                 {
-                    DownloadAsMp3(h, server.BaseUrl + "song.html", output);
-                    // The finished file was moved away: the worker skips it and ends before the
-                    // progress window has shown; the window must close all the same.
-                    foreach (string file in Directory.GetFiles(output))
-                    {
-                        File.Delete(file);
-                    }
-                    DateTime start = DateTime.Now;
-                    h.Call("StartTagging", null, EventArgs.Empty);
-                    Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(10));
-                });
-            }
+                    File.Delete(file);
+                }
+                DateTime start = DateTime.Now;
+                h.Call("StartTagging", null, EventArgs.Empty);
+                Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(10));
+            });
         }
 
         [Fact]
         public void M3uPlaylistListsTheConvertedFiles()
         {
-            string www = TestEnvironment.NewFolder("www");
-            MakeSongPage(www);
-            string output = TestEnvironment.NewFolder("out");
-            using (var server = new LocalServer(www))
+            WithSongPage((h, url, output) =>
             {
-                MainHarness.Run(h =>
-                {
-                    h.Settings.set(Defs.PN.CreateM3UPlaylist.ToString(), true);
-                    DownloadAsMp3(h, server.BaseUrl + "song.html", output);
-                    Assert.True(TestEnvironment.WaitFor(() => Directory.GetFiles(output, "*.m3u").Length > 0, 20000), "no playlist");
-                });
-            }
-            string playlist = Assert.Single(Directory.GetFiles(output, "*.m3u"));
-            string[] entries = File.ReadAllLines(playlist).Where(l => l.Length > 0 && !l.StartsWith("#")).ToArray();
-            // The original download is deleted after conversion: the playlist lists the MP3.
-            Assert.Equal(new[] { FindMp3(output) }, entries.Select(e => Path.Combine(output, e)).ToArray());
+                h.Settings.set(Defs.PN.CreateM3UPlaylist.ToString(), true);
+                DownloadAsMp3(h, url, output);
+                Assert.True(TestEnvironment.WaitFor(() => Directory.GetFiles(output, "*.m3u").Length > 0, 20000), "no playlist");
+                string playlist = Assert.Single(Directory.GetFiles(output, "*.m3u"));
+                string[] entries = File.ReadAllLines(playlist).Where(l => l.Length > 0 && !l.StartsWith("#")).ToArray();
+                // The original download is deleted after conversion: the playlist lists the MP3.
+                Assert.Equal(new[] { FindMp3(output) }, entries.Select(e => Path.Combine(output, e)).ToArray());
+            });
         }
 
         [Fact]
