@@ -69,6 +69,15 @@ namespace FreeAllDownload.Tests
             h.Field<ToolStripMenuItem>(menuItem).PerformClick();
         }
 
+        /// <summary>Opens the history window from its menu item and returns it.</summary>
+        private static HistoryForm OpenHistory(MainHarness h)
+        {
+            Func<bool> ran = WhenOpen<HistoryForm>(f => { });
+            OpenFromMenu(h, "smumGnY00k");
+            Assert.True(TestEnvironment.WaitFor(ran, 10000), "the history window did not open");
+            return Application.OpenForms.OfType<HistoryForm>().Single(f => f.Visible);
+        }
+
         private static DliItem Download(MainHarness h, string url)
         {
             h.Paste(url);
@@ -206,10 +215,7 @@ namespace FreeAllDownload.Tests
                     TestEnvironment.WaitFor(() => false, 1100);
                     Download(h, server.BaseUrl + "second.mp4");
 
-                    Func<bool> ran = WhenOpen<HistoryForm>(f => { });
-                    OpenFromMenu(h, "smumGnY00k");
-                    Assert.True(TestEnvironment.WaitFor(ran, 10000), "the history window did not open");
-                    HistoryForm history = Application.OpenForms.OfType<HistoryForm>().Single(f => f.Visible);
+                    HistoryForm history = OpenHistory(h);
                     Dl2View view = Get<Dl2View>(history, "dl2View");
                     Assert.Equal(new[] { "second.mp4", "first.mp4" }, view.Items.ToArray().Select(i => Path.GetFileName(i.Url)));
 
@@ -237,10 +243,7 @@ namespace FreeAllDownload.Tests
                     Download(h, server.BaseUrl + "b.mp4");
                     foreach (string name in new[] { "a.mp4", "b.mp4" })
                     {
-                        Func<bool> ran = WhenOpen<HistoryForm>(f => { });
-                        OpenFromMenu(h, "smumGnY00k");
-                        Assert.True(TestEnvironment.WaitFor(ran, 10000), "the history window did not open");
-                        HistoryForm history = Application.OpenForms.OfType<HistoryForm>().Single(f => f.Visible);
+                        HistoryForm history = OpenHistory(h);
                         Dl2View view = Get<Dl2View>(history, "dl2View");
                         view.SelectItem(view.Items.ToArray().Single(i => i.Url.EndsWith(name)));
                         Get<ToolStripMenuItem>(history, "removeMenuItem").PerformClick();
@@ -265,10 +268,7 @@ namespace FreeAllDownload.Tests
                 {
                     h.Settings.set(Defs.PN.OutputFolder.ToString(), TestEnvironment.NewFolder("out"));
                     Download(h, server.BaseUrl + "old.mp4");
-                    Func<bool> ran = WhenOpen<HistoryForm>(f => { });
-                    OpenFromMenu(h, "smumGnY00k");
-                    Assert.True(TestEnvironment.WaitFor(ran, 10000), "the history window did not open");
-                    HistoryForm history = Application.OpenForms.OfType<HistoryForm>().Single(f => f.Visible);
+                    HistoryForm history = OpenHistory(h);
                     Get<ToolStripMenuItem>(history, "clearMenuItem").PerformClick();
                     Assert.Empty(Get<Dl2View>(history, "dl2View").Items.ToArray());
                     history.Close();
@@ -284,6 +284,59 @@ namespace FreeAllDownload.Tests
                     HistoryForm history = Application.OpenForms.OfType<HistoryForm>().SingleOrDefault(f => f.Visible);
                     Assert.True(history == null || Get<Dl2View>(history, "dl2View").Items.Count == 0, "the cleared history came back");
                 }, data);
+            }
+        }
+
+        [Fact]
+        public void HistoryOlderThanTheClearPeriodIsClearedAtTheStart()
+        {
+            string www = TestEnvironment.NewFolder("www");
+            TestEnvironment.MakeMedia(www, "old.mp4");
+            string data = TestEnvironment.NewFolder("data");
+            using (var server = new LocalServer(www))
+            {
+                MainHarness.Run(h =>
+                {
+                    h.Settings.set(Defs.PN.OutputFolder.ToString(), TestEnvironment.NewFolder("out"));
+                    Download(h, server.BaseUrl + "old.mp4");
+                    // The history was last cleared eight days ago; the chosen period is seven days.
+                    h.Settings.set(Main.PropertyNames.ClearHistoryIndex.ToString(), 1);
+                    h.Settings.set(Main.PropertyNames.LastClearHistoryTme.ToString(), DateTime.Now.AddDays(-8).Ticks);
+                }, data);
+
+                MainHarness.Run(h =>
+                {
+                    var store = h.Field<DownloadCore.DownloadQueueStore>("connectionInfo");
+                    h.Call("StopProcessing", store);
+                    Assert.Empty(store.LoadedItems);
+                    Assert.Empty(h.List.Items.ToArray());
+                    Timer timer = h.Field<Timer>("historyTimer");
+                    Assert.True(timer.Enabled, "the history timer is not running");
+                    Assert.InRange(timer.Interval, 7 * 86400000 - 600000, 7 * 86400000);
+                }, data);
+            }
+        }
+
+        [Fact]
+        public void HistorySearchShowsOnlyTheMatchingTitles()
+        {
+            string www = TestEnvironment.NewFolder("www");
+            TestEnvironment.MakeMedia(www, "first.mp4");
+            TestEnvironment.MakeMedia(www, "second.mp4");
+            using (var server = new LocalServer(www))
+            {
+                MainHarness.Run(h =>
+                {
+                    h.Settings.set(Defs.PN.OutputFolder.ToString(), TestEnvironment.NewFolder("out"));
+                    Download(h, server.BaseUrl + "first.mp4");
+                    Download(h, server.BaseUrl + "second.mp4");
+                    HistoryForm history = OpenHistory(h);
+                    Dl2View view = Get<Dl2View>(history, "dl2View");
+                    Assert.Equal(2, view.Items.Count);
+                    Get<SearchTextBox>(history, "searchTextBox").Text = "SEC";
+                    Assert.Equal(new[] { "second.mp4" }, view.Items.ToArray().Select(i => Path.GetFileName(i.Url)));
+                    history.Close();
+                });
             }
         }
 

@@ -34,6 +34,17 @@ namespace FreeAllDownload.Tests
             return (T)form.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
+        /// <summary>Pastes the playlist URL and waits until its row and all its entries are ready.</summary>
+        private static DliItem PasteAndDetect(MainHarness h, string url)
+        {
+            h.Paste(url);
+            DliItem playlist = h.WaitForItem(i => i.IsMultiItem && i.State == DliItem.ItemState.Ready, 30000);
+            Assert.True(playlist != null, "no playlist row: " + string.Join(", ", h.List.Items.Select(i => i.Url + " " + i.State)));
+            DliItemInfo info = (DliItemInfo)playlist.UserData;
+            Assert.True(TestEnvironment.WaitFor(() => info.ItemsReadyToDownload && info.SubItems.All(s => s.State == DliItem.ItemState.Ready && ((DliItemInfo)s.UserData).StreamDefs != null), 30000), "entries not detected");
+            return playlist;
+        }
+
         [Fact]
         public void PastedPlaylistPageListsThreeEntriesAndDownloadsTheTwoChecked()
         {
@@ -44,12 +55,8 @@ namespace FreeAllDownload.Tests
                 MainHarness.Run(h =>
                 {
                     h.Settings.set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), output);
-                    h.Paste(server.BaseUrl + "list.html");
-                    DliItem playlist = h.WaitForItem(i => i.IsMultiItem && i.State == DliItem.ItemState.Ready, 30000);
-                    Assert.True(playlist != null, "no playlist row: " + string.Join(", ", h.List.Items.Select(i => i.Url + " " + i.State)));
-                    DliItemInfo info = (DliItemInfo)playlist.UserData;
+                    DliItem playlist = PasteAndDetect(h, server.BaseUrl + "list.html");
                     Assert.Equal(3, playlist.VideoCount);
-                    Assert.True(TestEnvironment.WaitFor(() => info.ItemsReadyToDownload && info.SubItems.All(s => s.State == DliItem.ItemState.Ready && ((DliItemInfo)s.UserData).StreamDefs != null), 30000), "entries not detected");
 
                     // The user opens the playlist window, unticks the third entry and presses OK.
                     int shownEntries = -1;
@@ -158,6 +165,89 @@ namespace FreeAllDownload.Tests
                     Assert.Equal(1, next.VideoCount);
                 });
             }
+        }
+
+        [Fact]
+        public void EntryUntickedWhileDownloadingIsPausedAndResumedWhenKept()
+        {
+            string www = ServePlaylistPage();
+            using (var server = new LocalServer(www))
+            {
+                MainHarness.Run(h =>
+                {
+                    h.Settings.set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), TestEnvironment.NewFolder("out"));
+                    DliItem playlist = PasteAndDetect(h, server.BaseUrl + "list.html");
+                    server.BytesPerSecond = 15000;
+                    h.Call("ProcessDownloads", playlist);
+
+                    // In the playlist window the user unticks the entry being downloaded: it is
+                    // paused while the program asks, and "No" (the question closed) resumes it.
+                    DliItem entry = null;
+                    bool pausedWhileAsked = false;
+                    using (new DialogCatcher(h.Main, null, (form, n) =>
+                    {
+                        if (form is PlaylistForm)
+                            return false;
+                        pausedWhileAsked = entry.State == DliItem.ItemState.Paused;
+                        return true;
+                    }))
+                    {
+                        Timer timer = new Timer { Interval = 200 };
+                        timer.Tick += (s, e) =>
+                        {
+                            PlaylistForm form = Application.OpenForms.OfType<PlaylistForm>().FirstOrDefault(f => f.Visible);
+                            ListViewItem row = form == null ? null : ((ListView)Get<Dl2View>(form, "downloadView").Controls[0]).Items
+                                .Cast<ListViewItem>().FirstOrDefault(r => ((DliItem)r.Tag).State == DliItem.ItemState.Downloading);
+                            if (row == null)
+                                return;
+                            timer.Stop();
+                            entry = (DliItem)row.Tag;
+                            row.Checked = false;
+                            Get<Button>(form, "browseButton").PerformClick();
+                        };
+                        timer.Start();
+                        h.Call("ShowDownloadOptions", playlist);
+                        timer.Dispose();
+                    }
+                    Assert.True(entry != null, "no entry was downloading");
+                    Assert.True(pausedWhileAsked, "the entry was not paused while the program asked");
+                    Assert.True(entry.Checked);
+                    Assert.True(TestEnvironment.WaitFor(() => entry.State == DliItem.ItemState.Completed, 60000), "entry not completed: " + entry.State);
+                    string file = ((DliItemInfo)entry.UserData).OutputFileNameAfterDownloading;
+                    Assert.Equal(TestEnvironment.MediaDigest(Path.Combine(www, Path.GetFileName(entry.Url))), TestEnvironment.MediaDigest(file));
+                });
+            }
+        }
+
+        [Fact]
+        public void RenamedPlaylistDownloadsIntoTheFolderOfItsNewTitle()
+        {
+            string www = ServePlaylistPage();
+            string output = TestEnvironment.NewFolder("out");
+            using (var server = new LocalServer(www))
+            {
+                MainHarness.Run(h =>
+                {
+                    h.Settings.set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), output);
+                    h.Settings.set(FreeAllDownload.Main.PropertyNames.CreateFolderForPlaylist.ToString(), true);
+                    DliItem playlist = PasteAndDetect(h, server.BaseUrl + "list.html");
+                    h.List.SelectItem(playlist);
+                    // The list menu's rename asks for the new title.
+                    using (new DialogCatcher(h.Main, null, (form, n) =>
+                    {
+                        form.Controls.OfType<TextBox>().Single().Text = "Renamed";
+                        ((Button)form.AcceptButton).PerformClick();
+                        return false;
+                    }))
+                    {
+                        h.Call("OnEditTitleClick", null, System.EventArgs.Empty);
+                    }
+                    Assert.Equal("Renamed", playlist.Title);
+                    h.Call("ProcessDownloads", playlist);
+                    Assert.True(h.WaitForItem(i => i == playlist && i.State == DliItem.ItemState.Completed, 60000) != null, "playlist not completed: " + playlist.State);
+                });
+            }
+            Assert.Equal(3, Directory.GetFiles(Path.Combine(output, "Renamed")).Length);
         }
     }
 }

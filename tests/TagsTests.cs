@@ -179,6 +179,56 @@ namespace FreeAllDownload.Tests
         }
 
         [Fact]
+        public void AutoCompletedTagsAreWrittenAndTheOriginalIsRemoved()
+        {
+            WithSongPage((h, url, output) =>
+            {
+                h.Settings.set(Defs.PN.AutoCompleteTags.ToString(), true);
+                DownloadAsMp3(h, url, output);
+                // Left: the MP3 and the page's cover saved beside it.
+                Assert.True(TestEnvironment.WaitFor(() => Directory.GetFiles(output).Length == 2, 20000), "the original download was not removed");
+                using (TagLib.File file = ReadMp3(FindMp3(output)))
+                {
+                    Assert.Equal("My Song", file.Tag.Title);
+                }
+            });
+        }
+
+        [Fact]
+        public void CoverLeftOutInTheTagEditorIsLeftOutOfTheNextDownload()
+        {
+            string www = TestEnvironment.NewFolder("www");
+            MakeSongPage(www);
+            string output = TestEnvironment.NewFolder("out");
+            // The same page again from a second address.
+            using (var server = new LocalServer(www))
+            using (var other = new LocalServer(www))
+            {
+                MainHarness.Run(h =>
+                {
+                    h.List.SelectItem(DownloadAsMp3(h, server.BaseUrl + "song.html", output));
+                    WhenDialogShows(dialog =>
+                    {
+                        dialog.Controls.OfType<CheckBox>().Single(c => c.Text == "Attach picture").Checked = false;
+                        ((Button)dialog.AcceptButton).PerformClick();
+                    });
+                    h.Call("OnConvertClicked", null, EventArgs.Empty);
+
+                    h.Paste(other.BaseUrl + "song.html");
+                    DliItem next = h.WaitForItem(i => i.Url.StartsWith(other.BaseUrl) && i.State == DliItem.ItemState.Ready, 20000);
+                    Assert.NotNull(next);
+                    h.Call("ProcessDownloads", next);
+                    Assert.NotNull(h.WaitForItem(i => i == next && i.State == DliItem.ItemState.Completed, 60000));
+                    using (TagLib.File file = ReadMp3(((DliItemInfo)next.UserData).OutputFileNameAfterConversion))
+                    {
+                        Assert.Equal("My Song", file.Tag.Title);
+                        Assert.Empty(file.Tag.Pictures);
+                    }
+                });
+            }
+        }
+
+        [Fact]
         public void GetTagsMenuClosesItsWindowWhenNoFileIsLeftToScan()
         {
             WithSongPage((h, url, output) =>

@@ -566,6 +566,7 @@ namespace FreeAllDownload
             resources.ApplyResources(this.searchTextBox, StringTable.StringTable.GetString(70928));
             this.searchTextBox.BackColor = Color.White;
             this.searchTextBox.Name = StringTable.StringTable.GetString(70950);
+            this.searchTextBox.TextChanged += new EventHandler(this.SearchTextBox_TextChanged);
 
             resources.ApplyResources(this, StringTable.StringTable.GetString(70972));
             base.AutoScaleMode = AutoScaleMode.None;

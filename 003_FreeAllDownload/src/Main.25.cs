@@ -115,6 +115,7 @@ namespace FreeAllDownload
             appExtender.DoAction(Defs.ACT.OnShown, this, null, null, null);
 
             ApplyCommandLineOptions();
+            ApplyHistoryInterval();
 
             // The account prompt appears only on the first run after installation and only when
             // the edition needs an account; the options form then opens on the Accounts tab.

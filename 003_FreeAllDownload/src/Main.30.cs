@@ -47,6 +47,8 @@ namespace FreeAllDownload
 
                 playlistForm.RedownloadActionClick += new VoidStringDelegate(this.OnRedownloadClick);
                 playlistForm.CancelActionClick += new TaskActionClickDelegate(this.OnCancelClick);
+                playlistForm.PauseActionClick += new TaskActionClickDelegate(this.PauseDownloadingItem);
+                playlistForm.ResumeActionClick += new TaskActionClickDelegate(this.ResumeDownloadingItem);
                 playlistForm.LearnMoreActionClick += new TaskActionClickDelegate(this.OnLearnMoreClick);
                 playlistForm.TagsButtonClick += new TagsClickDelegate(this.OnTagsButtonClick);
                 playlistForm.showAllFormatsClick += new TaskActionClickDelegate(this.OnShowAllFormatsClick);

@@ -132,7 +132,7 @@ namespace FreeAllDownload {
 			int index = 0;
 			// This requires infos to be non-empty, since the artwork flag is read from the first
 			// entry only.
-			GetProvider().set(PropertyNames.AddArtWork.ToString(), infos[0].AttachPicture);
+			GetProvider().set(AlnoZa.AppFxApi.Defs.PN.AddArtwork.ToString(), infos[0].AttachPicture);
 			{
 				foreach(DliItem value in downloadList.SelectedItems) {
 					if(value.IsMultiItem) {

@@ -232,7 +232,8 @@ namespace FreeAllDownload
             ClearHistory();
         }
         /// <summary>
-        /// Reads the clear-history period index and sets the history timer's interval from it.
+        /// Reads the clear-history period index, sets the history timer's interval from it and
+        /// starts the timer.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)] private void ApplyHistoryInterval()
         {
@@ -251,9 +252,17 @@ namespace FreeAllDownload
                     break;
             }
             // Period index 0 is one day, 1 (also the default when unset) is seven days, anything
-            // else twenty days. The long product is narrowed to the timer's int interval, so the
-            // period must stay within int milliseconds.
+            // else twenty days. The period counts from the last clear; one that has already passed
+            // clears now (ClearHistory applies the interval again from then). The rest is narrowed
+            // to the timer's int interval, so the period must stay within int milliseconds.
+            interval -= (GetCurrentTime().Ticks - GetProvider().get<long>(nameof(PropertyNames.LastClearHistoryTme), GetCurrentTime().Ticks)) / TimeSpan.TicksPerMillisecond;
+            if (interval <= 0)
+            {
+                ClearHistory();
+                return;
+            }
             historyTimer.Interval = (int)interval;
+            historyTimer.Start();
         }
     }
 }

@@ -433,6 +433,7 @@ namespace FreeAllDownload
             pendingData = new object();
             cachedItems = new object();
             cachedState = new object();
+            cachedResult = new object();
             stopEvent = new ManualResetEvent(false);
             resumeEvent = new ManualResetEvent(false);
             pendingItems = new List<DliItem>();
@@ -442,6 +443,7 @@ namespace FreeAllDownload
             currentState = new SettingsStore();
             proxyConfig = new StreamComparer();
             InitializeComponent();
+            autoSaveTimer.Tick += new EventHandler(OnIdleTimerTick);
         }
     }
 }

@@ -106,7 +106,7 @@ namespace FreeAllDownload
 			case ListItemActionType.StartButtonClicked:
 				if (DownloadUtilities.TryGetItemInfo(e.Item, out info))
 				{
-					if (ItemCancelAction != null) ItemCancelAction.Invoke(currentItem, info.Id);
+					ItemCancelAction.Invoke(currentItem, info.Id);
 				}
 				break;
 			case ListItemActionType.PlayButtonClicked:

@@ -426,6 +426,13 @@ namespace AlnoZa.AppFx
             {
                 GetProvider().set(name.ToString(), Regedit.ReadString(false, key, name.ToString(), GetProvider().getString(name.ToString())));
             }
+            // The system's proxy for a web address (under Mono: http_proxy); none when that
+            // address bypasses it. The address is only asked about, never opened.
+            Uri web = new Uri("http://www.example.com/");
+            IWebProxy system = WebRequest.GetSystemWebProxy();
+            Uri proxy = system.IsBypassed(web) ? null : system.GetProxy(web);
+            GetProvider().set(Defs.PN.SystemProxyAddress.ToString(), proxy != null ? proxy.Host : "");
+            GetProvider().set(Defs.PN.SystemProxyPort.ToString(), proxy != null ? proxy.Port.ToString() : "");
         }
 
         /// <summary>

@@ -193,6 +193,8 @@ namespace AlnoZa.Controls
                 {
                     ListViewItem row = new ListViewItem(new string[4]);
                     row.Tag = item;
+                    item.TitleEdited -= OnItemTitleEdited;
+                    item.TitleEdited += OnItemTitleEdited;
                     view.Items.Add(row);
                     row.Selected = selected.Contains(item);
                 }
@@ -298,6 +300,15 @@ namespace AlnoZa.Controls
             if (RowAction != null)
             {
                 RowAction(this, new RowActionEventArgs(actionType, item, param));
+            }
+        }
+
+        /// <summary>A row's title edited by the user is raised as TitleChanged while the item is listed here.</summary>
+        private void OnItemTitleEdited(object sender, EventArgs e)
+        {
+            if (Items.Contains((DliItem)sender))
+            {
+                RaiseRowAction(ListItemActionType.TitleChanged, (DliItem)sender, null);
             }
         }
 

@@ -60,6 +60,9 @@ namespace AlnoZa.Utils
             get { return Kind == ItemKind.Playlist; }
         }
 
+        /// <summary>Raised after the user gave the item a new title; the lists showing it pass it on.</summary>
+        public event EventHandler TitleEdited;
+
         /// <summary>Lets the user type a new title for the row.</summary>
         public void EditTitle()
         {
@@ -67,6 +70,10 @@ namespace AlnoZa.Utils
             if (!string.IsNullOrEmpty(title))
             {
                 Title = title;
+                if (TitleEdited != null)
+                {
+                    TitleEdited(this, EventArgs.Empty);
+                }
             }
         }
 

@@ -59,7 +59,7 @@ namespace AlnoZa.Utils
         private static readonly Regex SourceRx = new Regex(@"<source\b([^>]*)>", RegexOptions.IgnoreCase);
         private static readonly Regex LinkRx = new Regex(@"<a\b([^>]*)>", RegexOptions.IgnoreCase);
         private static readonly Regex EmbedRx = new Regex(@"<(?:iframe|embed)\b([^>]*)>", RegexOptions.IgnoreCase);
-        private static readonly Regex UrlInTextRx = new Regex(@"(?:https?://|www\.)[^\s""'<>]+", RegexOptions.IgnoreCase);
+        private static readonly Regex UrlInTextRx = new Regex(@"(?:https?://|www\.|file:)[^\s""'<>]+", RegexOptions.IgnoreCase);
 
         /// <summary>One running, paused, finished or failed download.</summary>
         private class Transfer
@@ -383,7 +383,7 @@ namespace AlnoZa.Utils
             }
         }
 
-        /// <summary>Writes the http(s) and www. addresses found in text, split on the separator Main.ParseUrls splits on.</summary>
+        /// <summary>Writes the http(s), www. and file: addresses found in text, split on the separator Main.ParseUrls splits on.</summary>
         public static void parseUrlsFromText(string text, StringBuilder outText, uint cap)
         {
             List<string> found = new List<string>();
