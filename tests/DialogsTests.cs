@@ -200,144 +200,127 @@ namespace FreeAllDownload.Tests
             });
         }
 
-        [Fact]
-        public void HistoryListsCompletedDownloadsNewestFirstAndRedownloadAddsAgain()
+        /// <summary>
+        /// Serves the clips and, in a shown main window (in dataFolder when given), downloads them
+        /// in turn, a second apart, into a new output folder; then runs body.
+        /// </summary>
+        private static void AfterDownloads(string[] clips, Action<MainHarness> body, string dataFolder = null)
         {
             string www = TestEnvironment.NewFolder("www");
-            TestEnvironment.MakeMedia(www, "first.mp4");
-            TestEnvironment.MakeMedia(www, "second.mp4");
+            foreach (string clip in clips)
+            {
+                TestEnvironment.MakeMedia(www, clip);
+            }
             using (var server = new LocalServer(www))
             {
                 MainHarness.Run(h =>
                 {
                     h.Settings.set(Defs.PN.OutputFolder.ToString(), TestEnvironment.NewFolder("out"));
-                    Download(h, server.BaseUrl + "first.mp4");
-                    TestEnvironment.WaitFor(() => false, 1100);
-                    Download(h, server.BaseUrl + "second.mp4");
-
-                    HistoryForm history = OpenHistory(h);
-                    Dl2View view = Get<Dl2View>(history, "dl2View");
-                    Assert.Equal(new[] { "second.mp4", "first.mp4" }, view.Items.ToArray().Select(i => Path.GetFileName(i.Url)));
-
-                    view.SelectItem(view.Items[1]);
-                    Get<ToolStripMenuItem>(history, "redownloadMenuItem").PerformClick();
-                    Assert.NotNull(h.WaitForItem(i => i.Url.EndsWith("first.mp4") && i.State != DliItem.ItemState.Completed, 10000));
-                    Assert.Equal(3, h.List.Items.Count);
-                    history.Close();
-                });
+                    for (int i = 0; i < clips.Length; i++)
+                    {
+                        TestEnvironment.WaitFor(() => false, i == 0 ? 0 : 1100);
+                        Download(h, server.BaseUrl + clips[i]);
+                    }
+                    body(h);
+                }, dataFolder);
             }
+        }
+
+        [Fact]
+        public void HistoryListsCompletedDownloadsNewestFirstAndRedownloadAddsAgain()
+        {
+            AfterDownloads(new[] { "first.mp4", "second.mp4" }, h =>
+            {
+                HistoryForm history = OpenHistory(h);
+                Dl2View view = Get<Dl2View>(history, "dl2View");
+                Assert.Equal(new[] { "second.mp4", "first.mp4" }, view.Items.ToArray().Select(i => Path.GetFileName(i.Url)));
+
+                view.SelectItem(view.Items[1]);
+                Get<ToolStripMenuItem>(history, "redownloadMenuItem").PerformClick();
+                Assert.NotNull(h.WaitForItem(i => i.Url.EndsWith("first.mp4") && i.State != DliItem.ItemState.Completed, 10000));
+                Assert.Equal(3, h.List.Items.Count);
+                history.Close();
+            });
         }
 
         [Fact]
         public void ItemRemovedInHistoryLeavesTheListOnEveryClose()
         {
-            string www = TestEnvironment.NewFolder("www");
-            TestEnvironment.MakeMedia(www, "a.mp4");
-            TestEnvironment.MakeMedia(www, "b.mp4");
-            using (var server = new LocalServer(www))
+            AfterDownloads(new[] { "a.mp4", "b.mp4" }, h =>
             {
-                MainHarness.Run(h =>
+                foreach (string name in new[] { "a.mp4", "b.mp4" })
                 {
-                    h.Settings.set(Defs.PN.OutputFolder.ToString(), TestEnvironment.NewFolder("out"));
-                    Download(h, server.BaseUrl + "a.mp4");
-                    Download(h, server.BaseUrl + "b.mp4");
-                    foreach (string name in new[] { "a.mp4", "b.mp4" })
-                    {
-                        HistoryForm history = OpenHistory(h);
-                        Dl2View view = Get<Dl2View>(history, "dl2View");
-                        view.SelectItem(view.Items.ToArray().Single(i => i.Url.EndsWith(name)));
-                        Get<ToolStripMenuItem>(history, "removeMenuItem").PerformClick();
-                        history.Close();
-                        Assert.False(history.IsDisposed, "the history window was disposed on close");
-                        Assert.DoesNotContain(h.List.Items.ToArray(), i => i.Url.EndsWith(name));
-                    }
-                    Assert.Empty(h.List.Items.ToArray());
-                });
-            }
+                    HistoryForm history = OpenHistory(h);
+                    Dl2View view = Get<Dl2View>(history, "dl2View");
+                    view.SelectItem(view.Items.ToArray().Single(i => i.Url.EndsWith(name)));
+                    Get<ToolStripMenuItem>(history, "removeMenuItem").PerformClick();
+                    history.Close();
+                    Assert.False(history.IsDisposed, "the history window was disposed on close");
+                    Assert.DoesNotContain(h.List.Items.ToArray(), i => i.Url.EndsWith(name));
+                }
+                Assert.Empty(h.List.Items.ToArray());
+            });
         }
 
         [Fact]
         public void HistoryClearedInItsWindowStaysEmptyAfterARestart()
         {
-            string www = TestEnvironment.NewFolder("www");
-            TestEnvironment.MakeMedia(www, "old.mp4");
             string data = TestEnvironment.NewFolder("data");
-            using (var server = new LocalServer(www))
+            AfterDownloads(new[] { "old.mp4" }, h =>
             {
-                MainHarness.Run(h =>
-                {
-                    h.Settings.set(Defs.PN.OutputFolder.ToString(), TestEnvironment.NewFolder("out"));
-                    Download(h, server.BaseUrl + "old.mp4");
-                    HistoryForm history = OpenHistory(h);
-                    Get<ToolStripMenuItem>(history, "clearMenuItem").PerformClick();
-                    Assert.Empty(Get<Dl2View>(history, "dl2View").Items.ToArray());
-                    history.Close();
-                    Assert.Empty(h.List.Items.ToArray());
-                }, data);
+                HistoryForm history = OpenHistory(h);
+                Get<ToolStripMenuItem>(history, "clearMenuItem").PerformClick();
+                Assert.Empty(Get<Dl2View>(history, "dl2View").Items.ToArray());
+                history.Close();
+                Assert.Empty(h.List.Items.ToArray());
+            }, data);
 
-                MainHarness.Run(h =>
-                {
-                    Assert.Empty(h.List.Items.ToArray());
-                    Func<bool> ran = WhenOpen<HistoryForm>(f => { });
-                    OpenFromMenu(h, "smumGnY00k");
-                    TestEnvironment.WaitFor(ran, 3000);
-                    HistoryForm history = Application.OpenForms.OfType<HistoryForm>().SingleOrDefault(f => f.Visible);
-                    Assert.True(history == null || Get<Dl2View>(history, "dl2View").Items.Count == 0, "the cleared history came back");
-                }, data);
-            }
+            MainHarness.Run(h =>
+            {
+                Assert.Empty(h.List.Items.ToArray());
+                Func<bool> ran = WhenOpen<HistoryForm>(f => { });
+                OpenFromMenu(h, "smumGnY00k");
+                TestEnvironment.WaitFor(ran, 3000);
+                HistoryForm history = Application.OpenForms.OfType<HistoryForm>().SingleOrDefault(f => f.Visible);
+                Assert.True(history == null || Get<Dl2View>(history, "dl2View").Items.Count == 0, "the cleared history came back");
+            }, data);
         }
 
         [Fact]
         public void HistoryOlderThanTheClearPeriodIsClearedAtTheStart()
         {
-            string www = TestEnvironment.NewFolder("www");
-            TestEnvironment.MakeMedia(www, "old.mp4");
             string data = TestEnvironment.NewFolder("data");
-            using (var server = new LocalServer(www))
+            AfterDownloads(new[] { "old.mp4" }, h =>
             {
-                MainHarness.Run(h =>
-                {
-                    h.Settings.set(Defs.PN.OutputFolder.ToString(), TestEnvironment.NewFolder("out"));
-                    Download(h, server.BaseUrl + "old.mp4");
-                    // The history was last cleared eight days ago; the chosen period is seven days.
-                    h.Settings.set(Main.PropertyNames.ClearHistoryIndex.ToString(), 1);
-                    h.Settings.set(Main.PropertyNames.LastClearHistoryTme.ToString(), DateTime.Now.AddDays(-8).Ticks);
-                }, data);
+                // The history was last cleared eight days ago; the chosen period is seven days.
+                h.Settings.set(Main.PropertyNames.ClearHistoryIndex.ToString(), 1);
+                h.Settings.set(Main.PropertyNames.LastClearHistoryTme.ToString(), DateTime.Now.AddDays(-8).Ticks);
+            }, data);
 
-                MainHarness.Run(h =>
-                {
-                    var store = h.Field<DownloadCore.DownloadQueueStore>("connectionInfo");
-                    h.Call("StopProcessing", store);
-                    Assert.Empty(store.LoadedItems);
-                    Assert.Empty(h.List.Items.ToArray());
-                    Timer timer = h.Field<Timer>("historyTimer");
-                    Assert.True(timer.Enabled, "the history timer is not running");
-                    Assert.InRange(timer.Interval, 7 * 86400000 - 600000, 7 * 86400000);
-                }, data);
-            }
+            MainHarness.Run(h =>
+            {
+                var store = h.Field<DownloadCore.DownloadQueueStore>("connectionInfo");
+                h.Call("StopProcessing", store);
+                Assert.Empty(store.LoadedItems);
+                Assert.Empty(h.List.Items.ToArray());
+                Timer timer = h.Field<Timer>("historyTimer");
+                Assert.True(timer.Enabled, "the history timer is not running");
+                Assert.InRange(timer.Interval, 7 * 86400000 - 600000, 7 * 86400000);
+            }, data);
         }
 
         [Fact]
         public void HistorySearchShowsOnlyTheMatchingTitles()
         {
-            string www = TestEnvironment.NewFolder("www");
-            TestEnvironment.MakeMedia(www, "first.mp4");
-            TestEnvironment.MakeMedia(www, "second.mp4");
-            using (var server = new LocalServer(www))
+            AfterDownloads(new[] { "first.mp4", "second.mp4" }, h =>
             {
-                MainHarness.Run(h =>
-                {
-                    h.Settings.set(Defs.PN.OutputFolder.ToString(), TestEnvironment.NewFolder("out"));
-                    Download(h, server.BaseUrl + "first.mp4");
-                    Download(h, server.BaseUrl + "second.mp4");
-                    HistoryForm history = OpenHistory(h);
-                    Dl2View view = Get<Dl2View>(history, "dl2View");
-                    Assert.Equal(2, view.Items.Count);
-                    Get<SearchTextBox>(history, "searchTextBox").Text = "SEC";
-                    Assert.Equal(new[] { "second.mp4" }, view.Items.ToArray().Select(i => Path.GetFileName(i.Url)));
-                    history.Close();
-                });
-            }
+                HistoryForm history = OpenHistory(h);
+                Dl2View view = Get<Dl2View>(history, "dl2View");
+                Assert.Equal(2, view.Items.Count);
+                Get<SearchTextBox>(history, "searchTextBox").Text = "SEC";
+                Assert.Equal(new[] { "second.mp4" }, view.Items.ToArray().Select(i => Path.GetFileName(i.Url)));
+                history.Close();
+            });
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -45,6 +46,28 @@ namespace FreeAllDownload.Tests
             return playlist;
         }
 
+        /// <summary>
+        /// Opens the playlist's window as the list does (ShowDownloadOptions); once pick finds a
+        /// shown row, act runs on it and OK is pressed.
+        /// </summary>
+        private static void InPlaylistWindow(MainHarness h, DliItem playlist, Func<ListView, ListViewItem> pick, Action<ListViewItem> act)
+        {
+            Timer timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                PlaylistForm form = Application.OpenForms.OfType<PlaylistForm>().FirstOrDefault(f => f.Visible);
+                ListViewItem row = form == null ? null : pick((ListView)Get<Dl2View>(form, "downloadView").Controls[0]);
+                if (row == null)
+                    return;
+                timer.Stop();
+                act(row);
+                Get<Button>(form, "browseButton").PerformClick();
+            };
+            timer.Start();
+            h.Call("ShowDownloadOptions", playlist);
+            timer.Dispose();
+        }
+
         [Fact]
         public void PastedPlaylistPageListsThreeEntriesAndDownloadsTheTwoChecked()
         {
@@ -60,23 +83,11 @@ namespace FreeAllDownload.Tests
 
                     // The user opens the playlist window, unticks the third entry and presses OK.
                     int shownEntries = -1;
-                    Timer timer = new Timer { Interval = 200 };
-                    timer.Tick += (s, e) =>
+                    InPlaylistWindow(h, playlist, rows => rows.Items.Count < 3 ? null : rows.Items[2], row =>
                     {
-                        PlaylistForm form = Application.OpenForms.OfType<PlaylistForm>().FirstOrDefault();
-                        if (form == null || !form.Visible)
-                            return;
-                        ListView rows = (ListView)Get<Dl2View>(form, "downloadView").Controls[0];
-                        if (rows.Items.Count < 3)
-                            return;
-                        timer.Stop();
-                        shownEntries = rows.Items.Count;
-                        rows.Items[2].Checked = false;
-                        Get<Button>(form, "browseButton").PerformClick();
-                    };
-                    timer.Start();
-                    h.Call("ShowDownloadOptions", playlist);
-                    timer.Dispose();
+                        shownEntries = row.ListView.Items.Count;
+                        row.Checked = false;
+                    });
                     Assert.Equal(3, shownEntries);
                     Assert.Equal(2, playlist.CheckedVideoCount);
 
@@ -192,22 +203,11 @@ namespace FreeAllDownload.Tests
                         return true;
                     }))
                     {
-                        Timer timer = new Timer { Interval = 200 };
-                        timer.Tick += (s, e) =>
+                        InPlaylistWindow(h, playlist, rows => rows.Items.Cast<ListViewItem>().FirstOrDefault(r => ((DliItem)r.Tag).State == DliItem.ItemState.Downloading), row =>
                         {
-                            PlaylistForm form = Application.OpenForms.OfType<PlaylistForm>().FirstOrDefault(f => f.Visible);
-                            ListViewItem row = form == null ? null : ((ListView)Get<Dl2View>(form, "downloadView").Controls[0]).Items
-                                .Cast<ListViewItem>().FirstOrDefault(r => ((DliItem)r.Tag).State == DliItem.ItemState.Downloading);
-                            if (row == null)
-                                return;
-                            timer.Stop();
                             entry = (DliItem)row.Tag;
                             row.Checked = false;
-                            Get<Button>(form, "browseButton").PerformClick();
-                        };
-                        timer.Start();
-                        h.Call("ShowDownloadOptions", playlist);
-                        timer.Dispose();
+                        });
                     }
                     Assert.True(entry != null, "no entry was downloading");
                     Assert.True(pausedWhileAsked, "the entry was not paused while the program asked");
