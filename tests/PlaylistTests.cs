@@ -212,9 +212,15 @@ namespace FreeAllDownload.Tests
                     Assert.True(entry != null, "no entry was downloading");
                     Assert.True(pausedWhileAsked, "the entry was not paused while the program asked");
                     Assert.True(entry.Checked);
-                    Assert.True(TestEnvironment.WaitFor(() => entry.State == DliItem.ItemState.Completed, 60000), "entry not completed: " + entry.State);
-                    string file = ((DliItemInfo)entry.UserData).OutputFileNameAfterDownloading;
-                    Assert.Equal(TestEnvironment.MediaDigest(Path.Combine(www, Path.GetFileName(entry.Url))), TestEnvironment.MediaDigest(file));
+                    // The playlist goes on with its other entries, and ends when all have ended.
+                    DliItem[] entries = ((DliItemInfo)playlist.UserData).SubItems.ToArray();
+                    Assert.True(h.WaitForItem(i => i == playlist && i.State == DliItem.ItemState.Completed, 90000) != null,
+                        "playlist " + playlist.State + ", entries " + string.Join(", ", entries.Select(s => s.State)));
+                    foreach (DliItem done in entries)
+                    {
+                        Assert.Equal(DliItem.ItemState.Completed, done.State);
+                        Assert.Equal(TestEnvironment.MediaDigest(Path.Combine(www, Path.GetFileName(done.Url))), TestEnvironment.MediaDigest(((DliItemInfo)done.UserData).OutputFileNameAfterDownloading));
+                    }
                 });
             }
         }

@@ -342,7 +342,8 @@ namespace FreeAllDownload
         /// <summary>
         /// Stops the worker, waits for it to end, drops the paused item from the queue and restarts
         /// for any remaining items. Waiting on queueLock afterwards avoids racing the worker's
-        /// dequeue.
+        /// dequeue. A paused playlist entry's playlist, already taken from the queue, is queued
+        /// again first, so that it goes on with its other entries.
         /// </summary>
         private void PauseWorker(object e)
         {
@@ -350,6 +351,7 @@ namespace FreeAllDownload
             var item = e as AlnoZa.Utils.DliItem;
             if (item != null)
             {
+                QueuedItem playlist = currentSubItem == item ? currentItem : null;
                 stopped = true;
                 stopEvent.Set();
 
@@ -364,6 +366,11 @@ namespace FreeAllDownload
                     if (queued != null && queue.Contains(queued))
                     {
                         queue.Remove(queued);
+                    }
+
+                    if (playlist != null)
+                    {
+                        queue.Insert(0, playlist);
                     }
 
                     if (queue.Count > 0)
@@ -610,6 +617,12 @@ namespace FreeAllDownload
                 if (!currentData.IsMultiItem)
                 {
                     ProcessItem(currentData);
+
+                    // A playlist entry resumed on its own may be the last one its playlist waited for.
+                    if (info.ParentId > 0 && !stopped && !IsDetectMode() && playlistDownloadCompletedEventHandler != null)
+                    {
+                        playlistDownloadCompletedEventHandler(currentTaskId);
+                    }
                 }
                 else
                 {
@@ -700,8 +713,9 @@ namespace FreeAllDownload
         private void ProcessItem(AlnoZa.Utils.DliItem e)
         {
             // Items already completed are skipped, which is what makes the re-download-failed mode
-            // repeat only unfinished work.
-            if (e.State == AlnoZa.Utils.DliItem.ItemState.Completed || stopped)
+            // repeat only unfinished work; a paused item waits for its resume.
+            if (e.State == AlnoZa.Utils.DliItem.ItemState.Completed || stopped
+                || (e.State == AlnoZa.Utils.DliItem.ItemState.Paused && currentItem.DownloadMode != Mode.Resume))
                 return;
 
             log.Debug(StringTable.StringTable.GetString(66624));
@@ -1110,6 +1124,8 @@ namespace FreeAllDownload
 
             info.StartDownloadTime = DateTime.Now;
             log.Debug(StringTable.StringTable.GetString(68506));
+            // Other items may have run since the pause, so the phase is taken from the ids again.
+            state = info.DownloadAudioId > 0 ? State.DownloadVideoSuccessful : State.DetectionSucceeded;
             TrackProgress(e);
 
             // Post-download steps run only if the pause happened in the video phase; a resumed
