@@ -101,6 +101,7 @@ namespace DvdAuthoring
         string m_strResultMessage;
         OnStatusCallback m_statusCallback;
         OnProgressCallback m_progressCallback;
+        bool m_bErrorReported;
 
         protected override void bgw_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -137,6 +138,7 @@ namespace DvdAuthoring
             iprogress.AddProcessString(new ProcessingString(WorkingDirectory, iprogress.GetColor(ProgressColorKind.Info)), false);
             iprogress.AddProcessString(new ProcessingString(CommonData.DVDVideoCreation, iprogress.GetColor(ProgressColorKind.Info), true), false);
 
+            m_bErrorReported = false;
             string tempDirectory = Path.Combine(WorkingDirectory, ResourceStrings.StringLookup.GetString(652));
 
             TDVSAudioStreamOptions audioOptions = default(TDVSAudioStreamOptions);
@@ -205,9 +207,10 @@ namespace DvdAuthoring
                 {
                     // The temporary folder is removed whether the run succeeded, failed or was
                     // cancelled. If creating it failed, tempDirectory now points at
-                    // WorkingDirectory, so this deletes the output folder recursively too. Delete
+                    // WorkingDirectory, and the output folder is kept. Delete
                     // errors are ignored.
-                    Directory.Delete(tempDirectory, true);
+                    if (tempDirectory != WorkingDirectory)
+                        Directory.Delete(tempDirectory, true);
                 }
                 catch (Exception)
                 {
@@ -216,7 +219,7 @@ namespace DvdAuthoring
 
             // A cancelled run returns before the success flag is set, so StartBurner never runs
             // for it.
-            if (cancelled)
+            if (cancelled || m_bErrorReported)
                 return;
 
             m_bStartConversionSuccessful = true;
@@ -231,6 +234,7 @@ namespace DvdAuthoring
             iprogress.RemoveLastProcessString();
             iprogress.AddProcessString(WorkingDirectory);
 
+            m_bErrorReported = true;
             m_bStartConversionSuccessful = false;
             m_strResultMessage = CommonData.ConversionError;
 
