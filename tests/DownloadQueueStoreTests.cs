@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using AlnoZa.Controls;
 using AlnoZa.Utils;
 using DownloadCore;
@@ -41,6 +43,29 @@ namespace FreeAllDownload.Tests
             DliItemInfo info = (DliItemInfo)done.UserData;
             Assert.Equal("/out/http://h/done", info.OutputFileNameAfterDownloading);
             Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), info.DownloadDate);
+        }
+
+        [Fact]
+        public void CompletedDateSavedUnderAnotherCalendarComesBackTheSame()
+        {
+            string data = TestEnvironment.NewFolder("store");
+            var list = new Dl2View.DliItemCollection();
+            list.Add(Item("http://h/done", DliItem.ItemState.Completed));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                new DownloadQueueStore(list, data).SaveState();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            var restored = new DownloadQueueStore(new Dl2View.DliItemCollection(), data);
+            restored.LoadSavedState();
+            restored.LoadQueue();
+            Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), ((DliItemInfo)Assert.Single(restored.LoadedItems).UserData).DownloadDate);
         }
 
         [Fact]

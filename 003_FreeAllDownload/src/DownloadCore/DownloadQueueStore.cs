@@ -1066,7 +1066,7 @@ namespace DownloadCore
 				// The date is written in DateFormat, which ParseDate reads back, for example
 				// "2020-01-02 03:04:05.000000". The culture attribute is written but ignored when
 				// read.
-				writer.WriteAttributeString(DownloadDateAttributeName, info.DownloadDate.ToString(DateFormat));
+				writer.WriteAttributeString(DownloadDateAttributeName, info.DownloadDate.ToString(DateFormat, CultureInfo.InvariantCulture));
 				writer.WriteAttributeString(CultureAttributeName, System.Threading.Thread.CurrentThread.CurrentUICulture.Name);
 			}
 			return true;
