@@ -979,7 +979,8 @@ namespace DownloadHelpers
                 VssHelpers.StreamDef best = inf.StreamDefs[inf.StreamDefs.Count - 1];
                 foreach (VssHelpers.StreamDef fi in inf.StreamDefs)
                 {
-                    if (fi.VideoFormat == AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO && best.Size < fi.Size)
+                    if (fi.VideoFormat == AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO
+                        && (best.VideoFormat != AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO || best.Size < fi.Size))
                         best = fi;
                 }
                 if (best.VideoFormat == AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO)
