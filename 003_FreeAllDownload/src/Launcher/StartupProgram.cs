@@ -84,7 +84,7 @@ if (!createdNew) {
     // Only the first real argument is considered; args[0] is always the executable path.
     if (args.Length > 1) {
 	    String argument = args[1];
-	    if (argument.IndexOf("FindUrlInClipboard") != 0 || argument.IndexOf("TranslateUrlInClipboard") != 0) {
+	    if (argument.IndexOf("FindUrlInClipboard") != 0 && argument.IndexOf("TranslateUrlInClipboard") != 0) {
 		    mainForm.m_sUrlFromTheCommandLine = argument;
 	    }
     }
