@@ -222,6 +222,7 @@ namespace FreeAllDownload
                     string url = item.Url;
                     RemoveItem(item, false);
                     LoadUrlList(url, false, true, false, false, false);
+                    return;
                 }
                 info.LastErrorMessage = message;
             }
