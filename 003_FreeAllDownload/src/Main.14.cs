@@ -127,6 +127,7 @@ namespace FreeAllDownload {
 						catch (Exception ex) {
 							downloadList.Refresh();
 							ErrorHandler.HandleException(ex.Message);
+							continue;
 						}
 						uint urlBufSize = 4000;
 						StringBuilder URLBuf = new StringBuilder((int)urlBufSize);
