@@ -104,7 +104,15 @@ namespace FreeAllDownload
 
 				// Every track reuses the same temporary path, which is why it is deleted at the
 				// end of each pass.
-				client.DownloadFile(url, ccFileName);
+				try
+				{
+					client.DownloadFile(url, ccFileName);
+				}
+				catch (Exception ex)
+				{
+					Log.Debug(url + " " + ex.ToString());
+					continue;
+				}
 
 				string language = "";
 
@@ -226,7 +234,7 @@ namespace FreeAllDownload
 					// FlvConvert_OnStarted later cast that same object back to DliItemInfo.
 					CreateConverter().addTask(items.OutputFileNameAfterDownloading,
 						items.OutputFileNameAfterConversion, items,
-						GetSelectedPreset().AudioFormat == -2, !GetProvider().getBool(PropertyNames.ConversionAfterDownload.ToString()));
+						GetSelectedPreset() != null && GetSelectedPreset().AudioFormat == -2, !GetProvider().getBool(PropertyNames.ConversionAfterDownload.ToString()));
 				}
 				else
 				{
@@ -287,7 +295,7 @@ namespace FreeAllDownload
 
 					CreateConverter().addTask(parentItems.OutputFileNameAfterDownloading,
 						parentItems.OutputFileNameAfterConversion, parentItems,
-						GetSelectedPreset().AudioFormat == -2, !GetProvider().getBool(PropertyNames.ConversionAfterDownload.ToString()));
+						GetSelectedPreset() != null && GetSelectedPreset().AudioFormat == -2, !GetProvider().getBool(PropertyNames.ConversionAfterDownload.ToString()));
 				}
 				else
 				{
@@ -344,6 +352,9 @@ namespace FreeAllDownload
 
 			// Statistics for a multi item are reported for the sub item that just finished, not
 			// for the playlist as a whole.
+			if (lastSubItem == null)
+				return;
+
 			items = lastSubItem.UserData as DliItemInfo;
 
 			if (IsClosing)
