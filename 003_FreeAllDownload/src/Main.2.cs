@@ -244,9 +244,8 @@ namespace FreeAllDownload
             }
             catch
             {
-                // The Documents path is fetched, but defaultOutputFolder keeps the path that could
-                // not be created.
-                GetSpecialFolderPath(Environment.SpecialFolder.Personal);
+                // Falls back to the Documents path when the default folder could not be created.
+                defaultOutputFolder = (string)GetSpecialFolderPath(Environment.SpecialFolder.Personal);
                 Log.Debug("Changed outfolder to MyDocuments");
             }
         }
