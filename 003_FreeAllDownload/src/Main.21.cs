@@ -157,6 +157,7 @@ namespace FreeAllDownload
 		{
 			Log.Debug("Removing of items request has been received");
 
+			bool queuesCleared = null == itemsToRemove;
 			if (null == itemsToRemove)
 			{
 				LogItemInfo("[Queue] Remove all items", null);
@@ -191,11 +192,11 @@ namespace FreeAllDownload
 			if (itemsToRemove.Count > 1 || downloadList.SelectedItems.Contains(itemsToRemove[0]))
 				focusedIdx = downloadList.Items.IndexOf(itemsToRemove[itemsToRemove.Count - 1]);
 
-			// The list is hidden during the loop so the batch removals do not redraw item by item.
+			// The list is hidden during the loop so the removals do not redraw item by item.
 			downloadList.ShowItems(false);
 			foreach (DliItem item in itemsToRemove)
 			{
-				RemoveItem(item, true);
+				RemoveItem(item, queuesCleared);
 			}
 			downloadList.ShowItems(true);
 
