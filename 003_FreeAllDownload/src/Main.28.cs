@@ -66,10 +66,10 @@ namespace FreeAllDownload {
 			TagsFormStateData newTags;
 			if (GetTagsForm().ShowModal(this, convInfos, out newTags, sTags, true)) {
 				AssignConversionInfos(convInfos, newTags);
-				// Conversion runs on a separate thread and receives the live SelectedItems
-				// collection, not a copy.
+				// Conversion runs on a separate thread and receives a copy of the SelectedItems
+				// collection.
 				Thread convThread = new Thread(new ParameterizedThreadStart(ConvertCompletedItems));
-				convThread.Start(downloadList.SelectedItems);
+				convThread.Start(new List<DliItem>(downloadList.SelectedItems));
 			}
 		}
 
