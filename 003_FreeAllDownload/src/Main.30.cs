@@ -305,14 +305,14 @@ namespace FreeAllDownload
                 siteUrl = siteUrl + StringTable.GetString(16416);
             string faqUrl = siteUrl + DvsUrls.FaqErrDldPart;
 
-            // From here on info is read directly; these checks assume TryGetItemInfo succeeded.
-            if (info.LastError == 825)
+            // From here on the error code read above is checked; it stays 1 when the info is missing.
+            if (errorCode == 825)
             {
                 MessageBox.Show(this, StringTable.GetString(16422), GetMessageCaption(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return;
             }
 
-            if (info.LastError == 3000)
+            if (errorCode == 3000)
             {
                 if (MessageBox.Show(this, errorMessage, GetMessageCaption(), MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk) == DialogResult.Yes)
                 {
@@ -323,7 +323,7 @@ namespace FreeAllDownload
                 return;
             }
 
-            if (info.LastError == 3001)
+            if (errorCode == 3001)
             {
                 // Once the user agrees, the item is removed and its address is handed to the poll
                 // timer through Tag while the wait form is shown.
@@ -362,7 +362,7 @@ namespace FreeAllDownload
 
             // Error 2005 always opens the Output tab of the options; 10003 opens it only when the
             // user confirms with OK.
-            if (info.LastError == 2005 || (info.LastError == 10003 && dlgResult == DialogResult.OK))
+            if (errorCode == 2005 || (errorCode == 10003 && dlgResult == DialogResult.OK))
             {
                 GetOptionsForm().SetNecessaryTab(OptionsForm.TabType.Output);
                 LoadSettings(this, null);
