@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
 using System.IO;
+using System.Globalization;
 using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
 using AlnoZa.DialogForms;
@@ -214,10 +215,18 @@ namespace FreeAllDownload
             DateTime dt;
             if(dt_str != null && dt_str.Length > 0)
             {
-                // DateTime.Parse uses the current culture and throws on text it cannot read; only
-                // the year is kept, so "2004-05-01" gives "2004".
-                dt = DateTime.Parse(dt_str);
-                m.Year = dt.Year.ToString();
+                // The date is read with the current culture, then the invariant culture, then as a
+                // bare year; text that cannot be read is ignored. Only the year is kept, so
+                // "2004-05-01" gives "2004".
+                int yr;
+                if(DateTime.TryParse(dt_str, out dt) || DateTime.TryParse(dt_str, CultureInfo.InvariantCulture, DateTimeStyles.None, out dt))
+                {
+                    m.Year = dt.Year.ToString();
+                }
+                else if(int.TryParse(dt_str, NumberStyles.Integer, CultureInfo.InvariantCulture, out yr) && yr > 0)
+                {
+                    m.Year = yr.ToString();
+                }
             }
             string track = e.FindEntry(RockIdEntryIds.TrackNumber.ToString()).GetValue();
             int tr;
