@@ -197,7 +197,7 @@ namespace FreeAllDownload {
 			// CreateFolderForPlaylist setting is on; otherwise the item writes straight into
 			// outputFolder.
 			if(item.IsMultiItem && GetProvider().getBool(PropertyNames.CreateFolderForPlaylist.ToString())) { itemFolder = Path.Combine(outputFolder, subItemFolder); }
-			ResolveOutputFolder(outputFolder);
+			ResolveOutputFolder(itemFolder);
 			itemInfo.OutputFolder = itemFolder;
 			if(!item.IsMultiItem) return;
 
