@@ -144,7 +144,7 @@ namespace FreeAllDownload
 
             exitCode = 0;
             comdl = new StringBuilder();
-            comdl.Append("-UWPSettings");
+            comdl.Append("-UWPSettings ");
             comdl.Append("\"");
             comdl.Append(helperProgram);
             comdl.Append("\" ");
