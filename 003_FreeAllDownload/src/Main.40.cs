@@ -170,7 +170,7 @@ namespace FreeAllDownload
                 // form is created before the thread starts because the worker reports file names
                 // to it and closes it.
                 Thread thread = new Thread(new ParameterizedThreadStart(TagItemsInBackground));
-                thread.Start(items);
+                tagsForm2.Shown += delegate { thread.Start(items); };
                 // The form opens titled with the first item. The Count check above guarantees
                 // there is one.
                 tagsForm2.ShowModal(items[0].Title);
@@ -202,9 +202,7 @@ namespace FreeAllDownload
                     // keep one file's marks out of the next.
                     dictHelper.Clear();
                 }
-                // Closed whether or not it has shown yet: the worker can end before ShowModal
-                // shows the form, which would then wait for ever.
-                if (tagsForm2 != null)
+                if (tagsForm2 != null && tagsForm2.Visible)
                 {
                     tagsForm2.CloseForm();
                 }
