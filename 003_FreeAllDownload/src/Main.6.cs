@@ -206,9 +206,10 @@ namespace FreeAllDownload
 
             switch (m.Msg)
             {
-                // Returning without calling the base handler leaves the message result at zero, so
-                // this window does not process session-end queries itself.
+                // Returning without calling the base handler, with a nonzero result, lets the
+                // session end without this window processing session-end queries itself.
                 case WM_QUERYENDSESSION:
+                    m.Result = (IntPtr)1;
                     return;
                 case WM_GETMINMAXINFO:
                     OnGetMinMaxInfo(m.HWnd, m.LParam);
