@@ -95,6 +95,36 @@ namespace FreeAllDownload.Tests
         }
     
         [Fact]
+        public void ClosingToTheTrayHidesTheWindowAndTheDownloadGoesOn()
+        {
+            string www = TestEnvironment.NewFolder("www");
+            string clip = TestEnvironment.MakeMedia(www, "slow.mp4", "-c:v libx264 -pix_fmt yuv420p -b:v 800k -c:a aac");
+            string output = TestEnvironment.NewFolder("out");
+            using (var server = new LocalServer(www) { BytesPerSecond = 60000 })
+            {
+                MainHarness.Run(h =>
+                {
+                    h.Settings.set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), output);
+                    h.Paste(server.BaseUrl + "slow.mp4");
+                    DliItem item = h.WaitForItem(i => i.State == DliItem.ItemState.Ready, 20000);
+                    Assert.True(item != null, "not ready: " + h.List.Items[0].State);
+                    h.Call("ProcessDownloads", item);
+                    Assert.True(h.WaitForItem(i => i.State == DliItem.ItemState.Downloading && i.Progress > 0, 20000) != null, "not downloading: " + item.State);
+                    // The minimize-to-tray option, as Init reads it from MinimizeToSystemTray.
+                    var tray = typeof(Main).GetField("MinimizeToTray", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    tray.SetValue(h.Main, true);
+                    h.Main.Close();
+                    Assert.False(h.Main.Visible);
+                    bool completed = h.WaitForItem(i => i.State == DliItem.ItemState.Completed, 60000) != null;
+                    tray.SetValue(h.Main, false);
+                    Assert.True(completed, "not completed: " + item.State);
+                });
+            }
+            string file = Assert.Single(Directory.GetFiles(output));
+            Assert.Equal(TestEnvironment.MediaDigest(clip), TestEnvironment.MediaDigest(file));
+        }
+
+        [Fact]
         public void UrlFileOnTheCommandLineDownloadsEachUrl()
         {
             string www = TestEnvironment.NewFolder("www");

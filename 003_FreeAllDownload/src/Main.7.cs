@@ -37,12 +37,13 @@ namespace FreeAllDownload
                 e.Cancel = true;
                 return;
             }
-            // Execution continues after this block, so the steps below run even when the form is
-            // only hidden.
+            // Execution returns from this block, so the steps below run only when the form really
+            // closes.
             if (MinimizeToTray)
             {
                 e.Cancel = true;
                 Hide();
+                return;
             }
             hideTimer.Stop();
             Cursor = Cursors.WaitCursor;
