@@ -113,10 +113,11 @@ namespace FreeAllDownload
                     // earlier in this call.
                     isLoaded = LoadPresets();		// just better to avoid such code...
                 }
-
-                // This overwrites the result of the recursive call, so a recovered load still
-                // reports false.
-                isLoaded = false;
+                else
+                {
+                    // Without a recovery attempt the load is reported as failed.
+                    isLoaded = false;
+                }
             }
 
             sFileNameRes = propman[defs.PN.AppPath.ToString()] + Path.GetFileNameWithoutExtension( GetProfileXmlFileName() ) + StringTable.Get( 4808 );
