@@ -105,6 +105,8 @@ namespace FreeAllDownload
 				}
 				// Each row also saves whether that name part is included; parts not listed in the
 				// switch save no flag.
+				if (li.Tag == null)
+					continue;
 				NamePart part = (NamePart)li.Tag;
 				switch (part)
 				{
