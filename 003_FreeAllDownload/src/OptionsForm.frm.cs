@@ -114,9 +114,9 @@ namespace FreeAllDownload
                     oldValue1 = string.Concat(oldValue1, separatorTextBox.Text);
                 }
 
-                // If nothing was built, the title alone is used. It may itself be null or empty.
+                // If nothing was built, the title alone is used. A null title gives an empty name.
                 if (string.IsNullOrEmpty(oldValue1))
-                    oldValue1 = title;
+                    oldValue1 = title ?? string.Empty;
 
                 // The final substitution applies to the whole name, including text taken from the
                 // title and the text boxes.
