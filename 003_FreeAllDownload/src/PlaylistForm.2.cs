@@ -135,6 +135,7 @@ namespace FreeAllDownload
       {
         List<DliItem> found = new List<DliItem>();
         isLoaded = true;
+        isClosing = false;
 
         foreach (DliItem item in currentItemInfo.SubItems)
         {
@@ -151,10 +152,10 @@ namespace FreeAllDownload
         }
 
         PopulateItems(found);
-      }
 
-      isLoaded = false;
-      isClosing = false;
+        isLoaded = false;
+        isClosing = false;
+      }
     }
 
     #region Methods
@@ -193,7 +194,11 @@ namespace FreeAllDownload
       if (!Visible)
         return;
 
-      ulong nId = (it.UserData as DliItemInfo).Id;
+      DliItemInfo info = it.UserData as DliItemInfo;
+      if (info == null)
+        return;
+
+      ulong nId = info.Id;
       foreach (ListViewItem itList in playlistView.Items)
       {
         DliItemInfo mdata = (itList.Tag as DliItem).UserData as DliItemInfo;
