@@ -125,6 +125,7 @@ namespace FreeAllDownload
 		{
 			if(GetSelectedVideoItems().Count!=0)
 		{
+		List<int> removedRows=new List<int>();
 		foreach(DliItem item in GetSelectedVideoItems())
 		{
 		for(int x=0;x<GetSelectedVideoItems().Count;x++)
@@ -132,7 +133,11 @@ namespace FreeAllDownload
 		if(IsLargePlaylist())
 		{
 		int y=currentItemInfo.SubItems.IndexOf(GetSelectedVideoItems()[x]);
-		playlistView.Items.RemoveAt(y);
+		if(removedRows.Contains(y))continue;
+		int shift=0;
+		foreach(int r in removedRows)if(r<y)shift++;
+		playlistView.Items.RemoveAt(y-shift);
+		removedRows.Add(y);
 		}
 		else
 		downloadView.Items.Remove(GetSelectedVideoItems()[x],false);
