@@ -73,7 +73,7 @@ namespace FreeAllDownload.Tests
         private static HistoryForm OpenHistory(MainHarness h)
         {
             Func<bool> ran = WhenOpen<HistoryForm>(f => { });
-            OpenFromMenu(h, "smumGnY00k");
+            OpenFromMenu(h, "showHistoryMenuItem");
             Assert.True(TestEnvironment.WaitFor(ran, 10000), "the history window did not open");
             return Application.OpenForms.OfType<HistoryForm>().Single(f => f.Visible);
         }
@@ -279,7 +279,7 @@ namespace FreeAllDownload.Tests
             {
                 Assert.Empty(h.List.Items.ToArray());
                 Func<bool> ran = WhenOpen<HistoryForm>(f => { });
-                OpenFromMenu(h, "smumGnY00k");
+                OpenFromMenu(h, "showHistoryMenuItem");
                 TestEnvironment.WaitFor(ran, 3000);
                 HistoryForm history = Application.OpenForms.OfType<HistoryForm>().SingleOrDefault(f => f.Visible);
                 Assert.True(history == null || Get<Dl2View>(history, "dl2View").Items.Count == 0, "the cleared history came back");

@@ -287,7 +287,7 @@ namespace FreeAllDownload
 
             openFolderMenuItem.Enabled = IsControlEnabled(cancelButton);
             copyLinkMenuItem2.Enabled = HasActiveItems();
-            CugnrIF661.Enabled = itemsCount > 0;
+            removeSelectedMenuItem.Enabled = itemsCount > 0;
             clearMenuItem.Enabled = itemsCount > 0;
             fileOpenMenuItem.Enabled = HasFailedItems() && !actionsPending;
             removeFromListMenuItem.Enabled = itemsCount > 0;

@@ -85,7 +85,7 @@ namespace FreeAllDownload
 
             // Each site edition supplies its own value for the description format; any edition not
             // listed uses SecondaryConfigValue.
-            SRam87kE0Q.Text = string.Format((string)GetCopyLinkPasteHereText(), bDailymotion ? PrimaryConfigValue : bNicoVideo ? TertiaryConfigValue : bInstagram ? QuaternaryConfigValue : bCoub21 ? TextValue : SecondaryConfigValue);
+            copyLinkHintLabel.Text = string.Format((string)GetCopyLinkPasteHereText(), bDailymotion ? PrimaryConfigValue : bNicoVideo ? TertiaryConfigValue : bInstagram ? QuaternaryConfigValue : bCoub21 ? TextValue : SecondaryConfigValue);
 
             if (bNicoVideo)
                 aboutLink.Text = Strings.GetString(13646);
@@ -102,7 +102,7 @@ namespace FreeAllDownload
             // Applies a text replacement to the Instagram description for one culture only, after
             // the format above has been filled.
             if (bInstagram && locMgr.CurrentCulture == Strings.GetString(13680))
-                SRam87kE0Q.Text = SRam87kE0Q.Text.Replace(Strings.GetString(13694), Strings.GetString(13704));
+                copyLinkHintLabel.Text = copyLinkHintLabel.Text.Replace(Strings.GetString(13694), Strings.GetString(13704));
         }
 
         // ----------------------------------------------------------

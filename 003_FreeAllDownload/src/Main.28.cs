@@ -246,7 +246,7 @@ namespace FreeAllDownload {
 			folderLink.Location = new Point(ClientRectangle.Width - folderLink.Width - 17, folderLink.Location.Y);
 			browseButton.Location = new Point(folderLink.Location.X - browseButton.Width - 17, browseButton.Location.Y);
 			addButton.Location = new Point(browseButton.Location.X - addButton.Width - 6, addButton.Location.Y);
-			w76mzoWika.Location = new Point(addButton.Location.X - w76mzoWika.Width - 6, w76mzoWika.Location.Y);
+			facebookButton.Location = new Point(addButton.Location.X - facebookButton.Width - 6, facebookButton.Location.Y);
 			aboutLink.Top = downloadLinkLabel.Top;
 		}
 

@@ -95,13 +95,13 @@ namespace FreeAllDownload
 			bool bForbidITunes = false;
 			// Each feature flag is read from propman under a prefixed key; a missing key or a
 			// value that is not true leaves the flag false.
-			string strPropName = StringTable.Gefvp2KgxB(1770) + Defs.PN.ForbidITunesOption.ToString();
+			string strPropName = StringTable.GetHiddenString(1770) + Defs.PN.ForbidITunesOption.ToString();
 			if (propman.ContainsKey(strPropName) && FormattingFunctions.IsTrueValue(propman[strPropName]))
 				bForbidITunes = true;
 			GetProvider().set(Defs.PN.ForbidITunesOption.ToString(), bForbidITunes);
 
 			bool bNeedAccount = false;
-			strPropName = StringTable.Gefvp2KgxB(1782) + PropertyNames.NeedAccount.ToString();
+			strPropName = StringTable.GetHiddenString(1782) + PropertyNames.NeedAccount.ToString();
 			if (propman.ContainsKey(strPropName) && FormattingFunctions.IsTrueValue(propman[strPropName]))
 				bNeedAccount = true;
 			GetProvider().set(PropertyNames.NeedAccount.ToString(), bNeedAccount);
@@ -111,7 +111,7 @@ namespace FreeAllDownload
 			helper.addStorableValue(Defs.PN.CreateITunesPlaylist.ToString(), !bForbidITunes);
 
 			bool bEnableM3UOption = false;
-			strPropName = StringTable.Gefvp2KgxB(1794) + Defs.PN.EnableM3UOption.ToString();
+			strPropName = StringTable.GetHiddenString(1794) + Defs.PN.EnableM3UOption.ToString();
 			if (propman.ContainsKey(strPropName) && FormattingFunctions.IsTrueValue(propman[strPropName]))
 				bEnableM3UOption = true;
 			GetProvider().set(Defs.PN.EnableM3UOption.ToString(), bEnableM3UOption);
@@ -119,7 +119,7 @@ namespace FreeAllDownload
 			helper.addStorableValue(Defs.PN.CreateM3UPlaylist.ToString(), (bool)false);
 
 			bool bEditTagsEnabled = false;
-			strPropName = StringTable.Gefvp2KgxB(1806) + Defs.PN.TagsEditingEnabled.ToString();
+			strPropName = StringTable.GetHiddenString(1806) + Defs.PN.TagsEditingEnabled.ToString();
 			if (propman.ContainsKey(strPropName) && FormattingFunctions.IsTrueValue(propman[strPropName]))
 				bEditTagsEnabled = true;
 			GetProvider().set(Defs.PN.TagsEditingEnabled.ToString(), bEditTagsEnabled);
@@ -158,7 +158,7 @@ namespace FreeAllDownload
 			helper.addStorableValue(Defs.PN.SeparatorIndex.ToString(), 0);
 			// The stored form size is a prefix string followed by the current control height, so
 			// the default depends on the window height at the time this runs.
-			helper.addStorableValue(Defs.PN.FormSize.ToString(), StringTable.Gefvp2KgxB(1818) + GetControlHeight(this).ToString());
+			helper.addStorableValue(Defs.PN.FormSize.ToString(), StringTable.GetHiddenString(1818) + GetControlHeight(this).ToString());
 			helper.addStorableValue(PropertyNames.HistoryFormHeight.ToString(), -1);
 			// Both statistics defaults come from runtime state rather than constants, so they can
 			// differ between runs.
@@ -176,19 +176,19 @@ namespace FreeAllDownload
 		{
 			// The "as" cast yields null for a non-string value, while the casts below throw
 			// InvalidCastException on one; what ParseInt returns for null is up to ParseInt.
-			maxConnections = ParseInt(propman.GetObject(StringTable.Gefvp2KgxB(1826) + PropertyNames.SlotsForInfoDownload.ToString()) as String);
-			slotsForConversion = ParseInt((String)propman.GetObject(StringTable.Gefvp2KgxB(1848) + PropertyNames.SlotsForConversion.ToString()));
+			maxConnections = ParseInt(propman.GetObject(StringTable.GetHiddenString(1826) + PropertyNames.SlotsForInfoDownload.ToString()) as String);
+			slotsForConversion = ParseInt((String)propman.GetObject(StringTable.GetHiddenString(1848) + PropertyNames.SlotsForConversion.ToString()));
 
 			// Without activation the slot count is fixed at 1 and the stored value is ignored.
 			if (m_bActivated)
-				defaultSlotCount = ParseInt((String)propman.GetObject(StringTable.Gefvp2KgxB(1870) + PropertyNames.SlotsForContentDownload.ToString()));
+				defaultSlotCount = ParseInt((String)propman.GetObject(StringTable.GetHiddenString(1870) + PropertyNames.SlotsForContentDownload.ToString()));
 			else
 				defaultSlotCount = 1;
 
 			// The flag is set to false first so it is defined even when the property is missing;
 			// it is overwritten only when the key exists.
 			GetProvider().set(PropertyNames.AudioOnlyOptimizedDetection.ToString(), false);
-			string strAudioOnlyPropName = StringTable.Gefvp2KgxB(1892) + PropertyNames.AudioOnlyOptimizedDetection.ToString();
+			string strAudioOnlyPropName = StringTable.GetHiddenString(1892) + PropertyNames.AudioOnlyOptimizedDetection.ToString();
 			if (propman.ContainsKey(strAudioOnlyPropName)) {
 				String val = propman.GetObject(strAudioOnlyPropName) as String;
 				GetProvider().set(PropertyNames.AudioOnlyOptimizedDetection.ToString(), FormattingFunctions.IsTrueValue(val));
@@ -197,13 +197,13 @@ namespace FreeAllDownload
 			// Without activation the connection count falls back to DEFAULT_NR_OF_CONNECTIONS and
 			// the stored value is ignored.
 			if (m_bActivated)
-				defaultConnections = ParseInt((String)propman.GetObject(StringTable.Gefvp2KgxB(1914) + PropertyNames.NumberOfConnections.ToString()));
+				defaultConnections = ParseInt((String)propman.GetObject(StringTable.GetHiddenString(1914) + PropertyNames.NumberOfConnections.ToString()));
 			else
 				defaultConnections = DEFAULT_NR_OF_CONNECTIONS;
 
 			// The parsed integer is cast straight to the enum; a number outside the defined
 			// members still becomes a DownloadQueue value, because C# does not check enum casts.
-			downloadQueue = (DownloadQueue)ParseInt((String)propman.GetObject(StringTable.Gefvp2KgxB(1936)));
+			downloadQueue = (DownloadQueue)ParseInt((String)propman.GetObject(StringTable.GetHiddenString(1936)));
 		}
 
 		#endregion App_Settings

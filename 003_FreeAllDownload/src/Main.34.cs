@@ -20,7 +20,7 @@ namespace FreeAllDownload
 			UpdateContext context = new UpdateContext();
 			context.mainWindow = this;
 			if (DvsMain.Log != null)
-				DvsMain.Log.Debug(StringTable.StringTable.Gefvp2KgxB(18012));
+				DvsMain.Log.Debug(StringTable.StringTable.GetHiddenString(18012));
 			context.silent = (bool)e;
 
 			string updateInfo = this.FetchUpdateInfo();
@@ -36,7 +36,7 @@ namespace FreeAllDownload
 				string storedMessage = null;
 				try
 				{
-					storedMessage = Regedit.ReadString(false, StringTable.StringTable.Gefvp2KgxB(18048), StringTable.StringTable.Gefvp2KgxB(18110), (string)null);
+					storedMessage = Regedit.ReadString(false, StringTable.StringTable.GetHiddenString(18048), StringTable.StringTable.GetHiddenString(18110), (string)null);
 				}
 				catch { }
 
@@ -45,13 +45,13 @@ namespace FreeAllDownload
 				{
 					lock (this.syncLock2)
 					{
-						Regedit.WriteValue(false, StringTable.StringTable.Gefvp2KgxB(18128), StringTable.StringTable.Gefvp2KgxB(18190), message);
+						Regedit.WriteValue(false, StringTable.StringTable.GetHiddenString(18128), StringTable.StringTable.GetHiddenString(18190), message);
 						this.Invoke(new MethodInvoker(context.ShowUpdateMessage));
 					}
 				}
 			}
 
-			n = versions.IndexOf(StringTable.StringTable.Gefvp2KgxB(18208));
+			n = versions.IndexOf(StringTable.StringTable.GetHiddenString(18208));
 			string appVersionText = null;
 			string componentVersionText = null;
 			if (n != -1)
@@ -70,12 +70,12 @@ namespace FreeAllDownload
 
 			if (DvsMain.Log != null)
 			{
-				DvsMain.Log.Debug(StringTable.StringTable.Gefvp2KgxB(18214) + installedVersionText);
-				DvsMain.Log.Debug(StringTable.StringTable.Gefvp2KgxB(18256) + appVersionText);
+				DvsMain.Log.Debug(StringTable.StringTable.GetHiddenString(18214) + installedVersionText);
+				DvsMain.Log.Debug(StringTable.StringTable.GetHiddenString(18256) + appVersionText);
 			}
 
 			string sharedDir = Regedit.ReadString(true, Programs.DVS_REG_ROOT, Programs.RVN.SharedDir.ToString(), "");
-			string componentPath = sharedDir + StringTable.StringTable.Gefvp2KgxB(18286);
+			string componentPath = sharedDir + StringTable.StringTable.GetHiddenString(18286);
 			string componentFileVersion = null;
 			try
 			{
@@ -84,7 +84,7 @@ namespace FreeAllDownload
 			}
 			catch (Exception exc)
 			{
-				DvsMain.Log.Error(StringTable.StringTable.Gefvp2KgxB(18316) + exc.ToString());
+				DvsMain.Log.Error(StringTable.StringTable.GetHiddenString(18316) + exc.ToString());
 			}
 
 			currentVersion = this.ParseVersion(componentFileVersion);
@@ -97,8 +97,8 @@ namespace FreeAllDownload
 
 			if (DvsMain.Log != null)
 			{
-				DvsMain.Log.Debug(StringTable.StringTable.Gefvp2KgxB(18386) + componentFileVersion);
-				DvsMain.Log.Debug(StringTable.StringTable.Gefvp2KgxB(18434) + componentVersionText);
+				DvsMain.Log.Debug(StringTable.StringTable.GetHiddenString(18386) + componentFileVersion);
+				DvsMain.Log.Debug(StringTable.StringTable.GetHiddenString(18434) + componentVersionText);
 			}
 
 			if (appOutdated)
@@ -125,12 +125,12 @@ namespace FreeAllDownload
 						wc.Proxy = webProxy;
 					}
 
-					wc.DownloadFile(DvsUrls.UpdateDirectoryUrl + StringTable.StringTable.Gefvp2KgxB(18466), downloadPath);
+					wc.DownloadFile(DvsUrls.UpdateDirectoryUrl + StringTable.StringTable.GetHiddenString(18466), downloadPath);
 				}
 			}
 			catch (Exception exc)
 			{
-				DvsMain.Log.Error(StringTable.StringTable.Gefvp2KgxB(18488) + exc.ToString());
+				DvsMain.Log.Error(StringTable.StringTable.GetHiddenString(18488) + exc.ToString());
 				return;
 			}
 
@@ -170,7 +170,7 @@ namespace FreeAllDownload
 		{
 			if (DvsMain.Log.IsTraceEnabled)
 			{
-				DvsMain.Log.Trace(StringTable.StringTable.Gefvp2KgxB(18552));
+				DvsMain.Log.Trace(StringTable.StringTable.GetHiddenString(18552));
 			}
 
 			IList<Preset> presetsByCategory = new List<Preset>();
@@ -231,7 +231,7 @@ namespace FreeAllDownload
 				if (!string.IsNullOrEmpty(CommandLineHelper.OutputDir))
 				{
 					GetProvider().set(Defs.PN.OutputFolder.ToString(), CommandLineHelper.OutputDir);
-					DvsMain.Log.Debug(StringTable.StringTable.Gefvp2KgxB(18604) + CommandLineHelper.OutputDir);
+					DvsMain.Log.Debug(StringTable.StringTable.GetHiddenString(18604) + CommandLineHelper.OutputDir);
 				}
 			}
 

@@ -173,20 +173,20 @@ namespace FreeAllDownload {
             }
 
             url = url +
-                  (StringTable.StringTable.Gefvp2KgxB(21844)) + DvsUrls.GuidesUrlPart +
+                  (StringTable.StringTable.GetHiddenString(21844)) + DvsUrls.GuidesUrlPart +
                   Programs.GetHumanName(Id).Replace(' ', '-') +
-                  (StringTable.StringTable.Gefvp2KgxB(21850));
+                  (StringTable.StringTable.GetHiddenString(21850));
 
             url = DvsUrls.kHttpPrefix + LocaleUtils.FormatDvsStringWithCultureID(url, false, 0, false).Replace(
-                StringTable.StringTable.Gefvp2KgxB(21862),
-                StringTable.StringTable.Gefvp2KgxB(21870)
+                StringTable.StringTable.GetHiddenString(21862),
+                StringTable.StringTable.GetHiddenString(21870)
             );
 
             // A nonzero result means the browser could not be opened. That is only logged.
             if (NetUtils.OpenUrlInBrowser(url) != 0) {
                 Log.Error(
-                    StringTable.StringTable.Gefvp2KgxB(21876) + url +
-                    (StringTable.StringTable.Gefvp2KgxB(21918))
+                    StringTable.StringTable.GetHiddenString(21876) + url +
+                    (StringTable.StringTable.GetHiddenString(21918))
                 );
             }
         }
@@ -204,20 +204,20 @@ namespace FreeAllDownload {
 
             autoDownloadMenuItem.Checked = GetProvider().getBool(PropertyNames.AutoDownload.ToString());
             itemInvertMenuItem.Checked = GetProvider().getBool(PropertyNames.SkipDownloading.ToString());
-            UnphPhnSwL.Checked = GetProvider().getBool(PropertyNames.DownloadSubtitles.ToString());
+            downloadSubtitlesMenuItem.Checked = GetProvider().getBool(PropertyNames.DownloadSubtitles.ToString());
             openFolderMenuItem2.Checked = GetProvider().getBool(Defs.PN.ShutDown.ToString());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OpenStorePage(object sender, EventArgs e) {
             if (NetUtils.OpenStoreUrl() != 0) {
-                Log.Error(StringTable.StringTable.Gefvp2KgxB(21946));
+                Log.Error(StringTable.StringTable.GetHiddenString(21946));
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ShowAbout(object sender, EventArgs e) {
-            LoadUrlList(StringTable.StringTable.Gefvp2KgxB(22018), false, false, false, false, false);
+            LoadUrlList(StringTable.StringTable.GetHiddenString(22018), false, false, false, false, false);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -276,7 +276,7 @@ namespace FreeAllDownload {
             // Preset choice applies to the selection, so it needs at least one selected item.
             presetsMenuItem.Enabled = (downloadList.SelectedItems.Count > 0);
             moveDownMenuItem.Enabled = IsDownloadReady(connectionInfo);
-            smumGnY00k.Enabled = IsDownloadComplete(connectionInfo);
+            showHistoryMenuItem.Enabled = IsDownloadComplete(connectionInfo);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

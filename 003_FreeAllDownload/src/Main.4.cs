@@ -17,7 +17,7 @@ namespace FreeAllDownload
 		{
 			if (Log.IsDebugEnabled)
 			{
-				Log.Debug(StringTable.StringTable.Gefvp2KgxB(1984));
+				Log.Debug(StringTable.StringTable.GetHiddenString(1984));
 			}
 
 			MaximizedModeMaxWidth = (int)currentState.Get(1);
@@ -38,16 +38,16 @@ namespace FreeAllDownload
 			SetControlText(this, propman[App_Title_PN.ToString()]);
 			SetLabelTabStop(downloadLinkLabel, false);
 			SetLabelTabStop(folderLink, false);
-			SetLabelTabStop(SRam87kE0Q, false);
+			SetLabelTabStop(copyLinkHintLabel, false);
 
 			downloadList.SetLogger(AlnoZa.AppFx.Logger.GetLogger((string)GetMemberName(typeof(Dl2View))));
 			maxMemoryBytes = IntToHandle(WinApi.SetClipboardViewer(HandleToInt(GetControlHandle(this))));
 
-			w76mzoWika.ImageNorm = (Image)ProcessObject(StringTable.StringTable.Gefvp2KgxB(2010));
-			browseButton.ImageNorm = (Image)ProcessObject(StringTable.StringTable.Gefvp2KgxB(2030));
-			addButton.ImageNorm = (Image)ProcessObject(StringTable.StringTable.Gefvp2KgxB(2046));
-			aboutButton.ImageNorm = (Image)ProcessObject(StringTable.StringTable.Gefvp2KgxB(2064));
-			SetPictureImage(logoPictureBox, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2086)));
+			facebookButton.ImageNorm = (Image)ProcessObject(StringTable.StringTable.GetHiddenString(2010));
+			browseButton.ImageNorm = (Image)ProcessObject(StringTable.StringTable.GetHiddenString(2030));
+			addButton.ImageNorm = (Image)ProcessObject(StringTable.StringTable.GetHiddenString(2046));
+			aboutButton.ImageNorm = (Image)ProcessObject(StringTable.StringTable.GetHiddenString(2064));
+			SetPictureImage(logoPictureBox, ProcessObject(StringTable.StringTable.GetHiddenString(2086)));
 
 			if ((legacyDvsProgId == Programs.ID.FreeDailymotionDownload) ||
 				(legacyDvsProgId == Programs.ID.FreeNicoVideoDownload) ||
@@ -70,7 +70,7 @@ namespace FreeAllDownload
 
 			if (Log.IsDebugEnabled)
 			{
-				Log.Debug(StringTable.StringTable.Gefvp2KgxB(2100));
+				Log.Debug(StringTable.StringTable.GetHiddenString(2100));
 			}
 		}
 
@@ -86,40 +86,40 @@ namespace FreeAllDownload
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		void LocalizeMenuItems()
 		{
-			SetToolStripItemImage(donateMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2126)));
-			SetToolStripItemImage(mailRuMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2150)));
-			SetToolStripItemImage(copyLinkMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2180)));
-			SetToolStripItemImage(facebookMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2212)));
-			SetToolStripItemImage(twitterMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2244)));
-			SetToolStripItemImage(emailMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2272)));
-			SetToolStripItemImage(clearRecentMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2304)));
-			SetToolStripItemImage(dailymotionMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2342)));
-			SetToolStripItemImage(englishMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2382)));
-			SetToolStripItemImage(germanMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2406)));
-			SetToolStripItemImage(flickrMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2450)));
-			SetToolStripItemImage(fileSeparatorTwo, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2476)));
-			SetToolStripItemImage(fileSaveMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2504)));
-			SetToolStripItemImage(advancedSettingsMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2546)));
-			SetToolStripItemImage(pinterestMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2586)));
-			SetToolStripItemImage(clearCacheMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2630)));
-			SetToolStripItemImage(odnoklassnikiMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2672)));
-			SetToolStripItemImage(feedbackMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2706)));
-			SetToolStripItemImage(licenseMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2730)));
-			SetToolStripItemImage(diagnosticsMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2772)));
-			SetToolStripItemImage(helpMenuItem2, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2812)));
-			SetToolStripItemImage(fileExitMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2848)));
-			SetToolStripItemImage(aboutMenuItem2, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2872)));
-			SetToolStripItemImage(generalSettingsMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2898)));
-			SetToolStripItemImage(proxyMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2934)));
-			SetToolStripItemImage(bilibiliMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(2974)));
-			SetToolStripItemImage(bandcampMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(3010)));
-			SetToolStripItemImage(clearLogMenuItem, ProcessObject(StringTable.StringTable.Gefvp2KgxB(3050)));
+			SetToolStripItemImage(donateMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2126)));
+			SetToolStripItemImage(mailRuMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2150)));
+			SetToolStripItemImage(copyLinkMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2180)));
+			SetToolStripItemImage(facebookMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2212)));
+			SetToolStripItemImage(twitterMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2244)));
+			SetToolStripItemImage(emailMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2272)));
+			SetToolStripItemImage(clearRecentMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2304)));
+			SetToolStripItemImage(dailymotionMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2342)));
+			SetToolStripItemImage(englishMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2382)));
+			SetToolStripItemImage(germanMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2406)));
+			SetToolStripItemImage(flickrMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2450)));
+			SetToolStripItemImage(fileSeparatorTwo, ProcessObject(StringTable.StringTable.GetHiddenString(2476)));
+			SetToolStripItemImage(fileSaveMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2504)));
+			SetToolStripItemImage(advancedSettingsMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2546)));
+			SetToolStripItemImage(pinterestMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2586)));
+			SetToolStripItemImage(clearCacheMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2630)));
+			SetToolStripItemImage(odnoklassnikiMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2672)));
+			SetToolStripItemImage(feedbackMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2706)));
+			SetToolStripItemImage(licenseMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2730)));
+			SetToolStripItemImage(diagnosticsMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2772)));
+			SetToolStripItemImage(helpMenuItem2, ProcessObject(StringTable.StringTable.GetHiddenString(2812)));
+			SetToolStripItemImage(fileExitMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2848)));
+			SetToolStripItemImage(aboutMenuItem2, ProcessObject(StringTable.StringTable.GetHiddenString(2872)));
+			SetToolStripItemImage(generalSettingsMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2898)));
+			SetToolStripItemImage(proxyMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2934)));
+			SetToolStripItemImage(bilibiliMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(2974)));
+			SetToolStripItemImage(bandcampMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(3010)));
+			SetToolStripItemImage(clearLogMenuItem, ProcessObject(StringTable.StringTable.GetHiddenString(3050)));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		void PopulateProgramsMenu()
 		{
-			var key = (string)ConcatTwo(StringTable.StringTable.Gefvp2KgxB(3100), PropertyNames.MoreYTPrograms.ToString());
+			var key = (string)ConcatTwo(StringTable.StringTable.GetHiddenString(3100), PropertyNames.MoreYTPrograms.ToString());
 
 			// With no list stored under this key the programs menu keeps only its designer items.
 			if (!propman.ContainsKey(key))
@@ -129,7 +129,7 @@ namespace FreeAllDownload
 
 			var res = propman[key];
 			// Empty segments are dropped, so doubled or trailing separators add no entries.
-			var urls = (IList<string>)SplitText(res, ConvertToCharArray(StringTable.StringTable.Gefvp2KgxB(3110)), StringSplitOptions.RemoveEmptyEntries);
+			var urls = (IList<string>)SplitText(res, ConvertToCharArray(StringTable.StringTable.GetHiddenString(3110)), StringSplitOptions.RemoveEmptyEntries);
 
 			foreach (var url in urls)
 			{

@@ -53,8 +53,8 @@ namespace FreeAllDownload
         {
             // These registry steps run before the thread check, so when called off the UI thread
             // they run once on the caller's thread and again after the Invoke.
-            RegistryKey settingsKey = (RegistryKey)OpenRegistrySubKeyDefault(Registry.CurrentUser, StringTable.Gefvp2KgxB(30746));
-            GetRegistryValue(settingsKey, StringTable.Gefvp2KgxB(30842));
+            RegistryKey settingsKey = (RegistryKey)OpenRegistrySubKeyDefault(Registry.CurrentUser, StringTable.GetHiddenString(30746));
+            GetRegistryValue(settingsKey, StringTable.GetHiddenString(30842));
             CloseRegistryKey(settingsKey);
 
             if (InvokeRequired)
@@ -78,7 +78,7 @@ namespace FreeAllDownload
             // now.
             if (choice == 1 || choice == 6)
             {
-                Regedit.WriteValue(false, Programs.GetRegKey(Programs.ID.FreeStudio), StringTable.Gefvp2KgxB(30860), installerPath);
+                Regedit.WriteValue(false, Programs.GetRegKey(Programs.ID.FreeStudio), StringTable.GetHiddenString(30860), installerPath);
                 return;
             }
             if (choice == 3)
@@ -108,7 +108,7 @@ namespace FreeAllDownload
                         Regedit regedit = new Regedit(Regedit.HKEY.HKEY_CURRENT_USER, Programs.GetRegKey(Programs.ID.FreeStudio), false);
                         if (regedit.Open(true))
                         {
-                            regedit.DeleteValue(StringTable.Gefvp2KgxB(30898), false);
+                            regedit.DeleteValue(StringTable.GetHiddenString(30898), false);
                         }
                     }
                     catch
@@ -120,7 +120,7 @@ namespace FreeAllDownload
                 }
                 catch (Exception Ex)
                 {
-                    DvsMain.Log.Debug(StringTable.Gefvp2KgxB(30936) + attempt + StringTable.Gefvp2KgxB(31002) + Ex.ToString());
+                    DvsMain.Log.Debug(StringTable.GetHiddenString(30936) + attempt + StringTable.GetHiddenString(31002) + Ex.ToString());
                 }
             }
 
@@ -151,7 +151,7 @@ namespace FreeAllDownload
             }
             else
             {
-                url = DvsUrls.CompanyRootUrl + langCode + StringTable.Gefvp2KgxB(31012) + paramStr;
+                url = DvsUrls.CompanyRootUrl + langCode + StringTable.GetHiddenString(31012) + paramStr;
             }
             browser.StartInfo.FileName = url;
             browser.Start();
@@ -195,7 +195,7 @@ namespace FreeAllDownload
 
         private void SaveDownloadSubtitlesOption(object sender, EventArgs e)
         {
-            GetProvider().set(PropertyNames.DownloadSubtitles.ToString(), (IsMenuItemChecked(UnphPhnSwL)));
+            GetProvider().set(PropertyNames.DownloadSubtitles.ToString(), (IsMenuItemChecked(downloadSubtitlesMenuItem)));
         }
 
         private void SaveFullDetectionOption(object sender, EventArgs e)

@@ -47,7 +47,7 @@ namespace FreeAllDownload
 			// Custom .NET format pattern: a date of 5 March 2024 formats as "2024-03-05".
 			Main.DEFAULT_DATE_FORMAT = @"yyyy-MM-dd";
 			Main.DownloadListFileName = $"FreeAllDownloadList.xml";
-			Main.NumberedLabelFormat = StringTable.StringTable.Gefvp2KgxB(43934);
+			Main.NumberedLabelFormat = StringTable.StringTable.GetHiddenString(43934);
 
 			Main.PublicKey = AlnoZa.Utils.Helpers.GetPk();
 			Main.DefaultBrowser = AlnoZa.Utils.BrowserType.NoValue;
@@ -55,11 +55,11 @@ namespace FreeAllDownload
 			Main.ItemCounts = new Dictionary<ulong, int>();
 			Main.RetryCount = 0;
 
-			Main.PrimaryConfigValue = StringTable.StringTable.Gefvp2KgxB(43978);
-			Main.SecondaryConfigValue = StringTable.StringTable.Gefvp2KgxB(44004);
-			Main.TertiaryConfigValue = StringTable.StringTable.Gefvp2KgxB(44022);
-			Main.QuaternaryConfigValue = StringTable.StringTable.Gefvp2KgxB(44044);
-			Main.TextValue = StringTable.StringTable.Gefvp2KgxB(44066);
+			Main.PrimaryConfigValue = StringTable.StringTable.GetHiddenString(43978);
+			Main.SecondaryConfigValue = StringTable.StringTable.GetHiddenString(44004);
+			Main.TertiaryConfigValue = StringTable.StringTable.GetHiddenString(44022);
+			Main.QuaternaryConfigValue = StringTable.StringTable.GetHiddenString(44044);
+			Main.TextValue = StringTable.StringTable.GetHiddenString(44066);
 
 			// Set last, so a true value means every default above has been assigned.
 			Main.IsInitialized = true;

@@ -215,7 +215,7 @@ namespace FreeAllDownload
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void K6xa3arG3Tq00h3kvnp(object e, object m)
+		internal static void SetControlCursor(object e, object m)
 		{
 			((Control)e).Cursor = (Cursor)m;
 		}

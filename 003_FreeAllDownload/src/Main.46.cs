@@ -271,7 +271,7 @@ namespace FreeAllDownload
 			((ToolStripItemCollection)items).Clear();
 		}
 
-		internal static void ttOIAAMkuOpgbBs278j(object item, object name)
+		internal static void SetToolStripItemName(object item, object name)
 		{
 			((ToolStripItem)item).Name = (string)name;
 		}
@@ -510,7 +510,7 @@ namespace FreeAllDownload
 			((Control)control).AutoSize = autoSize;
 		}
 
-		internal static void ySc7yOL7YL04FRONafg(object control, object name)
+		internal static void AssignControlName(object control, object name)
 		{
 			((Control)control).Name = (string)name;
 		}

@@ -163,7 +163,7 @@ namespace FreeAllDownload
         internal static void AddDropDownItemClickedHandler(object e
                                                            , object m) =>
             ((ToolStripDropDownItem)e).DropDownItemClicked += (ToolStripItemClickedEventHandler)m;
-        internal static void pfOky6i9VXlyBEvJN5a(object e
+        internal static void AddDropDownOpeningHandler(object e
                                                        , object m) =>
             ((ToolStripDropDownItem)e).DropDownOpening += (EventHandler)m;
         internal static object GetShowAllFormatsText() =>
@@ -212,12 +212,12 @@ namespace FreeAllDownload
         /// Each SuspendLayout and BeginInit needs a matching ResumeLayout and EndInit, or the
         /// control keeps deferring layout and initialization.
         /// </summary>
-        internal static void lObs7UiQAOJmotiRTIy(object e) => ((Control)e).SuspendLayout();
+        internal static void SuspendChildLayout(object e) => ((Control)e).SuspendLayout();
         internal static void BeginComponentInit(object e) => ((System.ComponentModel.ISupportInitialize)e).BeginInit();
         internal static void SuspendContainerLayout(object e) => ((Control)e).SuspendLayout();
-        internal static void uAQyrrigGngNG4QOf70(object e, object m) =>
+        internal static void AddToolStripItemRange(object e, object m) =>
             ((ToolStripItemCollection)e).AddRange((ToolStripItem[])m);
-        internal static void JZgIl2iPyqy98KFedVP(object e
+        internal static void ApplyComponentResources(object e
                                                      , object m
                                                      , object o) =>
             ((System.ComponentModel.ComponentResourceManager)e).ApplyResources(m, (string)o);
@@ -235,73 +235,73 @@ namespace FreeAllDownload
         internal static void SetToolTipAutomaticDelay(object e, int m) => ((ToolTip)e).AutomaticDelay = m;
         internal static void SetToolTipBalloon(object e, bool m) => ((ToolTip)e).IsBalloon = m;
         internal static void AddDropDownClosingHandler(object e, object m) => ((ToolStripDropDown)e).Closing += (ToolStripDropDownClosingEventHandler)m;
-        internal static void WeyyKqiF4kc9jduiyEM(object e, object m) => ((DataGridViewColumn)e).Name = (string)m;
-        internal static void UV7V5biyam8EBot5dWX(object e, bool m) => ((DataGridViewBand)e).ReadOnly = m;
+        internal static void SetGridColumnName(object e, object m) => ((DataGridViewColumn)e).Name = (string)m;
+        internal static void SetBandReadOnly(object e, bool m) => ((DataGridViewBand)e).ReadOnly = m;
         internal static void SetCellStylePadding(object e, Padding m) => ((DataGridViewCellStyle)e).Padding = m;
         internal static void SetBandDefaultCellStyle(object e, object m) => ((DataGridViewBand)e).DefaultCellStyle = (DataGridViewCellStyle)m;
         internal static void SetBandResizable(object e, DataGridViewTriState m) => ((DataGridViewBand)e).Resizable = m;
-        internal static System.Drawing.Color q5Le1fiuP6L18UpH8xt() =>
+        internal static System.Drawing.Color GetControlDarkColor() =>
             System.Drawing.SystemColors
                .ControlDark;
-        internal static void OWs8c3ixbva1KYaXD15(object e
+        internal static void SetControlBackColor(object e
                                                  , System.Drawing.Color m) =>
             ((Control)e).BackColor = m;
-        internal static object UXYYEniODMDF3nFN2Bu() =>
+        internal static object GetHandCursor() =>
             System.Windows.Forms.Cursors
                .Hand;
-        internal static void yRQSnoivAGqVjldQv3Y(object e
+        internal static void AddControlClickHandler(object e
                                                     , object m) =>
             ((Control)e).Click += (EventHandler)m;
-        internal static void flIfNliIQf4ZX8eQ0iI(object e, bool m) =>
+        internal static void SetControlAllowDrop(object e, bool m) =>
             ((Control)e).AllowDrop = m;
-        internal static object TpR7Kvi0JX01jl2dg4T(object e) =>
+        internal static object GetChildControls(object e) =>
             ((Control)e).Controls;
-        internal static void c81EC2iCN1DalSd48SW(object e, object m) =>
+        internal static void AddToControlCollection(object e, object m) =>
             ((Control.ControlCollection)e).Add((Control)m);
-        internal static void RdAviUipY64eB1XcB9v(object e
+        internal static void AddDragDropHandler(object e
                                                        , object m) =>
             ((Control)e).DragDrop += (DragEventHandler)m;
-        internal static void sPXwtkin4qyvT9xZ5NL(object e
+        internal static void AddDragEnterHandler(object e
                                                         , object m) =>
             ((Control)e).DragEnter += (DragEventHandler)m;
         /// <summary>
         /// Alpha is fixed at 255, and each part must be 0 to 255 or ArgumentException is thrown.
         /// </summary>
-        internal static System.Drawing.Color SSIRNWiA0fTxivLBbcZ(int e
+        internal static System.Drawing.Color ColorFromRgb(int e
                                                            , int m
                                                            , int o) =>
             System.Drawing.Color.FromArgb(e, m, o);
-        internal static void aGVL2giEbj4xkJiEVZ5(object e
+        internal static void SetActiveLinkColor(object e
                                                 , System.Drawing.Color m) =>
             ((LinkLabel)e).ActiveLinkColor = m;
-        internal static void rPrYIKi5G5c5lwOpqF7(object e
+        internal static void SetLinkColor(object e
                                           , System.Drawing.Color m) =>
             ((LinkLabel)e).LinkColor = m;
-        internal static void w1eIoZihYosP7PZ5MR0(object e
+        internal static void AddLinkClickedHandler(object e
                                                    , object m) =>
             ((LinkLabel)e).LinkClicked += (LinkLabelLinkClickedEventHandler)m;
-        internal static System.Drawing.Color AZejMoizxJ4uAVpLPiG() =>
+        internal static System.Drawing.Color GetControlTextColor() =>
             System.Drawing.SystemColors
                .ControlText;
-        internal static void zwDV4Ca8Gv6dKywtO79(object e
+        internal static void SetControlForeColor(object e
                                                  , System.Drawing.Color m) =>
             ((Control)e).ForeColor = m;
-        internal static System.Drawing.Color Rfx70Fa7EdDjidtNtkp() =>
+        internal static System.Drawing.Color GetControlLightColor() =>
             System.Drawing.SystemColors
                .ControlLight;
         /// <summary>
         /// Assigning this as BackColor throws on controls that do not support a transparent
         /// background.
         /// </summary>
-        internal static System.Drawing.Color dhqoBtarFVGpYAqEkib() =>
+        internal static System.Drawing.Color GetTransparentColor() =>
             System.Drawing.Color.Transparent;
-        internal static System.Drawing.Color mPhOtGMCMxIm4FL3j1v() => System.Drawing.SystemColors.HotTrack;
+        internal static System.Drawing.Color GetHotTrackColor() => System.Drawing.SystemColors.HotTrack;
         /// <summary>
         /// While this is true and visual styles are on, the themed background wins over any
         /// BackColor set on the button.
         /// </summary>
-        internal static void CZkh5uaTm3Jo2BcW7TH(object e, bool m) => ((ButtonBase)e).UseVisualStyleBackColor = m;
-        internal static System.Drawing.Color UKoksVaMre2m5KvEhCK() =>
+        internal static void SetUseVisualStyleBackColor(object e, bool m) => ((ButtonBase)e).UseVisualStyleBackColor = m;
+        internal static System.Drawing.Color GetWhiteColor() =>
             System.Drawing.Color.White;
         internal static void SetToolStripBackColor(object e
                                                    , System.Drawing.Color m) =>

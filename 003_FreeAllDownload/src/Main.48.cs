@@ -151,7 +151,7 @@ namespace FreeAllDownload
 				// not marked silent.
 				if (mainWindow.downloadList.Items.Count > 0 && !silent)
 				{
-					MessageBox.Show(mainWindow, AlnoZa.YouTubeResources.Strings.DynUpdateApplied, StringTable.StringTable.Gefvp2KgxB(75874));
+					MessageBox.Show(mainWindow, AlnoZa.YouTubeResources.Strings.DynUpdateApplied, StringTable.StringTable.GetHiddenString(75874));
 				}
 			}
 		}
@@ -167,7 +167,7 @@ namespace FreeAllDownload
 				// first.
 				if (retCode != 2)
 				{
-					MessageBox.Show(notifier.mainWindow, StringTable.StringTable.Gefvp2KgxB(75908), StringTable.StringTable.Gefvp2KgxB(76030));
+					MessageBox.Show(notifier.mainWindow, StringTable.StringTable.GetHiddenString(75908), StringTable.StringTable.GetHiddenString(76030));
 				}
 				// Exit runs after the modal box is dismissed, so the user always sees the message
 				// before the application closes.

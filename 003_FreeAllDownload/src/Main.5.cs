@@ -281,7 +281,7 @@ namespace FreeAllDownload
                     break;
             }
 
-            NROmioEk0L.Enabled = hasActive;
+            pauseSelectedMenuItem.Enabled = hasActive;
             resumeMenuItem.Enabled = hasPaused;
         }
 

@@ -15,9 +15,9 @@ namespace FreeAllDownload
         /// </summary>
         internal static void AddDropDownOpenedHandler(object e, object m) => ((ToolStripDropDownItem)e).DropDownOpened += (EventHandler)m;
 
-        internal static void AMM0R6aaPT8fHy06U6y(object e, bool m) => ((ToolStripMenuItem)e).CheckOnClick = m;
+        internal static void SetCheckOnClick(object e, bool m) => ((ToolStripMenuItem)e).CheckOnClick = m;
 
-        internal static void iTFqZ5aBvq5qonJMOi1(object e, object m) => ((ToolStripMenuItem)e).CheckedChanged += (EventHandler)m;
+        internal static void AddCheckedChangedHandler(object e, object m) => ((ToolStripMenuItem)e).CheckedChanged += (EventHandler)m;
 
         internal static void SetToolStripForeColor(object e, Color m) => ((ToolStripItem)e).ForeColor = m;
 
@@ -33,7 +33,7 @@ namespace FreeAllDownload
 
         internal static Color GetWindowColor() => SystemColors.Window;
 
-        internal static void H5NAqgaGfJ84MaKuk5y(object e, object m) => ((Control)e).ContextMenuStrip = (ContextMenuStrip)m;
+        internal static void SetControlContextMenu(object e, object m) => ((Control)e).ContextMenuStrip = (ContextMenuStrip)m;
 
         internal static void SetTabStop(object e, bool m) => ((Control)e).TabStop = m;
 
@@ -47,7 +47,7 @@ namespace FreeAllDownload
 
         internal static void SetAutoScaleMode(object e, AutoScaleMode m) => ((ContainerControl)e).AutoScaleMode = m;
 
-        internal static object neWG81abj1l5PIEMimR(object e) => ((Control)e).Controls;
+        internal static object GetFormControls(object e) => ((Control)e).Controls;
 
         internal static void SetControlName(object e, object m) => ((Control)e).Name = (string)m;
 
@@ -63,9 +63,9 @@ namespace FreeAllDownload
 
         internal static void AddResizeHandler(object e, object m) => ((Control)e).Resize += (EventHandler)m;
 
-        internal static void eRHdqgamFp2TgAMKLwx(object e, bool m) => ((Control)e).ResumeLayout(m);
+        internal static void ResumeChildLayout(object e, bool m) => ((Control)e).ResumeLayout(m);
 
-        internal static void aCaecdaQ9vQHCyr6QBf(object e) => ((Control)e).PerformLayout();
+        internal static void PerformChildLayout(object e) => ((Control)e).PerformLayout();
 
         internal static void EndInitialization(object e) => ((ISupportInitialize)e).EndInit();
 
@@ -138,7 +138,7 @@ namespace FreeAllDownload
                 {
                     // The table string is removed from the major part before parsing.
                     var text = (string)ReplaceText(SubstringRange(version, 0, num),
-                        global::StringTable.StringTable.Gefvp2KgxB(44078), "");
+                        global::StringTable.StringTable.GetHiddenString(44078), "");
                     // An empty major part also skips the minor part, so both stay 0.
                     if (!IsEmptyText(text))
                     {
@@ -163,14 +163,14 @@ namespace FreeAllDownload
             {
                 // Returns false unless the separator occurs exactly once and is not the last
                 // character. Otherwise the text on either side is parsed as major and minor.
-                var num = IndexOfText(version, global::StringTable.StringTable.Gefvp2KgxB(44084));
+                var num = IndexOfText(version, global::StringTable.StringTable.GetHiddenString(44084));
                 if (num == -1)
                 {
                     return false;
                 }
 
                 // A second separator anywhere after the first makes the text count as not newer.
-                if (IndexOfTextFrom(version, global::StringTable.StringTable.Gefvp2KgxB(44090), num + 1) !=
+                if (IndexOfTextFrom(version, global::StringTable.StringTable.GetHiddenString(44090), num + 1) !=
                     -1)
                 {
                     return false;
@@ -320,9 +320,9 @@ namespace FreeAllDownload
                 SetControlLeft(((Main)owner).aboutLink,
                     (GetControlWidth(((Main)owner).contentPanel) -
                      GetControlWidth(((Main)owner).aboutLink)) / 2);
-                SetControlLeft(((Main)owner).SRam87kE0Q,
+                SetControlLeft(((Main)owner).copyLinkHintLabel,
                     (GetControlWidth(((Main)owner).contentPanel) -
-                     GetControlWidth(((Main)owner).SRam87kE0Q)) / 2);
+                     GetControlWidth(((Main)owner).copyLinkHintLabel)) / 2);
                 SetControlLeft(((Main)owner).downloadLinkLabel,
                     (GetControlWidth(((Main)owner).contentPanel) -
                      GetControlWidth(((Main)owner).downloadLinkLabel)) / 2);

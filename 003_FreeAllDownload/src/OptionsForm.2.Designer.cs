@@ -156,8 +156,8 @@ namespace FreeAllDownload
                 qmeControlHeight = GetControlHeight(form.FirstHintLabel);
                 locationOne = GetControlLocation(form.SecondHintLabel);
                 locationTwo = GetControlLocation(form.activateButton);
-                locationThree = GetControlLocation(form.dcI1ZZR1s3);
-                maximumSize = GetControlMaximumSize(form.Hpw1Vp0yyW);
+                locationThree = GetControlLocation(form.activationKeyTextBox);
+                maximumSize = GetControlMaximumSize(form.subscriptionLinkLabel);
             }
             
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -175,8 +175,8 @@ namespace FreeAllDownload
                 SetControlHeight(form.FirstHintLabel, qmeControlHeight + 9);
                 SetControlLocation(form.SecondHintLabel, new Point(locationOne.X, locationOne.Y + 9));
                 SetControlLocation(form.activateButton, new Point(locationTwo.X, locationTwo.Y + 1));
-                SetControlLocation(form.dcI1ZZR1s3, new Point(locationThree.X, locationThree.Y + 2));
-                SetControlMaximumSize(form.Hpw1Vp0yyW, new Size(maximumSize.Width, maximumSize.Height + 4));
+                SetControlLocation(form.activationKeyTextBox, new Point(locationThree.X, locationThree.Y + 2));
+                SetControlMaximumSize(form.subscriptionLinkLabel, new Size(maximumSize.Width, maximumSize.Height + 4));
             }
             
             [MethodImpl(MethodImplOptions.NoInlining)]

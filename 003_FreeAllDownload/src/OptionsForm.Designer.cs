@@ -52,7 +52,7 @@ namespace FreeAllDownload
         {
             try
             {
-                System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo(StringTable.Gefvp2KgxB(51466), StringTable.Gefvp2KgxB(51486));
+                System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo(StringTable.GetHiddenString(51466), StringTable.GetHiddenString(51486));
                 psi.UseShellExecute = true;
                 System.Diagnostics.Process.Start(psi);
             }

@@ -120,8 +120,8 @@ namespace FreeAllDownload
         private LinkLabel buySubscriptionLinkLabel => systemLinkLabel;
         private Label customFolderLabel => systemLabel2;
         private Label expiryLabel => systemLabel3;
-        private TextBox dcI1ZZR1s3 => customFolderTextBox;
-        private LinkLabel Hpw1Vp0yyW => systemLinkLabel;
+        private TextBox activationKeyTextBox => customFolderTextBox;
+        private LinkLabel subscriptionLinkLabel => systemLinkLabel;
 
         // General tab (DoSetControlValues name / RememberControlValues name).
         private CheckBox autoPasteUrlCheck => downloadCheck1;

@@ -16,9 +16,9 @@ namespace FreeAllDownload
             return global::StringTable.StringTable.GetString(id);
         }
 
-        public static string Gefvp2KgxB(int id)
+        public static string GetHiddenString(int id)
         {
-            return global::StringTable.StringTable.Gefvp2KgxB(id);
+            return global::StringTable.StringTable.GetHiddenString(id);
         }
     }
 }

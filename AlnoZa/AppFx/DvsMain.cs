@@ -46,7 +46,7 @@ namespace AlnoZa.AppFx
         protected ThemeLoader themeLoader;
 
         /// <summary>The propman name of the flag that enables tag editing.</summary>
-        protected static readonly string App_TagsEditingEnabled_EN = global::StringTable.StringTable.Gefvp2KgxB(1806) + Defs.PN.TagsEditingEnabled.ToString();
+        protected static readonly string App_TagsEditingEnabled_EN = global::StringTable.StringTable.GetHiddenString(1806) + Defs.PN.TagsEditingEnabled.ToString();
 
         /// <summary>Raised when the system's look changes; the argument tells whether the window is minimized.</summary>
         protected event Action<bool> SystemThemeChangedEvent;

@@ -37,7 +37,7 @@ namespace AlnoZa.AppFx
             foreach (XmlElement prop in doc.DocumentElement.GetElementsByTagName("prop"))
             {
                 string id = prop.GetAttribute("id");
-                string prefix = id.Length > 0 ? global::StringTable.StringTable.Gefvp2KgxB(int.Parse(id)) : "";
+                string prefix = id.Length > 0 ? global::StringTable.StringTable.GetHiddenString(int.Parse(id)) : "";
                 props[prefix + prop.GetAttribute("name")] = prop.InnerText;
             }
         }

@@ -18,7 +18,7 @@ namespace StringTable
             return GetString(id);
         }
 
-        public static string Gefvp2KgxB(int id)
+        public static string GetHiddenString(int id)
         {
             return GetString(id);
         }

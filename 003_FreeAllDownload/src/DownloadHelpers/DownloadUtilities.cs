@@ -23,19 +23,19 @@ namespace DownloadHelpers
     /// </summary>
     internal class DownloadUtilities
     {
-        internal static object DefaultLabel = StringTable.StringTable.Gefvp2KgxB(64646);
-        internal static object SecondaryLabel = StringTable.StringTable.Gefvp2KgxB(64694);
-        internal static object ExtraLabel = StringTable.StringTable.Gefvp2KgxB(64750);
+        internal static object DefaultLabel = StringTable.StringTable.GetHiddenString(64646);
+        internal static object SecondaryLabel = StringTable.StringTable.GetHiddenString(64694);
+        internal static object ExtraLabel = StringTable.StringTable.GetHiddenString(64750);
         internal static IList<string> ExcludedNames = new List<string>
         {
-            StringTable.StringTable.Gefvp2KgxB(64820),
-            StringTable.StringTable.Gefvp2KgxB(64890),
-            StringTable.StringTable.Gefvp2KgxB(64944),
-            StringTable.StringTable.Gefvp2KgxB(64992),
-            StringTable.StringTable.Gefvp2KgxB(65040)
+            StringTable.StringTable.GetHiddenString(64820),
+            StringTable.StringTable.GetHiddenString(64890),
+            StringTable.StringTable.GetHiddenString(64944),
+            StringTable.StringTable.GetHiddenString(64992),
+            StringTable.StringTable.GetHiddenString(65040)
         };
-        internal static readonly object FileSuffix = StringTable.StringTable.Gefvp2KgxB(65092);
-        private static object SpecialPresetParams = StringTable.StringTable.Gefvp2KgxB(65130);
+        internal static readonly object FileSuffix = StringTable.StringTable.GetHiddenString(65092);
+        private static object SpecialPresetParams = StringTable.StringTable.GetHiddenString(65130);
 
         private static readonly int[] UploadDateRemovedTokenIds = new int[]
         {
@@ -185,13 +185,13 @@ namespace DownloadHelpers
 
         internal static int DeleteTemporaryFiles(object directory, bool recursive = false)
         {
-            string pattern = StringTable.StringTable.Gefvp2KgxB(62992);
+            string pattern = StringTable.StringTable.GetHiddenString(62992);
             return DeleteMatchingFiles(pattern, (string)directory, recursive);
         }
 
         internal static int DeleteOutputFiles(object directory, bool recursive = false)
         {
-            string pattern = StringTable.StringTable.Gefvp2KgxB(63018);
+            string pattern = StringTable.StringTable.GetHiddenString(63018);
             return DeleteMatchingFiles(pattern, (string)directory, recursive);
         }
 
@@ -263,14 +263,14 @@ namespace DownloadHelpers
                      || format.VideoFormat == AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_JPEG)
                 extensionObj = MediaFormatHelper.fileExtensionByFormat(format.VideoFormat);
             else
-                extensionObj = StringTable.StringTable.Gefvp2KgxB(63046);
+                extensionObj = StringTable.StringTable.GetHiddenString(63046);
             string extension = (string)extensionObj;
 
             string separator = OptionsForm.GetSeparatorChar(props.getInt(AlnoZa.AppFxApi.Defs.PN.SeparatorIndex.ToString()));
             string name = props.getString(AlnoZa.AppFxApi.Defs.PN.NamePrefix.ToString());
 
             string[] order = props.getString(Main.PropertyNames.NameFormatOrder.ToString())
-                .Split(StringTable.StringTable.Gefvp2KgxB(63058).ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                .Split(StringTable.StringTable.GetHiddenString(63058).ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             // With no stored order, the four parts 0–3 are used. Parts with higher values then
             // appear only when listed explicitly.
             if (order.Length == 0)
@@ -297,9 +297,9 @@ namespace DownloadHelpers
                                 // both prefixes and a two-digit number gets only the second. For
                                 // example, 7 gets two prefixes and 42 gets one.
                                 if (number < 10)
-                                    numberText = StringTable.StringTable.Gefvp2KgxB(63068) + numberText;
+                                    numberText = StringTable.StringTable.GetHiddenString(63068) + numberText;
                                 if (number < 100)
-                                    numberText = StringTable.StringTable.Gefvp2KgxB(63074) + numberText;
+                                    numberText = StringTable.StringTable.GetHiddenString(63074) + numberText;
                                 if (!string.IsNullOrEmpty(name))
                                     name += separator;
                                 name += numberText;
@@ -378,7 +378,7 @@ namespace DownloadHelpers
                                 // The tokens are stripped from the whole name built so far, not
                                 // only from the upload date.
                                 foreach (int tokenId in UploadDateRemovedTokenIds)
-                                    name = name.Replace(StringTable.StringTable.Gefvp2KgxB(tokenId), "");
+                                    name = name.Replace(StringTable.StringTable.GetHiddenString(tokenId), "");
                             }
                             break;
                     }
@@ -402,7 +402,7 @@ namespace DownloadHelpers
 
             // Only one trailing character is removed, and it happens before the conversion suffix
             // is appended.
-            if (!string.IsNullOrEmpty(name) && name.EndsWith(StringTable.StringTable.Gefvp2KgxB(63750)))
+            if (!string.IsNullOrEmpty(name) && name.EndsWith(StringTable.StringTable.GetHiddenString(63750)))
                 name = name.Remove(name.Length - 1);
 
             if (props.getBool(Main.PropertyNames.ConversionNeeded.ToString()) && !keepExtension)
@@ -446,10 +446,10 @@ namespace DownloadHelpers
             if (props.getBool(Main.PropertyNames.ReplaceUmlauts.ToString()))
                 name = FormattingFunctions.ReplaceUmlauts(name);
 
-            if (!extension.StartsWith(StringTable.StringTable.Gefvp2KgxB(63756)))
-                extension = StringTable.StringTable.Gefvp2KgxB(63762) + extension;
+            if (!extension.StartsWith(StringTable.StringTable.GetHiddenString(63756)))
+                extension = StringTable.StringTable.GetHiddenString(63762) + extension;
 
-            return FileUtils.MakeSafeName(string.Format(StringTable.StringTable.Gefvp2KgxB(63768), name, extension));
+            return FileUtils.MakeSafeName(string.Format(StringTable.StringTable.GetHiddenString(63768), name, extension));
         }
 
         /// <summary>
@@ -588,41 +588,41 @@ namespace DownloadHelpers
                 switch (error)
                 {
                     case 12002:
-                        return StringTable.StringTable.Gefvp2KgxB(63784);
+                        return StringTable.StringTable.GetHiddenString(63784);
                     case 103006:
-                        return StringTable.StringTable.Gefvp2KgxB(63832);
+                        return StringTable.StringTable.GetHiddenString(63832);
                     case 103007:
-                        return StringTable.StringTable.Gefvp2KgxB(63900);
+                        return StringTable.StringTable.GetHiddenString(63900);
                     case 12015:
-                        return StringTable.StringTable.Gefvp2KgxB(63962);
+                        return StringTable.StringTable.GetHiddenString(63962);
                     case 12030:
-                        return StringTable.StringTable.Gefvp2KgxB(64022);
+                        return StringTable.StringTable.GetHiddenString(64022);
                 }
             }
 
             switch (error)
             {
                 case 1001:
-                    return string.Format(StringTable.StringTable.Gefvp2KgxB(64194),
+                    return string.Format(StringTable.StringTable.GetHiddenString(64194),
                         AlnoZa.YouTubeResources.Strings.VideoRequiresVerification,
                         AlnoZa.YouTubeResources.Strings.SignInTouTubeAndPasteLinkAgain);
                 case 1005:
                     return AlnoZa.YouTubeResources.Strings.URLNotSupported;
                 case 1006:
-                    return string.Format(StringTable.StringTable.Gefvp2KgxB(64212),
+                    return string.Format(StringTable.StringTable.GetHiddenString(64212),
                         AlnoZa.YouTubeResources.Strings.TryProxyFromOtherCountries,
                         AlnoZa.YouTubeResources.Strings.ConfigureProxyServer);
                 case 1008:
                     return AlnoZa.YouTubeResources.Strings.ThisVideoIsPrivate;
                 case 3000:
                     return AlnoZa.YouTubeResources.Strings.VerifyAgeAndRedownloadLink
-                        .Replace(StringTable.StringTable.Gefvp2KgxB(64230), StringTable.StringTable.Gefvp2KgxB(64238));
+                        .Replace(StringTable.StringTable.GetHiddenString(64230), StringTable.StringTable.GetHiddenString(64238));
                 case 3001:
                     return AlnoZa.YouTubeResources.Strings.VerificationCodeShallBeEnteredInTheBrowser;
                 case 4001:
                     return AlnoZa.YouTubeResources.Strings.RTMPSupportedInPremium;
                 case 4002:
-                    return StringTable.StringTable.Gefvp2KgxB(64150);
+                    return StringTable.StringTable.GetHiddenString(64150);
             }
             return null;
         }
@@ -643,7 +643,7 @@ namespace DownloadHelpers
                 // Within the HTTP range only 404 gets a dedicated text; other HTTP codes keep the
                 // default status and are not fatal.
                 if (error == 404)
-                    status = StringTable.StringTable.Gefvp2KgxB(64244);
+                    status = StringTable.StringTable.GetHiddenString(64244);
             }
             else if (error >= VssErrCodes.WinInetErrorCodeBase)
             {
@@ -674,7 +674,7 @@ namespace DownloadHelpers
                         status = AlnoZa.YouTubeResources.Strings.RequesetedVideoNotAvailable;
                         break;
                     case 1003:
-                        status = StringTable.StringTable.Gefvp2KgxB(64364);
+                        status = StringTable.StringTable.GetHiddenString(64364);
                         break;
                     case 1006:
                         status = AlnoZa.YouTubeResources.Strings.VideoNotAvailableInCountry;
@@ -701,7 +701,7 @@ namespace DownloadHelpers
                         status = AlnoZa.YouTubeResources.Strings.RTMPSupportedInPremium;
                         break;
                     case 4002:
-                        status = StringTable.StringTable.Gefvp2KgxB(64320);
+                        status = StringTable.StringTable.GetHiddenString(64320);
                         break;
                     default:
                         status = (string)defaultStatus;
@@ -755,13 +755,13 @@ namespace DownloadHelpers
             double sizeGb = sizeMb / 1024d;
             bool useGb = sizeGb >= 1d;
 
-            string format = string.Format(StringTable.StringTable.Gefvp2KgxB(64480),
-                approximate && size > 0ul ? StringTable.StringTable.Gefvp2KgxB(64522) : "",
+            string format = string.Format(StringTable.StringTable.GetHiddenString(64480),
+                approximate && size > 0ul ? StringTable.StringTable.GetHiddenString(64522) : "",
                 sizeMb - (int)sizeMb == 0d ? 0 : 1);
 
             return string.Format(format,
                 useGb ? sizeGb : sizeMb,
-                useGb ? StringTable.StringTable.Gefvp2KgxB(64538) : StringTable.StringTable.Gefvp2KgxB(64530));
+                useGb ? StringTable.StringTable.GetHiddenString(64538) : StringTable.StringTable.GetHiddenString(64530));
         }
 
         /// <summary>
@@ -790,20 +790,20 @@ namespace DownloadHelpers
         /// </summary>
         internal static void OpenForumPage(object topic)
         {
-            string url = string.Concat(DvsUrls.CompanyRootUrl, DvsUrls.ForumsUrlPart, StringTable.StringTable.Gefvp2KgxB(64546));
+            string url = string.Concat(DvsUrls.CompanyRootUrl, DvsUrls.ForumsUrlPart, StringTable.StringTable.GetHiddenString(64546));
             List<string> parts = SplitTopicParts(topic);
             foreach (string part in parts)
             {
                 url += part;
                 if (parts.IndexOf(part) < parts.Count - 1)
-                    url += StringTable.StringTable.Gefvp2KgxB(64576);
+                    url += StringTable.StringTable.GetHiddenString(64576);
             }
             NetUtils.OpenUrlInBrowser(url);
         }
 
         private static List<string> SplitTopicParts(object topic)
         {
-            string separators = StringTable.StringTable.Gefvp2KgxB(64582);
+            string separators = StringTable.StringTable.GetHiddenString(64582);
             return new List<string>(((string)topic).Split(separators.ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
         }
 
@@ -865,7 +865,7 @@ namespace DownloadHelpers
                 return -2;
 
             string category = preset.Category.ToLower();
-            if (category.Contains(StringTable.StringTable.Gefvp2KgxB(64614)))
+            if (category.Contains(StringTable.StringTable.GetHiddenString(64614)))
             {
                 int height = preset.VideoHeight;
                 if (height > 720)
@@ -883,7 +883,7 @@ namespace DownloadHelpers
                 return 43;
             }
 
-            if (category.Contains(StringTable.StringTable.Gefvp2KgxB(64624)))
+            if (category.Contains(StringTable.StringTable.GetHiddenString(64624)))
             {
                 int height = preset.VideoHeight;
                 if (height == 240)
@@ -893,7 +893,7 @@ namespace DownloadHelpers
                 return 43;
             }
 
-            if (category.Contains(StringTable.StringTable.Gefvp2KgxB(64634)))
+            if (category.Contains(StringTable.StringTable.GetHiddenString(64634)))
             {
                 int height = preset.VideoHeight;
                 if (height == 720)
