@@ -229,12 +229,12 @@ namespace FreeAllDownload.Tests
             MainHarness.Run(h =>
             {
                 Assert.NotNull(h.Field<StatMgr>("statManager"));
-                // The option off (IsBusy is where Init puts it): the detailed report is dropped
+                // The option off (StatisticsEnabled is where Init puts it): the detailed report is dropped
                 // like every other report.
-                typeof(Main).GetProperty("IsBusy", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(h.Main, false);
+                typeof(Main).GetProperty("StatisticsEnabled", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(h.Main, false);
                 h.Call("reportItemDownloadedDetailed", 0, 1000L, "http://127.0.0.1/x.mp4");
                 Assert.False(Reported(h).ContainsKey("MediaItemDownloaded"));
-                typeof(Main).GetProperty("IsBusy", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(h.Main, true);
+                typeof(Main).GetProperty("StatisticsEnabled", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(h.Main, true);
                 h.Call("reportItemDownloadedDetailed", 0, 1000L, "http://127.0.0.1/x.mp4");
                 Assert.Equal(1, Reported(h)["MediaItemDownloaded"]);
             }, data);

@@ -47,7 +47,7 @@ namespace FreeAllDownload
             if (pendingItems2.Contains(dliItem) || dliItem.IsMultiItem)
                 return;
 
-            if (IsClosing)
+            if (ExtendedStatistics)
             {
                 reportItemAdded(
                     (dliItem.UserData as DliItemInfo).UrlType,
@@ -383,12 +383,12 @@ namespace FreeAllDownload
             }
 
             // Statistics are reported only for single items that are not waiting in the pending
-            // list; the URL is sent only with the extended statistics method (IsClosing).
+            // list; the URL is sent only with the extended statistics method (ExtendedStatistics).
             if (IsStatManagerReady()
                 && !pendingItems2.Contains(dliItem)
                 && !dliItem.IsMultiItem)
             {
-                if (IsClosing)
+                if (ExtendedStatistics)
                 {
                     reportItemAdded(itemInfo.UrlType, itemInfo.OriginalUrl);
                 }

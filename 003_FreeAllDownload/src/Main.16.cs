@@ -192,7 +192,7 @@ namespace FreeAllDownload
 
 				items.DownloadTime = GetTimeDifference(DateTime.Now, items.StartDownloadTime);
 				items.DownloadSpeed = 0;
-				dialogWidth++;
+				completedDownloadCount++;
 
 				if (IsStatManagerReady())
 					reportItemDownloadedState(lastSubItem.Duration > DurationThreshold);
@@ -265,7 +265,7 @@ namespace FreeAllDownload
 					File.Exists(parentItems.OutputFileNameAfterConversion))
 				{
 					m_bShowOfferScreen = true;
-					dialogWidth++;
+					completedDownloadCount++;
 					parentItem.State = DliItem.ItemState.Completed;
 					MarkDownloaded(parentItem);
 					UpdateItemView(parentItem);
@@ -307,7 +307,7 @@ namespace FreeAllDownload
 					}
 
 					m_bShowOfferScreen = true;
-					dialogWidth++;
+					completedDownloadCount++;
 					parentItem.State = DliItem.ItemState.Completed;
 					MarkDownloaded(parentItem);
 					ApplyArtworkToConversion(parentItem);
@@ -357,7 +357,7 @@ namespace FreeAllDownload
 
 			items = lastSubItem.UserData as DliItemInfo;
 
-			if (IsClosing)
+			if (ExtendedStatistics)
 			{
 				reportItemDownloadedDetailed(items.UrlType, (long)items.TotalSize, items.OriginalUrl);
 			}

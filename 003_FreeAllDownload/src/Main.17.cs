@@ -275,7 +275,7 @@ namespace FreeAllDownload
                 if (GetProvider().getBool(PropertyNames.DownloadSubtitles.ToString()))
                     DownloadCaptionFiles(item);
 
-                dialogWidth++;
+                completedDownloadCount++;
                 // The state becomes Completed before the view is updated, so that update records
                 // the item among the completed ones.
                 item.State = DliItem.ItemState.Completed;

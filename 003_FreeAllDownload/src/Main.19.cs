@@ -330,9 +330,9 @@ namespace FreeAllDownload
             // Items still pending are not reported yet.
             if (pendingItems2.Contains(dli))
                 return;
-            // With the extended statistics method (IsClosing), the original URL is reported along
+            // With the extended statistics method (ExtendedStatistics), the original URL is reported along
             // with the URL type.
-            if (IsClosing)
+            if (ExtendedStatistics)
             {
                 reportItemAdded(ii.UrlType, ii.OriginalUrl);
                 return;

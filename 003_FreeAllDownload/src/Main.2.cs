@@ -66,18 +66,18 @@ namespace FreeAllDownload
             InitializeComponents();
             InitializeBanner();
 
-            // IsBusy and IsClosing keep their current values when the keys are absent. Either way
+            // StatisticsEnabled and ExtendedStatistics keep their current values when the keys are absent. Either way
             // they are then written back, so both keys always exist after Init.
             if (GetProvider().containsKey(PropertyNames.CollectStatistics.ToString()))
             {
-                IsBusy = GetProvider().getBool(PropertyNames.CollectStatistics.ToString());
+                StatisticsEnabled = GetProvider().getBool(PropertyNames.CollectStatistics.ToString());
             }
             if (GetProvider().containsKey(PropertyNames.CollectStatisticsExtMethod.ToString()))
             {
-                IsClosing = GetProvider().getBool(PropertyNames.CollectStatisticsExtMethod.ToString());
+                ExtendedStatistics = GetProvider().getBool(PropertyNames.CollectStatisticsExtMethod.ToString());
             }
-            GetProvider().set(PropertyNames.CollectStatistics.ToString(), IsBusy);
-            GetProvider().set(PropertyNames.CollectStatisticsExtMethod.ToString(), IsClosing);
+            GetProvider().set(PropertyNames.CollectStatistics.ToString(), StatisticsEnabled);
+            GetProvider().set(PropertyNames.CollectStatisticsExtMethod.ToString(), ExtendedStatistics);
 
             int logLevel = Regedit.ReadInt(false, Programs.DVS_REG_ROOT + Defs.PN.Logger.ToString(), Defs.PN.LogLevel.ToString(), 5);
             GetProvider().set(Defs.PN.LogLevel.ToString(), logLevel);
@@ -127,8 +127,8 @@ namespace FreeAllDownload
                 }
             }
 
-            // The stat manager is created only when IsBusy came out true above.
-            if (IsBusy)
+            // The stat manager is created only when StatisticsEnabled came out true above.
+            if (StatisticsEnabled)
             {
                 InitializeStatManager();
             }
@@ -261,11 +261,11 @@ namespace FreeAllDownload
             int i = 0;
             while (i < availableLanguages.Count)
             {
-                exitMenuItem.DropDownItems.Add(LocaleUtils.GetLanguageNameNoCountry(availableLanguages[i]));
+                languageMenuItem.DropDownItems.Add(LocaleUtils.GetLanguageNameNoCountry(availableLanguages[i]));
                 // Items were added at index i to a menu assumed empty, so the index lines up with
                 // the language list.
-                exitMenuItem.DropDownItems[i].Click += new EventHandler(OnPresetMenuClick);
-                exitMenuItem.DropDownItems[i].Tag = availableLanguages[i];
+                languageMenuItem.DropDownItems[i].Click += new EventHandler(OnLanguageMenuClick);
+                languageMenuItem.DropDownItems[i].Tag = availableLanguages[i];
                 i++;
             }
 
@@ -274,9 +274,9 @@ namespace FreeAllDownload
             int count = 0;
             int j = 0;
 
-            while (j < exitMenuItem.DropDownItems.Count)
+            while (j < languageMenuItem.DropDownItems.Count)
             {
-                if (exitMenuItem.DropDownItems[j].Tag as string == cur_lang)
+                if (languageMenuItem.DropDownItems[j].Tag as string == cur_lang)
                 {
                     count = j;
                     break;
@@ -284,7 +284,7 @@ namespace FreeAllDownload
                 j++;
             }
 
-            (exitMenuItem.DropDownItems[count] as ToolStripMenuItem).Checked = true;
+            (languageMenuItem.DropDownItems[count] as ToolStripMenuItem).Checked = true;
         }
 
         #endregion

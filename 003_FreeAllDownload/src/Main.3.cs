@@ -162,8 +162,8 @@ namespace FreeAllDownload
 			helper.addStorableValue(PropertyNames.HistoryFormHeight.ToString(), -1);
 			// Both statistics defaults come from runtime state rather than constants, so they can
 			// differ between runs.
-			helper.addStorableValue(PropertyNames.CollectStatisticsExtMethod.ToString(), IsClosing);
-			helper.addStorableValue(PropertyNames.CollectStatistics.ToString(), IsBusy);
+			helper.addStorableValue(PropertyNames.CollectStatisticsExtMethod.ToString(), ExtendedStatistics);
+			helper.addStorableValue(PropertyNames.CollectStatistics.ToString(), StatisticsEnabled);
 		}
 
 		/// <summary>

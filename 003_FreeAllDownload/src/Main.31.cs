@@ -32,23 +32,23 @@ namespace FreeAllDownload
             int newIdx = -1;
             // Items are matched by their Tag culture name. If either culture has no item, that
             // check-mark change is simply skipped.
-            for(int idx = 0; idx < this.exitMenuItem.DropDownItems.Count; idx++)
+            for(int idx = 0; idx < this.languageMenuItem.DropDownItems.Count; idx++)
             {
-                if((this.exitMenuItem.DropDownItems[idx].Tag as string) == current)
+                if((this.languageMenuItem.DropDownItems[idx].Tag as string) == current)
                 {
                     oldIdx = idx;
                 }
-                if((this.exitMenuItem.DropDownItems[idx].Tag as string) == culture)
+                if((this.languageMenuItem.DropDownItems[idx].Tag as string) == culture)
                 {
                     newIdx = idx;
                 }
             }
-            ToolStripMenuItem oldItem = oldIdx >= 0 ? this.exitMenuItem.DropDownItems[oldIdx] as ToolStripMenuItem : null;
+            ToolStripMenuItem oldItem = oldIdx >= 0 ? this.languageMenuItem.DropDownItems[oldIdx] as ToolStripMenuItem : null;
             if(oldItem != null)
             {
                 oldItem.Checked = false;
             }
-            ToolStripMenuItem newItem = newIdx >= 0 ? this.exitMenuItem.DropDownItems[newIdx] as ToolStripMenuItem : null;
+            ToolStripMenuItem newItem = newIdx >= 0 ? this.languageMenuItem.DropDownItems[newIdx] as ToolStripMenuItem : null;
             if(newItem != null)
             {
                 newItem.Checked = true;

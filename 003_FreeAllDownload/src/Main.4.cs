@@ -41,7 +41,7 @@ namespace FreeAllDownload
 			SetLabelTabStop(copyLinkHintLabel, false);
 
 			downloadList.SetLogger(AlnoZa.AppFx.Logger.GetLogger((string)GetMemberName(typeof(Dl2View))));
-			maxMemoryBytes = IntToHandle(WinApi.SetClipboardViewer(HandleToInt(GetControlHandle(this))));
+			nextClipboardViewer = IntToHandle(WinApi.SetClipboardViewer(HandleToInt(GetControlHandle(this))));
 
 			facebookButton.ImageNorm = (Image)ProcessObject(StringTable.StringTable.GetHiddenString(2010));
 			browseButton.ImageNorm = (Image)ProcessObject(StringTable.StringTable.GetHiddenString(2030));

@@ -58,7 +58,7 @@ namespace FreeAllDownload
             checkUpdateMenuItem.Enabled = checkUpdateMenuItem.Enabled && (downloadList.SelectedItems.Count > 0);
             buyMenuItem.Enabled = buyMenuItem.Enabled && (connectionInfo.QueueItems.Count > 0) && connectionInfo.IsActive;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)] void OnPresetMenuClick(object sender, EventArgs e)
+        [MethodImpl(MethodImplOptions.NoInlining)] void OnLanguageMenuClick(object sender, EventArgs e)
         {
             string langId = (sender as ToolStripMenuItem).Tag as string;
             SelectLanguageMenuItem(langId);

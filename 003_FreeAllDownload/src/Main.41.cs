@@ -229,38 +229,38 @@ namespace FreeAllDownload
         /// Locked because these flags are read and written from the worker thread as well as the UI
         /// thread.
         /// </summary>
-        bool IsClosing
+        bool ExtendedStatistics
         {
             get
             {
                 lock (syncLock)
                 {
-                    return (isClosing);
+                    return (extendedStatistics);
                 }
             }
             set
             {
                 lock (syncLock)
                 {
-                    isClosing = value;
+                    extendedStatistics = value;
                 }
             }
         }
 
-        bool IsBusy
+        bool StatisticsEnabled
         {
             get
             {
                 lock (syncLock)
                 {
-                    return (isBusy);
+                    return (statisticsEnabled);
                 }
             }
             set
             {
                 lock (syncLock)
                 {
-                    isBusy = value;
+                    statisticsEnabled = value;
                 }
             }
         }
@@ -277,9 +277,9 @@ namespace FreeAllDownload
             if (!statManager.isInitialized())
                 return false;
 
-            // Reports are sent only while IsBusy is true. An initialized manager is still skipped
+            // Reports are sent only while StatisticsEnabled is true. An initialized manager is still skipped
             // when the app is not busy.
-            return IsBusy;
+            return StatisticsEnabled;
         }
 
         /// <summary>

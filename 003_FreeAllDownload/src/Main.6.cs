@@ -235,19 +235,19 @@ namespace FreeAllDownload
                         thread.Start(text);
                         // Each viewer must pass the notification to the next window in the chain,
                         // which this field holds; skipping it starves later viewers.
-                        AlnoZa.Utils.WinApi.SendMessage(maxMemoryBytes, m.Msg, m.WParam, m.LParam);
+                        AlnoZa.Utils.WinApi.SendMessage(nextClipboardViewer, m.Msg, m.WParam, m.LParam);
                         return;
                     }
                 case WM_CHANGECBCHAIN:
                     // When the removed window is our next link, take its successor; otherwise
                     // forward the change so the window that links to it can update.
-                    if (m.WParam == maxMemoryBytes)
+                    if (m.WParam == nextClipboardViewer)
                     {
-                        maxMemoryBytes = m.LParam;
+                        nextClipboardViewer = m.LParam;
                     }
                     else
                     {
-                        AlnoZa.Utils.WinApi.SendMessage(maxMemoryBytes, m.Msg, m.WParam, m.LParam);
+                        AlnoZa.Utils.WinApi.SendMessage(nextClipboardViewer, m.Msg, m.WParam, m.LParam);
                     }
                     return;
             }

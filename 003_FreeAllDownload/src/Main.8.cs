@@ -87,11 +87,11 @@ namespace FreeAllDownload
             }
             catch
             {
-                // The isMaximized flag limits this recovery to one attempt, so a second load
+                // The presetRecoveryTried flag limits this recovery to one attempt, so a second load
                 // failure cannot recurse into LoadPresets again.
-                if ( !isMaximized )
+                if ( !presetRecoveryTried )
                 {
-                    isMaximized = true;
+                    presetRecoveryTried = true;
 
                     string sBackupFileName = Path.GetDirectoryName( sFileName ) + StringTable.Get( 4770 ) + Path.GetFileNameWithoutExtension( sFileName ) + StringTable.Get( 4776 ) + Path.GetExtension( sFileName );
                     // An index is appended when needed, so earlier backups are kept rather than

@@ -152,7 +152,7 @@ namespace FreeAllDownload
 			openFolderMenuItem2 = new ToolStripMenuItem();
 			playMenuItem = new ToolStripMenuItem();
 			exitSeparator = new ToolStripSeparator();
-			exitMenuItem = new ToolStripMenuItem();
+			languageMenuItem = new ToolStripMenuItem();
 			proxySettingsMenuItem = new ToolStripMenuItem();
 			pasteLinkMenuItem = new ToolStripMenuItem();
 			pasteSeparator = new ToolStripSeparator();
@@ -612,7 +612,7 @@ namespace FreeAllDownload
 			SetToolStripItemName(aboutUsMenuItem, StringTable.GetHiddenString(39796));
 			ApplyComponentResources(componentResourceManager, aboutUsMenuItem, StringTable.GetHiddenString(39824));
 			AddItemClickHandler(aboutUsMenuItem, new EventHandler(ConfigurePopularList));
-			AddToolStripItemRange(GetDropDownItems(programsMenu), new ToolStripItem[] { editPresetMenuItem, languageSeparator, autoDownloadMenuItem, itemInvertMenuItem, fullDetectionItem, downloadSubtitlesMenuItem, openFolderMenuItem2, playMenuItem, exitSeparator, exitMenuItem });
+			AddToolStripItemRange(GetDropDownItems(programsMenu), new ToolStripItem[] { editPresetMenuItem, languageSeparator, autoDownloadMenuItem, itemInvertMenuItem, fullDetectionItem, downloadSubtitlesMenuItem, openFolderMenuItem2, playMenuItem, exitSeparator, languageMenuItem });
 			SetToolStripItemName(programsMenu, StringTable.GetHiddenString(39852));
 			ApplyComponentResources(componentResourceManager, programsMenu, StringTable.GetHiddenString(39872));
 			AddDropDownOpeningHandler(programsMenu, new EventHandler(UpdateMenuChecks));
@@ -646,8 +646,8 @@ namespace FreeAllDownload
 			AddItemClickHandler(playMenuItem, new EventHandler(ChooseOutputFolder));
 			SetToolStripItemName(exitSeparator, StringTable.GetHiddenString(40508));
 			ApplyComponentResources(componentResourceManager, exitSeparator, StringTable.GetHiddenString(40552));
-			SetToolStripItemName(exitMenuItem, StringTable.GetHiddenString(40596));
-			ApplyComponentResources(componentResourceManager, exitMenuItem, StringTable.GetHiddenString(40634));
+			SetToolStripItemName(languageMenuItem, StringTable.GetHiddenString(40596));
+			ApplyComponentResources(componentResourceManager, languageMenuItem, StringTable.GetHiddenString(40634));
 			AddToolStripItemRange(GetDropDownItems(proxySettingsMenuItem), new ToolStripItem[] { pasteLinkMenuItem, pasteSeparator, viewMenuItem, fullScreenMenuItem, registerMenuItem, updateSeparator, downloadAllMenuItem, restoreSeparator, restoreMenuItem, minimizeSeparator, minimizeMenuItem, toolbarSeparator, toolbarMenuItem, hideMenuItem, manualMenuItem });
 			SetToolStripForeColor(proxySettingsMenuItem, GetControlTextColor());
 			SetToolStripItemName(proxySettingsMenuItem, StringTable.GetHiddenString(40672));

@@ -131,9 +131,9 @@ namespace FreeAllDownload
         /// This is stored as an IntPtr, so its width follows the process bitness: 4 bytes in a
         /// 32-bit process and 8 bytes in a 64-bit one.
         /// </summary>
-        private IntPtr maxMemoryBytes;
+        private IntPtr nextClipboardViewer;
 
-        private bool isMaximized;
+        private bool presetRecoveryTried;
         private bool MinimizeToTray;
 
         private PresetCollection presetCollection;
@@ -159,7 +159,7 @@ namespace FreeAllDownload
 
         private M3U m3uPlaylist;
 
-        private int dialogWidth;
+        private int completedDownloadCount;
         private int dialogHeight;
 
         public static string s_sExtraDebugFileName;
@@ -214,8 +214,8 @@ namespace FreeAllDownload
         /// </summary>
         private volatile object syncLock;
 
-        private bool isBusy;
-        private bool isClosing;
+        private bool statisticsEnabled;
+        private bool extendedStatistics;
 
         private StatMgr statManager;
 
@@ -323,7 +323,7 @@ namespace FreeAllDownload
         private ToolStripSeparator menuSeparator;
         private ToolStripMenuItem trayMenuItem;
         private ToolStripSeparator exitSeparator;
-        private ToolStripMenuItem exitMenuItem;
+        private ToolStripMenuItem languageMenuItem;
         private ToolStripSeparator restoreSeparator;
         private ToolStripMenuItem restoreMenuItem;
         private ToolStripSeparator minimizeSeparator;

@@ -125,17 +125,17 @@ namespace FreeAllDownload
 
     public void UpdateSearchResults()
     {
-      if (isLoaded)
-        isClosing = true;
+      if (searchRunning)
+        searchStopRequested = true;
 
       // Holding the item info's lock keeps the scan and the list rebuild together as one step. If
-      // a search is already running, isClosing is set first so that loop breaks early and the new
+      // a search is already running, searchStopRequested is set first so that loop breaks early and the new
       // search takes over.
       lock (currentItemInfo)
       {
         List<DliItem> found = new List<DliItem>();
-        isLoaded = true;
-        isClosing = false;
+        searchRunning = true;
+        searchStopRequested = false;
 
         foreach (DliItem item in currentItemInfo.SubItems)
         {
@@ -147,14 +147,14 @@ namespace FreeAllDownload
 
           // Set when a newer search started during this one. Only rows collected so far are shown,
           // and the newer search rebuilds the list afterwards.
-          if (isClosing)
+          if (searchStopRequested)
             break;
         }
 
         PopulateItems(found);
 
-        isLoaded = false;
-        isClosing = false;
+        searchRunning = false;
+        searchStopRequested = false;
       }
     }
 

@@ -35,7 +35,7 @@ namespace FreeAllDownload
 			this.ninthSeparator = new global::System.Windows.Forms.ToolStripSeparator();
 			this.deleteMenuItem = new global::System.Windows.Forms.ToolStripMenuItem();
 			this.restartMenuItem = new global::System.Windows.Forms.ToolStripMenuItem();
-			this.copyUrlMenuItem2 = new global::System.Windows.Forms.ToolStripMenuItem();
+			this.removeRowsMenuItem = new global::System.Windows.Forms.ToolStripMenuItem();
 			this.cancelMenuItem = new global::System.Windows.Forms.ToolStripMenuItem();
 			this.secondSeparator = new global::System.Windows.Forms.ToolStripSeparator();
 			this.exportMenuItem = new global::System.Windows.Forms.ToolStripMenuItem();
@@ -81,7 +81,7 @@ namespace FreeAllDownload
 				this.ninthSeparator,
 				this.deleteMenuItem,
 				this.restartMenuItem,
-				this.copyUrlMenuItem2,
+				this.removeRowsMenuItem,
 				this.cancelMenuItem,
 				this.secondSeparator,
 				this.exportMenuItem,
@@ -153,9 +153,9 @@ namespace FreeAllDownload
 			this.restartMenuItem.Name = StringTable.GetHiddenString(45806);
 			componentResourceManager.ApplyResources(this.restartMenuItem, StringTable.GetHiddenString(45856));
 			this.restartMenuItem.Click += new global::System.EventHandler(this.NotifyFailedUrls);
-			componentResourceManager.ApplyResources(this.copyUrlMenuItem2, StringTable.GetHiddenString(45906));
-			this.copyUrlMenuItem2.Name = StringTable.GetHiddenString(45928);
-			this.copyUrlMenuItem2.Click += new global::System.EventHandler(this.SyncListItems);
+			componentResourceManager.ApplyResources(this.removeRowsMenuItem, StringTable.GetHiddenString(45906));
+			this.removeRowsMenuItem.Name = StringTable.GetHiddenString(45928);
+			this.removeRowsMenuItem.Click += new global::System.EventHandler(this.RemoveSelectedRows);
 			componentResourceManager.ApplyResources(this.cancelMenuItem, StringTable.GetHiddenString(45950));
 			this.cancelMenuItem.Name = StringTable.GetHiddenString(45978);
 			this.cancelMenuItem.Click += new global::System.EventHandler(this.ReloadItems);

@@ -19,7 +19,7 @@ namespace FreeAllDownload
 			downloadView.SelectItemAtPoint(WinApi.GetCursorPos());
 			int o=GetSelectedVideoItems().Count;
 			cancelMenuItem.Enabled=false;
-			copyUrlMenuItem2.Enabled=false;
+			removeRowsMenuItem.Enabled=false;
 			deleteMenuItem.Enabled=(o>0);
 			restartMenuItem.Enabled=!currentItem.IsBusy&&HasFailedItems();
 			pauseMenuItem.Enabled=currentItem.State==DliItem.ItemState.Processing;
@@ -121,7 +121,7 @@ namespace FreeAllDownload
 		}
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		void SyncListItems(object e,System.EventArgs m)
+		void RemoveSelectedRows(object e,System.EventArgs m)
 		{
 			if(GetSelectedVideoItems().Count!=0)
 		{

@@ -26,8 +26,8 @@ namespace FreeAllDownload
         private ItemComparer itemComparer;
         private PropsProvider propsProvider;
         private object stateToken;
-        private bool isLoaded;
-        private bool isClosing;
+        private bool searchRunning;
+        private bool searchStopRequested;
         private bool isPartialDownload;
         private static int defaultFormatIndex;
         private bool controlsDisabled;
@@ -202,7 +202,7 @@ namespace FreeAllDownload
         private ToolStripMenuItem copyTitleMenuItem;
         private ToolStripMenuItem deleteMenuItem2;
         private ToolStripSeparator firstSeparator;
-        private ToolStripMenuItem copyUrlMenuItem2;
+        private ToolStripMenuItem removeRowsMenuItem;
         private ToolStripMenuItem cancelMenuItem;
         private ToolStripSeparator secondSeparator;
         private ToolStripMenuItem selectAllMenuItem;
