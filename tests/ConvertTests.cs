@@ -137,7 +137,7 @@ namespace FreeAllDownload.Tests
                     DliItem item = h.WaitForItem(i => i.State == DliItem.ItemState.Ready, 20000);
                     Assert.NotNull(item);
 
-                    // The row's format menu (Main.26) ends with the presets menu (Main.7/.40).
+                    // The row's format menu (Main.RowActions) ends with the presets menu (Main.CultureAndClosing, Main.MenusAndTagging).
                     h.Call("ShowStreamContextMenu", item);
                     h.Field<ContextMenuStrip>("contextMenu").Close();
                     Click(h.Field<ToolStripMenuItem>("presetsMenu"), "360p");
@@ -165,7 +165,7 @@ namespace FreeAllDownload.Tests
                     DliItem item = h.WaitForItem(i => i.State == DliItem.ItemState.Ready, 20000);
                     Assert.NotNull(item);
 
-                    // The list's context menu (Main.22/.23) lists the quality presets that one of
+                    // The list's context menu (Main.ItemAndMenuState, Main.PresetsHistoryImport) lists the quality presets that one of
                     // the selected items has a stream for: no 1080p here.
                     h.List.SelectItem(item);
                     h.Call("UpdateMenuState");
@@ -190,7 +190,7 @@ namespace FreeAllDownload.Tests
                 IList<Preset> presets = h.Field<PresetCollection>("presetCollection").Presets;
                 for (int e = 0; e < presets.Count; e++)
                 {
-                    // As -presetc e+1 does (Main.34 SelectPreset).
+                    // As -presetc e+1 does (Main.UpdateCheckCmdLine SelectPreset).
                     h.Call("SelectPreset", e);
                     Assert.Same(presets[e], h.Call("GetSelectedPreset"));
                     Assert.True(h.Settings.getBool("ConversionNeeded"));

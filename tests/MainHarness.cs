@@ -118,7 +118,7 @@ namespace FreeAllDownload.Tests
             get { return Field<AlnoZa.Controls.Dl2View>("downloadList"); }
         }
 
-        /// <summary>Adds URLs the way Paste does (Main.14 LoadUrlList).</summary>
+        /// <summary>Adds URLs the way Paste does (Main.UrlInput LoadUrlList).</summary>
         public void Paste(string urls)
         {
             Call("LoadUrlList", urls, true, false, true, false, false);

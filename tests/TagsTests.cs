@@ -137,7 +137,7 @@ namespace FreeAllDownload.Tests
                     file.RemoveTags(TagLib.TagTypes.AllTags);
                     file.Save();
                 }
-                // The menu's handler (Main.40): the recognition stand-in finds nothing, the
+                // The menu's handler (Main.MenusAndTagging): the recognition stand-in finds nothing, the
                 // progress window closes, and the tags the item carries are written again.
                 h.Call("StartTagging", null, EventArgs.Empty);
                 Assert.True(TestEnvironment.WaitFor(() =>
@@ -157,7 +157,7 @@ namespace FreeAllDownload.Tests
             {
                 DliItem item = DownloadAsMp3(h, url, output);
                 h.List.SelectItem(item);
-                // The tags window shows the item's title. "Auto tags" looks the file up (Main.31
+                // The tags window shows the item's title. "Auto tags" looks the file up (Main.LanguageTagLookup
                 // StartTagging; the stand-in finds nothing) and comes back; then the user changes
                 // the title and presses OK.
                 WhenDialogShows(dialog =>
@@ -308,7 +308,7 @@ namespace FreeAllDownload.Tests
                     h.Call("ProcessDownloads", item);
                     Assert.NotNull(h.WaitForItem(i => i.State == DliItem.ItemState.Completed, 60000));
                     WhenDialogShows(dialog => AnswerFileDialog(dialog, listFile));
-                    // The history window's export (Main.40), without its window.
+                    // The history window's export (Main.MenusAndTagging), without its window.
                     h.Call("ExportUrlList");
                 });
             }

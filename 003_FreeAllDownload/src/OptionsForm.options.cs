@@ -7,7 +7,7 @@ namespace FreeAllDownload
 {
     /// <summary>
     /// What the other parts of OptionsForm call but no part declares: the controls that
-    /// InitializeComponent (OptionsForm.10) creates, the other names the parts use for those same
+    /// InitializeComponent (OptionsForm.InitializeComponent) creates, the other names the parts use for those same
     /// controls, the tab asked for, the buy link's designer top and the texts of the lists.
     /// </summary>
     public partial class OptionsForm : OptionsFormBase

@@ -2,7 +2,7 @@ using System.Windows.Forms;
 
 namespace AlnoZa.DialogForms
 {
-    /// <summary>The base of the framework's message windows (Main.10 names it MsgForm).</summary>
+    /// <summary>The base of the framework's message windows (Main.PostDownload names it MsgForm).</summary>
     public class DvsMsgForm : Form
     {
     }

@@ -2,7 +2,7 @@ namespace FreeAllDownload
 {
     /// <summary>
     /// The program's own texts (English) for the exit confirmation and the "report a problem"
-    /// box (Main.29).
+    /// box (Main.ExitAndReport).
     /// </summary>
     internal static class Resource
     {

@@ -7,7 +7,7 @@ namespace FreeAllDownload
 {
     public partial class Main : DvsMain
     {
-        // Texts and values of LoadUrlList (Main.14).
+        // Texts and values of LoadUrlList (Main.UrlInput).
         /// <summary>The optionsShow3DFormats engine setting: on.</summary>
         private const string Message0Locale = "1";
         /// <summary>The optionsShow3DFormats engine setting: off.</summary>
