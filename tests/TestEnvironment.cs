@@ -23,7 +23,7 @@ namespace FreeAllDownload.Tests
             return folder;
         }
 
-        /// <summary>The built program's folder (003_FreeAllDownload/bin/Debug).</summary>
+        /// <summary>The built program's folder (FreeAllDownload/bin/Debug).</summary>
         public static string ProgramFolder
         {
             get
@@ -33,7 +33,7 @@ namespace FreeAllDownload.Tests
                 {
                     dir = Path.GetDirectoryName(dir);
                 }
-                return Path.Combine(dir, "003_FreeAllDownload", "bin", "Debug");
+                return Path.Combine(dir, "FreeAllDownload", "bin", "Debug");
             }
         }
 
