@@ -66,6 +66,18 @@ namespace FreeAllDownload.Tests
             }
         }
 
+        /// <summary>Pastes the URL, starts its download into the folder and waits until bytes arrive.</summary>
+        private static DliItem StartDownload(MainHarness h, string url, string output)
+        {
+            h.Settings.set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), output);
+            h.Paste(url);
+            DliItem item = h.WaitForItem(i => i.State == DliItem.ItemState.Ready, 20000);
+            Assert.True(item != null, "not ready: " + h.List.Items[0].State);
+            h.Call("ProcessDownloads", item);
+            Assert.True(h.WaitForItem(i => i.State == DliItem.ItemState.Downloading && i.Progress > 0, 20000) != null, "not downloading: " + item.State);
+            return item;
+        }
+
         [Fact]
         public void PausedDownloadResumesToTheWholeFile()
         {
@@ -76,12 +88,7 @@ namespace FreeAllDownload.Tests
             {
                 MainHarness.Run(h =>
                 {
-                    h.Settings.set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), output);
-                    h.Paste(server.BaseUrl + "slow.mp4");
-                    DliItem item = h.WaitForItem(i => i.State == DliItem.ItemState.Ready, 20000);
-                    Assert.True(item != null, "not ready: " + h.List.Items[0].State);
-                    h.Call("ProcessDownloads", item);
-                    Assert.True(h.WaitForItem(i => i.State == DliItem.ItemState.Downloading && i.Progress > 0, 20000) != null, "not downloading: " + item.State);
+                    DliItem item = StartDownload(h, server.BaseUrl + "slow.mp4", output);
                     h.Call("UpdateDownloadingItems", item);
                     Assert.True(h.WaitForItem(i => i.State == DliItem.ItemState.Paused, 20000) != null, "not paused: " + item.State);
                     // As a user would: resume a moment later, once the paused worker has stopped.
@@ -104,12 +111,7 @@ namespace FreeAllDownload.Tests
             {
                 MainHarness.Run(h =>
                 {
-                    h.Settings.set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), output);
-                    h.Paste(server.BaseUrl + "slow.mp4");
-                    DliItem item = h.WaitForItem(i => i.State == DliItem.ItemState.Ready, 20000);
-                    Assert.True(item != null, "not ready: " + h.List.Items[0].State);
-                    h.Call("ProcessDownloads", item);
-                    Assert.True(h.WaitForItem(i => i.State == DliItem.ItemState.Downloading && i.Progress > 0, 20000) != null, "not downloading: " + item.State);
+                    DliItem item = StartDownload(h, server.BaseUrl + "slow.mp4", output);
                     // The minimize-to-tray option, as Init reads it from MinimizeToSystemTray.
                     var tray = typeof(Main).GetField("MinimizeToTray", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                     tray.SetValue(h.Main, true);
