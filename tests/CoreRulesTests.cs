@@ -21,6 +21,7 @@ namespace FreeAllDownload.Tests
         [InlineData(1005u, 1u)]
         [InlineData(3000u, 3001u)]
         [InlineData(4001u, 4001u)]
+        [InlineData(100025u, 4003u)]
         [InlineData(77u, 1u)]
         public void ComponentErrorToInternalErrorMapsEngineCodes(uint engine, uint expected)
         {

@@ -359,6 +359,8 @@ namespace FreeAllDownload.Tests
             MainHarness.Run(h =>
             {
                 ToolStripMenuItem popularMenu = h.Field<ToolStripMenuItem>("popularMenu");
+                // This program id keeps the popular menu in the main menu.
+                Assert.Contains(popularMenu, h.Field<MenuStrip>("mainMenuStrip").Items.Cast<ToolStripItem>());
                 List<ToolStripMenuItem> entries = popularMenu.DropDownItems.OfType<ToolStripMenuItem>().Where(m => m.Tag is MediaFormatHelper.PopularListItem).ToList();
                 Assert.Equal(5, entries.Count);
                 Assert.DoesNotContain(removed, entries.Select(m => ((MediaFormatHelper.PopularListItem)m.Tag).Url));

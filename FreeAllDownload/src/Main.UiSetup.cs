@@ -56,10 +56,6 @@ namespace FreeAllDownload
 				RemoveToolStripItem(GetToolStripItems(mainMenuStrip), popularMenu);
 			}
 
-			// This removal runs for every program id, so the menu is removed whether or not the
-			// branch above also ran.
-			RemoveToolStripItem(GetToolStripItems(mainMenuStrip), popularMenu);
-
 			// The preset, programs and image menus are filled before LayoutControls so the layout
 			// sees their final contents.
 			RebuildPresetMenu();

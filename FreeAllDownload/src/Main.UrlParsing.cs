@@ -229,8 +229,8 @@ namespace FreeAllDownload
                     if (pos != -1)
                         thumbnail = urlsList[i].Substring(pos + 1);
                     // A thumbnail with the 11732 prefix gets the 11740 prefix placed in front of
-                    // it.
-                    if (thumbnail.StartsWith(StringTable.Get(11732)))
+                    // it; a line without the value separator leaves it null.
+                    if (thumbnail != null && thumbnail.StartsWith(StringTable.Get(11732)))
                         thumbnail = StringTable.Get(11740) + thumbnail;
                 }
             }

@@ -206,6 +206,9 @@ namespace FreeAllDownload
 
                 // получаем текущий запрос
                 m_currentRequest = popRequest();
+                // RemoveTask may have taken the last request since the loop's check.
+                if (m_currentRequest == null)
+                    break;
 
                 // очищаем входные и выходные данные
                 m_bufferUrl.Length = 0;
@@ -238,6 +241,17 @@ namespace FreeAllDownload
             if (m_log != null)
             {
                 m_log.Debug("parsePlaylist has been stopped");
+            }
+
+            // A task added while this worker was leaving found it alive, so Start began no other
+            // worker: it is started here. Once this lock is left, Start no longer sees this one.
+            lock (m_lock)
+            {
+                m_thread = null;
+                if (m_requests.Count > 0)
+                {
+                    Start();
+                }
             }
         }
 

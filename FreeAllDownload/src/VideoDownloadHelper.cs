@@ -59,6 +59,7 @@ namespace FreeAllDownload
         private AlnoZa.Utils.PropsProvider propsProvider;
         private string extension;
         private Thread workerThread;
+        private bool workerLeaving;
         private bool stopped;
         private ulong currentChildId;
         private ulong currentTaskId;
@@ -265,10 +266,11 @@ namespace FreeAllDownload
             lock (startLock)
             {
                 // Only one worker thread runs per helper; when one is alive, new queue entries are
-                // picked up by its loop.
-                if (workerThread != null && workerThread.IsAlive)
+                // picked up by its loop, unless it has found the queue empty and is leaving.
+                if (workerThread != null && workerThread.IsAlive && !workerLeaving)
                     return false;
 
+                workerLeaving = false;
                 stopped = false;
                 stopEvent.Reset();
                 workerThread = new Thread(new ThreadStart(ProcessQueue));
@@ -698,11 +700,17 @@ namespace FreeAllDownload
             log.Debug(StringTable.StringTable.GetString(66538));
 
             // An item queued while the end of the queue was being reported found this worker still
-            // alive, so Start began no other one: it is taken up here.
-            if (!stopped && queue.Count > 0)
+            // alive, so Start began no other one: it is taken up here. An item queued after this
+            // check finds the worker leaving, and Start begins another one.
+            lock (queueLock)
             {
-                ProcessQueue();
+                if (stopped || queue.Count == 0)
+                {
+                    workerLeaving = !stopped;
+                    return;
+                }
             }
+            ProcessQueue();
         }
 
         private bool IsDetectMode()
@@ -1228,13 +1236,14 @@ namespace FreeAllDownload
                 }
                 else
                 {
+                    // The event is static and Stop sets it even when no RTMP download waits, so
+                    // it is cleared before this download starts.
+                    rtmpDownloadDoneEvent.Reset();
                     info.DownloadVideoId = (uint)GetRtmpDownloader().startDownload(StringTable.StringTable.GetString(68700), e.Url, e.Title, info.OutputFileNameAfterDownloading, stream.FormatId);
                     info.StartDownloadTime = DateTime.Now;
                     // Blocks until OnRtmpDownloadComplete or OnRtmpDownloadFailed sets the event;
-                    // Stop also sets it. The Reset readies it for the next RTMP download, since
-                    // the event is static and starts unsignaled.
+                    // Stop also sets it.
                     rtmpDownloadDoneEvent.WaitOne();
-                    rtmpDownloadDoneEvent.Reset();
                 }
             }
             else

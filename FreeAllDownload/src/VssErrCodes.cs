@@ -53,8 +53,8 @@ namespace FreeAllDownload
 
         /// <summary>
         /// Maps an engine error code to this program's code. Codes from 103000 to 105000, from
-        /// HttpErrorCodeBase up to below DvsErrorCodeBase (100 to 999), and from 12000 up pass
-        /// through unchanged; anything else not listed becomes UnknownError.
+        /// HttpErrorCodeBase up to below DvsErrorCodeBase (100 to 999), and from 12000 up (but
+        /// 100025) pass through unchanged; anything else not listed becomes UnknownError.
         /// </summary>
         public static uint ComponentErrorToInternalError( uint errorCode )
         {
@@ -72,12 +72,12 @@ namespace FreeAllDownload
                 return errorCode; // already internal
             }
 
-            if ( errorCode >= WinInetErrorCodeBase )
+            if ( errorCode >= WinInetErrorCodeBase && errorCode != 100025 )
             {
                 return errorCode;
             }
 
-            // The switch runs only for codes below 100 or from 1000 to 11999.
+            // The switch runs only for codes below 100, from 1000 to 11999, and 100025.
             switch ( errorCode )
             {
                 case 0: return Success;
